@@ -1,0 +1,8 @@
+using MonoTouch.Foundation;
+using MonoTouch.UIKit;
+using MonoTouch.CoreGraphics;
+using MonoTouch.CoreText;
+
+namespace Circuit.Touch
+{
+}

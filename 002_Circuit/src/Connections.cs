@@ -1,0 +1,20 @@
+using System.Collections.Generic;
+using System.Linq;
+
+namespace Circuit
+{
+    public class Connections
+    {
+        public readonly PostRef Start;
+        public readonly List<ConnectionPath> Paths;
+
+        public Connections(PostRef start)
+        {
+        }
+
+        /// <summary>
+        /// True when any path passes through a wire element.
+        /// </summary>
+        public bool IsWireNode => Paths.Any(x => x.IsWirePath);
+    }
+}

@@ -1,0 +1,157 @@
+using CrossGraphics;
+
+namespace Circuit.Elements
+{
+  public class DCMotorElm : CircuitElm
+  {
+    // from Fundamentals of Electric Drives, by G.K. Dubey, 2nd edition
+
+    // These properties are safe to adjust durring simulation, they just
+    // change the model parameters
+    double _nomivalVoltage = 12;
+    double _freeRunningRPM = 4850;
+    double _freeRunningCurrent = 0.251; //Amps
+    double _stallTorqueOzIn = 3.84; //Ounce-inch
+    double _stallCurrent = 2.64; //Amps
+    double _inductance = 10e-3; //Henry
+    double _inertia = 15.2e-7;
+    double _kphi; //V/(rad/s)
+
+    double _resistance;
+
+    // These parameters are modified by the simulation
+    double _freeRunningVel; //rad/sec
+    Inductor _ind;
+    double _torque;
+    double _angularVel;
+    double _angularFriction;
+
+    CircuitPoint _center, _top, _bottom;
+    double _lastDrawAngle;
+    long _lastDrawTime;
+
+    public override string DescriptionText => "dc motor: motor driven by rotating magnetic field";
+
+    public override string WikipediaUrl => "Brush_%28electric%29#DC_motors";
+
+    /// <summary>
+    /// With the defaults: free-running speed 4850 rpm is about 507.9 rad/s, R = 12 / (2.64 - 0.251)
+    /// is about 5.02 ohms, and kphi = (12 - 0.251 * 5.02) / 507.9 is about 0.0211. Stall current
+    /// must exceed free-running current, or R divides by zero or turns negative.
+    /// </summary>
+    void CalculateModelParams()
+    {
+      // Note: This long calculation is only done on each setEditValue
+      // so that it is not done at each simulation step.  Don't optimize by moving calculations into step()
+      _freeRunningVel = _freeRunningRPM * 2 * pi / 60;
+
+      // kphi * freeRunningVel - freeRunningCurrent * R = volts
+      // kphi * stallTorque / kphi - freeRunningCurrent * R kpi = volts
+      // R(stallCurrent - freeRuningCurrent) = volts
+      _resistance = (_nomivalVoltage) / (_stallCurrent - _freeRunningCurrent);
+      // kphi * freeRunningVel - freeRunningCurrent * R = volts
+      _kphi = (_nomivalVoltage - _freeRunningCurrent * _resistance) / _freeRunningVel;
+
+      // stallTorque / kphi - freeRunningVel * DRAG = volts
+      _angularFriction = (_stallTorqueOzIn * 7.06e-3 / _kphi - _nomivalVoltage / _resistance) / _freeRunningVel;
+    }
+
+    public override void reset()
+    {
+      _ind.Reset();
+      _torque = _angularVel = 0;
+    }
+
+    void SimulateMechanics()
+    {
+      // Cm dw/dt = Torque Applied - Torque Load
+      _torque = _ind.Current[0] * _kphi
+                - _angularFriction * _angularVel;
+
+      // Forward Euler step: change = torque * dt / inertia; without a sim dt is 0 and the speed
+      // holds.
+      var da = _torque * (sim?.timeStep ?? 0) / _inertia;
+      _angularVel += da;
+    }
+
+    public override void calculateCurrent()
+    {
+      // Current is the voltage across the winding divided by R alone.
+      _ind.Current[0] = (getVoltageDelta()) / _resistance;
+    }
+
+    public override void stamp()
+    {
+      // A new inductor on every stamp; R lives in the inductor, while the back emf is stamped as a
+      // voltage source in doStep.
+      _ind = new Inductor(sim, this, _inductance);
+      _ind.Setup(_resistance, 0); // internal resistance is contained in back emf
+      _ind.Stamp(nodes[0], nodes[1]);
+    }
+
+    public override void doStep()
+    {
+      _ind.Voltage[0] = -voltsDiff[0] + volts[0] - volts[1];
+      // When Guess(1) returns true, mechanics and source stamping are skipped for this pass.
+      if (_ind.Guess(1))
+        return;
+      SimulateMechanics();
+      //Load better reject the power, or induce a breaking torque.
+      sim.stampVoltageSource(nodes[0], nodes[1], voltSourceStamp!.Value, (_kphi * _angularVel));
+      sim.stampRightSide(nodes[0]);
+      sim.stampRightSide(nodes[1]);
+    }
+
+    public override void startIteration()
+    {
+      _ind.StartIteration(volts[0] - volts[1]);
+    }
+
+    public override void UpdatePoints()
+    {
+      base.UpdatePoints();
+      _center = Interpolate(0.5);
+      setTerminalLength();
+      const double shaftDistance = 3.0 / 16;
+      const double spinnyDistance = 9.0 / 32;
+      _top = Interpolate(0.5 + shaftDistance / dn + spinnyDistance);
+      _bottom = Interpolate(0.5 + shaftDistance / dn - spinnyDistance);
+    }
+
+    protected override void draw(IGraphics g)
+    {
+      // The drawn angle is recomputed only when the time step value changed since the last draw.
+      if (_lastDrawTime != timeStep)
+      {
+        _lastDrawAngle = _angularVel * g.Timer * 360 / 1000;
+        _lastDrawTime = timeStep;
+      }
+
+      const double terminalMarks = 3.0 / 32;
+      drawLead(0, point1, _bottom);
+      drawLead(1, point2, _top);
+      drawSpinny(g, 3.0 / 8, _lastDrawAngle, true);
+      setPowerColor(false);
+      setVoltageColor(g, volts[0]);
+      drawThickLine(_top, _bottom, 3);
+      setVoltageColor(g, volts[1]);
+      drawCoil(g, _bottom, _top, _center, _center, volts[0], volts[1], terminalMarks, terminalMarks);
+
+      setBbox(point1, point2, dpixels/2);
+      updateDotCount();
+      drawDots(g, point1, _bottom, _curcount);
+      drawDots(g, _bottom, _center, _curcount);
+      drawDots(g, _center, _top, _curcount);
+      drawDots(g, _top, point2, _curcount);
+      drawPosts(g);
+    }
+
+    public override void getInfo(string[] arr)
+    {
+    }
+
+    public override void setEditValue(int n, EditInfo ei)
+    {
+    }
+  }
+}

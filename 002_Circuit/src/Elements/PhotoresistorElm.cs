@@ -1,0 +1,143 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using Circuit.Editors;
+using CrossGraphics;
+using CrossPlatformLibrary.Interface;
+
+namespace Circuit.Elements
+{
+    public partial class PhotoresistorElm : ResistorElm
+    {
+        private partial class Graph : IEnumerable
+        {
+            private struct Point
+            {
+                public double X;
+                public double Y;
+
+                public Point(double x, double y)
+                {
+                    X = x;
+                    Y = y;
+                }
+            }
+
+            private List<Point> _pointsList;
+            Point[] Points;
+
+            public Graph()
+            {
+                _pointsList = new List<Point>();
+                Points = new Point[] { };
+            }
+
+            public void Add(double x, double y)
+            {
+                _pointsList.Add(new Point(x, y));
+                Points = _pointsList.ToArray();
+            }
+        }
+
+        /// <summary>
+        /// Five points pairing resistance in ohms with a light level, from 1 MΩ at 1 down to 13 kΩ
+        /// at 1000.
+        /// </summary>
+        private static readonly Graph Vals;
+        double _light;
+        const double MinLight = 0.1;
+        private CircuitPoint[] _arrow0;
+        private CircuitPoint[] _arrow1;
+        private CircuitPoint _center;
+
+        public override string DescriptionText
+        {
+            get { return "Photoresistor"; }
+        }
+
+        public override string WikipediaUrl
+        {
+            get { return "https://en.wikipedia.org/wiki/Photoresistor"; }
+        }
+
+        /// <summary>
+        /// Sets the resistance to 100 Ω whatever the light level is, and only when the table has at
+        /// least one point.
+        /// </summary>
+        private void SetResistance()
+        {
+            for (int i = 0; i != Vals.Count; i++)
+            {
+                SimResistance = 100;
+            }
+        }
+
+        public override void UpdatePoints()
+        {
+            base.UpdatePoints();
+            double d = -(Dy / Dn / 2) - 2;
+            double right0 = 5;
+            _center = InterpPoint(Point2, d, -right0);
+            Rectangle = InterpPointRect(Point2, d, -right0 - 10);
+            double d2 = -(Dy / Dn) - 9;
+            double s = 8 * Math.Sign(Dpx1);
+            _arrow0 = InterpPoints(_center, Point2, d2, s);
+            _arrow1 = InterpPoints(_center, Point2, d2, 2 * s);
+            CalculateCurrentText();
+        }
+
+        protected override void draw(IGraphics g)
+        {
+            var p = CalcValue();
+            // The resistance and its text are recalculated only when the light level moves by at
+            // least 0.1, so smaller changes leave the old resistance in place.
+            if (Math.Abs(_light - p) >= MinLight)
+            {
+                _light = p;
+                SetResistance();
+                CalculateCurrentText();
+            }
+            // draw light symbol
+            g.FillPolygon(Color.LightGray, _arrow0);
+            g.FillPolygon(Color.LightGray, _arrow1);
+            base.draw(g);
+            DrawPost(g, Point1);
+            DrawPost(g, Point2);
+            SetBboxPoints(Point1, Point2, 6);
+        }
+
+        public override void getInfo(string[] arr)
+        {
+            arr[0] = "photoresistor";
+            base.getInfo(arr);
+            arr[3] = "light = " + CalcValue();
+            arr[4] = "R = " + GetUnitText(Resistance, Strings.Ohms);
+        }
+
+        /// <summary>
+        /// Field 0 sets the resistance and field 1 goes to the point-length check.
+        /// </summary>
+        public override void setEditValue(int n, EditInfo ei)
+        {
+            if (n == 0)
+            {
+                Resistance = ei.Value;
+            }
+            if (n == 1)
+            {
+                CheckLengthOfEachPoint(ei);
+            }
+        }
+
+        static PhotoresistorElm()
+        {
+            Vals = new Graph();
+
+            Vals.Add(1000000.0, 1.0);
+            Vals.Add(200000.0, 10.0);
+            Vals.Add(50000.0, 100.0);
+            Vals.Add(18000.0, 400.0);
+            Vals.Add(13000.0, 1000.0);
+        }
+    }
+}

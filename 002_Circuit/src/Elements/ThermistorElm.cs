@@ -1,0 +1,104 @@
+using System;
+using System.Globalization;
+using Circuit.Editors;
+using CrossPlatformLibrary.Interface;
+using CrossGraphics;
+
+namespace Circuit.Elements
+{
+    public class ThermistorElm : ResistorElm
+    {
+        double _a, _b, _c;
+        double _t;
+        const double MinTemperature = 1e-12;
+        const double MinParam = 1e-12;
+        private CircuitPoint[] _linePoints;
+
+        public override string DescriptionText
+        {
+            get { return "Thermistor"; }
+        }
+
+        public override string WikipediaUrl
+        {
+            get { return "https://en.wikipedia.org/wiki/Thermistor"; }
+        }
+
+        /// <summary>
+        /// Clamps the temperature above zero so 1/_t stays finite.
+        /// </summary>
+        private void SetResistance()
+        {
+            if (_t < MinTemperature)
+                _t = MinTemperature;
+            // When any coefficient is almost zero, all three are derived again from the current
+            // temperature. This can itself give a near-zero _b, for example when 1/_t equals _a.
+            if (Math.Abs(_a) < MinParam || Math.Abs(_b) < MinParam || Math.Abs(_c) < MinParam)
+            {
+                _a = 2.1601306e-5;
+                _b = Math.Log(1000.0 / 255000.0) * (_a - (1.0 / _t));
+                _c = 1 / ((1 / _t) + _b);
+            }
+            SimResistance = (Math.Pow(Math.E, ((_a - (1.0 / _t)) / _b)) - _c / _b);
+        }
+
+        public override void UpdatePoints()
+        {
+            base.UpdatePoints();
+            double temperature = CalcValue();
+            // The model is recalculated only when the temperature changes by at least 0.01, and
+            // this check runs during point layout.
+            if (Math.Abs(_t - temperature) >= 0.01)
+            {
+                _t = temperature;
+                SetResistance();
+                CalculateCurrentText();
+            }
+            double right = 5;
+            double centerOffset = -(Dy / Dn / 2) - 2;
+            CircuitPoint center = InterpPoint(Point2, centerOffset, -right);
+
+            // The indicator line moves only above 297.15 K (24 °C); at or below that, the ratio is
+            // 0.
+            double temperatureRatio = _t > (273.15 + 24) ? (_t / 90) : 0;
+
+            double baseOffset = -(Dy / Dn) - 9;
+            CircuitPoint origin = Point1;
+            CircuitPoint basePoint = InterpPoint(origin, Point2, baseOffset);
+            CircuitPoint lineStart = new CircuitPoint((center.X - basePoint.X) * 1.6 * temperatureRatio - (center.X - basePoint.X) * .4 + basePoint.X, (center.Y - basePoint.Y) * 1.6 * temperatureRatio - (center.Y - basePoint.Y) * .4 + basePoint.Y);
+            CircuitPoint lineEnd = new CircuitPoint((center.X - basePoint.X) * 1.3 * temperatureRatio - (center.X - basePoint.X) * .3 + basePoint.X, (center.Y - basePoint.Y) * 1.3 * temperatureRatio - (center.Y - basePoint.Y) * .3 + basePoint.Y);
+
+            double rectOffset = -(Dy / Dn / 2) - 2;
+            Rectangle = InterpPointRect(Point2, rectOffset, -right - 10);
+            Rectangle.S = GetPointToMeterial(Rectangle.W, Rectangle.H, lineStart.X, lineEnd.X, lineStart.Y, lineEnd.Y);
+
+            _linePoints = InterpPoints(lineStart, lineEnd, 1.4, 10);
+        }
+
+        protected override void draw(IGraphics g)
+        {
+            g.FillSquare(Color.LightGray, Rectangle);
+            g.DrawLine(Color.Black, _linePoints[0], _linePoints[1]);
+
+            base.draw(g);
+            DrawPost(g, Point1);
+            DrawPost(g, Point2);
+            SetBboxPoints(Point1, Point2, Rectangle.S.Y + 1 - Rectangle.Y);
+        }
+
+        public override void getInfo(string[] arr)
+        {
+            arr[0] = "Thermistor";
+            base.getInfo(arr);
+            arr[3] = "R = " + GetUnitText(Resistance, Strings.Ohms);
+            // Temperature is held in kelvin and shown in Celsius, using invariant digits.
+            arr[4] = "Temperature = " + (_t - 273.15).ToString(CultureInfo.InvariantCulture) + " degrees C";
+        }
+
+        public override void setEditValue(int n, EditInfo ei)
+        {
+            if (n == 0) Resistance = ei.Value;
+            if (n == 1) CheckLengthOfEachPoint(ei);
+        }
+    }
+}

@@ -1,0 +1,96 @@
+using System;
+using CrossGraphics;
+using SimLib;
+
+namespace Circuit.Elements
+{
+	public class VoltageElm : WaveformElm
+	{
+		const int FLAG_COS = 2;
+
+		#region implemented abstract members of CircuitElm
+
+		public override string DescriptionText {
+			get {
+				return Strings.SystemStrings["Voltage Source (2-terminal)"];
+			}
+		}
+
+		public override string WikipediaUrl {
+			get {
+				return "Voltage_source";
+			}
+		}
+
+		public override void reset ()
+		{
+			base.reset ();
+			// These are set after base.reset, so they are the values that remain.
+			maxVoltage = 1;
+			// Angular frequency: 50 Hz gives about 314.16 rad/s.
+			omega = 2 * Math.PI * frequency;
+		}
+
+		public override void stamp ()
+		{
+			// During DC analysis a noise source is stamped at 0 V.
+			if (circuitBase.IsDCAnalysis && waveform == CircuitElm.WaveformType.Noise) {
+				nodeMatrix.stampVoltageSource (0, 1, voltSource, 0);
+			} else if (waveform == CircuitElm.WaveformType.AM) {
+				// AM passes its present voltage at stamp time. Other waveforms get it from doStep.
+				nodeMatrix.stampVoltageSource (0, 1, voltSource, getVoltage ());
+			} else {
+				nodeMatrix.stampVoltageSource (0, 1, voltSource);
+			}
+		}
+
+		public override void doStep ()
+		{
+			// The wave value is computed first so that getVoltage returns this step's value.
+			ComputeWaveValue ();
+			if (waveform == CircuitElm.WaveformType.AM) {
+				nodeMatrix.UpdateVoltageSource (0, 1, voltSource, getVoltage ());
+			} else {
+				nodeMatrix.UpdateVoltageSource (voltSource, getVoltage ());
+			}
+		}
+
+		protected override int DCSize {
+			get {
+				// 1 for DC, or for a square wave without FLAG_COS. Otherwise 0.
+				if ((waveform == CircuitElm.WaveformType.Square
+				     && ElementFlags.flagsi (flags, FLAG_COS) == 0)
+				    || waveform == CircuitElm.WaveformType.DC) {
+					return 1;
+				}
+				return 0;
+			}
+		}
+
+		CircuitPoint _dependentPlusPoint;
+		CircuitPoint _dependentMinusPoint;
+
+		#region implemented abstract members of WaveformElm
+
+		public override void UpdatePoints ()
+		{
+		}
+
+		#endregion
+
+		protected override void DrawDependentInterior(IGraphics g) {
+			g.DrawString("+", _dependentPlusPoint.X, _dependentPlusPoint.Y);
+			g.DrawString("-", _dependentMinusPoint.X, _dependentMinusPoint.Y);
+		}
+
+		protected override void DrawDC(IGraphics g) {
+			DrawThickLine(g, _dependentPlusPoint, _dependentMinusPoint);
+		}
+
+		public override void getInfo (string[] arr)
+		{
+			base.getInfo (arr);
+		}
+		#endregion
+	}
+}

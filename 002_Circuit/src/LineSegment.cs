@@ -1,0 +1,9 @@
+namespace Circuit
+{
+	public class LineSegment
+	{
+		public LineSegment ()
+		{
+		}
+	}
+}
