@@ -26,14 +26,17 @@ namespace Circuit.Touch
 		/// </summary>
 		[PrimaryKey]
 		public string Id {
+			get { return _id; }
 			set { _id = value; }
 		}
 
 		public DateTime CreatedTime {
+			get { return _createdTime; }
 			set { _createdTime = value; }
 		}
 
 		public DateTime ModifiedTime {
+			get { return _modifiedTime; }
 			set { _modifiedTime = value; }
 		}
 
@@ -48,21 +51,25 @@ namespace Circuit.Touch
 		}
 
 		public string Description {
+			get { return _desc; }
 			set { _desc = value; }
 		}
 
 		[Indexed]
 		public int CurrentRevisionId {
+			get { return _currentRevId; }
 			set { _currentRevId = value; }
 		}
 		
 		[Indexed]
 		public string Folder {
+			get { return _folder; }
 			set { _folder = value; }
 		}
 		
 		[Indexed]
 		public int ConvertedToFileSystem {
+			get { return _converted; }
 			set { _converted = value; }
 		}
 	}

@@ -7,8 +7,13 @@ namespace Circuit.Touch
 {
 	public class CircuitPrintRenderer : UIPrintPageRenderer
 	{
+		readonly CirSim _circuit;
+		readonly ExportOptions _options;
+
 		public CircuitPrintRenderer (CirSim circuit, ExportOptions options)
 		{
+			_circuit = circuit;
+			_options = options;
 		}
 
 		/// <summary>
@@ -16,6 +21,14 @@ namespace Circuit.Touch
 		/// </summary>
 		public override void DrawContentForPage (int index, RectangleF contentRect)
 		{
+			// The circuit is scaled to fit the page and drawn at its top left.
+			var area = _options.CropToCircuit ? (RectangleF)_circuit.CircuitBoundingBox : new RectangleF (PointF.Empty, _circuit.CanvasSizeInPixels);
+			var scale = System.Math.Min (contentRect.Width / area.Width, contentRect.Height / area.Height);
+			var c = UIGraphics.GetCurrentContext ();
+			c.SaveState ();
+			c.TranslateCTM (contentRect.X, contentRect.Y);
+			ExportDrawing.Draw (_circuit, _options, c, area, scale, null);
+			c.RestoreState ();
 		}
 	}
 }

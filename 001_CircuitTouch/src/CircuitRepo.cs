@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Circuit.Touch
 {
@@ -16,14 +17,23 @@ namespace Circuit.Touch
 			_file = file;
 		}
 
-        public string Name { set { } }
+        public string Name { set { _file.Name = value; _repo.Save (_file); } }
 		
-		public IEnumerable<string> Folders { get { return null; } }
+		/// <summary>
+		/// The folders files are kept in, the trash left out.
+		/// </summary>
+		public IEnumerable<string> Folders {
+			get {
+				return _repo.Query<CircuitFile> ("select distinct Folder from CircuitFile where Folder is not null and Folder <> @p1 order by Folder",
+					Repo.TrashFolder).Select (f => f.Folder);
+			}
+		}
 
-        public string Folder { set { } }
+        public string Folder { set { _file.Folder = value; _repo.Save (_file); } }
 
         public void Save(string editTitle, string prevState, string currentState)
         {
+            _repo.Save (_file, editTitle, currentState);
         }
 
 		/// <summary>
@@ -33,7 +43,26 @@ namespace Circuit.Touch
 
 		public string AppId { get { return ""; } }
 
-        public string CurrentRevisionDump { get { return null; } }
+        public string CurrentRevisionDump {
+            get {
+                return _repo.Query<CircuitRevision> ("select * from CircuitRevision where Id = @p1", _file.CurrentRevisionId)
+                    .Select (r => r.CircuitDump).FirstOrDefault ();
+            }
+        }
+
+        /// <summary>
+        /// Elements reach the store with the next saved revision of the whole dump; none is kept alone.
+        /// </summary>
+        public void AddElement(CircuitElm element)
+        {
+        }
+
+        /// <summary>
+        /// Undo is not kept here (CanUndo is false), so a finished action is not held.
+        /// </summary>
+        public void Register(AtomicAction action)
+        {
+        }
 
         /// <summary>
         /// Undo and redo are always reported as unavailable here.

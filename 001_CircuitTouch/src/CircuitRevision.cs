@@ -24,23 +24,28 @@ namespace Circuit.Touch
 		/// </summary>
 		[PrimaryKey, AutoIncrement]
 		public int Id {
+			get { return _id; }
 			set { _id = value; }
 		}
 
 		[Indexed]
 		public string CircuitFileId {
+			get { return _circuitFileId; }
 			set { _circuitFileId = value; }
 		}
 
 		public DateTime CreatedTime {
+			get { return _createdTime; }
 			set { _createdTime = value; }
 		}
 
 		public string CircuitDump {
+			get { return _circuitDump; }
 			set { _circuitDump = value; }
 		}
 		
 		public string Title {
+			get { return _title; }
 			set { _title = value; }
 		}
 	}

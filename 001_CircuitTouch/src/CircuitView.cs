@@ -16,6 +16,7 @@ using System.Linq;
 using Praeclarum.UI;
 using Circuit.Diagnostics;
 using MonoTouch.MessageUI;
+using Circuit.Elements;
 
 namespace Circuit.Touch {
 
@@ -502,6 +503,7 @@ namespace Circuit.Touch {
             }) { Title = "Stop", AccessibilityLabel = "Stop" };
 
             RightItems = new [] {
+                _stopSwitch,
                 new UIBarButtonItem (_stopSwitchSwitch),
                 _infoButtonItem,
                 new UIBarButtonItem (UIBarButtonSystemItem.FixedSpace) { Width = 20 },
@@ -947,6 +949,8 @@ namespace Circuit.Touch {
 				scope.resetGraph ();
 			}
 			Circuit.repaint ();
+			Circuit.setStopped (true);
+			_stopSwitchSwitch.On = true;
 		}
 
 		public void OnClosed ()
@@ -1216,7 +1220,7 @@ namespace Circuit.Touch {
         {
             Analytics.LongTouchedOnElement (element);
             try {
-                if (element != null) {
+                if (element != null && element != _lastSelectedElement) {
                     OnSelectedElementChanged (element);
                 }
 
@@ -1695,7 +1699,7 @@ namespace Circuit.Touch {
 
 		public Circuit.CirSim Circuit {
 			get;
-			private set;
+			set;
 		}
 
 		public CircuitFile File {
@@ -1727,6 +1731,8 @@ namespace Circuit.Touch {
 		[Export ("drawLayer:inContext:")]
 		public void DrawLayer (CALayer layer, CGContext _curContext)
 		{
+			MakeGraphics (_curContext);
+			DrawCanvas (_curGraphics, Bounds);
 		}
 
 		public void RequestRepaint ()
@@ -1755,7 +1761,7 @@ namespace Circuit.Touch {
 		}
 	}
 
-    public class CircuitViewCanvas : CircuitCanvas
+    public partial class CircuitViewCanvas : CircuitCanvas
     {
 	    public InteractionMode InteractionMode { private get; set; }
 
@@ -1854,7 +1860,7 @@ namespace Circuit.Touch {
 	}
 
 	[Register ("App")]
-	public class App : DocumentThumbnailsAppDelegate, IApp
+	public partial class App : DocumentThumbnailsAppDelegate, IApp
 	{
 
 		static App Instance;

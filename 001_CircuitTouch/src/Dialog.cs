@@ -11,7 +11,7 @@ namespace Circuit.Touch
 	/// Table view controller listing DialogSections. Every Add, Insert or Refresh reloads the table
 	/// and then recomputes DesiredHeight.
 	/// </summary>
-	public class Dialog : UITableViewController
+	public partial class Dialog : UITableViewController
 	{
 		List<DialogSection> _sections = new List<DialogSection> ();
 
@@ -35,13 +35,23 @@ namespace Circuit.Touch
 
 			// The data source and the delegate both keep a back-reference to this dialog to reach
 			// _sections.
-			UITableViewSource src = new DialogData (this);
+			UITableViewDataSource src = new DialogData (this);
 			this.TableView.DataSource = src;
 			this.TableView.Delegate = new DialogDel (this);
 		}
 
-		public IDialogHost Host { get; private set; }
-		public float DesiredHeight { get; private set; }
+		public IDialogHost Host { get { return _dialogHost; } }
+		public float DesiredHeight {
+			get { return _height; }
+			private set {
+				if (_height != value) {
+					_height = value;
+					var h = ContentSizeChanged;
+					if (h != null)
+						h ();
+				}
+			}
+		}
 
 		public override void ViewWillAppear(bool animated)
 		{
@@ -50,6 +60,7 @@ namespace Circuit.Touch
 
 		public void Add (DialogSection sec)
 		{
+			sec.Dialog = this;
 			_sections.Add (sec);
 			TableView.ReloadData ();
 			// Read after ReloadData so that ContentSize reflects the new section. The result never
@@ -67,6 +78,7 @@ namespace Circuit.Touch
 
 		public void Insert (int index, DialogSection sec)
 		{
+			sec.Dialog = this;
 			_sections.Insert (index, sec);
 			TableView.ReloadData ();
 			this.DesiredHeight = Math.Max (TableView.ContentSize.Height, MinHeight);
@@ -85,6 +97,11 @@ namespace Circuit.Touch
 			public DialogDel (Dialog d)
 			{
 				D = d;
+			}
+
+			public override float GetHeightForRow (UITableView tableView, NSIndexPath indexPath)
+			{
+				return D._sections [indexPath.Section].Cells [indexPath.Row].DesiredHeight;
 			}
 
 			public override void RowSelected (UITableView tableView, NSIndexPath indexPath)
@@ -108,6 +125,28 @@ namespace Circuit.Touch
 			public DialogData (Dialog d)
 			{
 				D = d;
+			}
+
+			public override int NumberOfSections (UITableView tableView)
+			{
+				return D._sections.Count;
+			}
+
+			public override int RowsInSection (UITableView tableView, int section)
+			{
+				return D._sections [section].Cells.Count;
+			}
+
+			/// <summary>
+			/// The row's element is the cell's content, as wide as the section.
+			/// </summary>
+			public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+			{
+				var elem = D._sections [indexPath.Section].Cells [indexPath.Row];
+				var cell = new UITableViewCell (UITableViewCellStyle.Default, null);
+				elem.Frame = new RectangleF (0, 0, elem.Section.ContentWidth, elem.DesiredHeight);
+				cell.ContentView.AddSubview (elem);
+				return cell;
 			}
 		}
 	}

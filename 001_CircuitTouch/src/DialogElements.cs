@@ -82,6 +82,19 @@ namespace Circuit.Touch {
 			}
 		}
 
+		/// <summary>
+		/// What selecting the row pushes, if anything.
+		/// </summary>
+		public virtual UIViewController Dialog
+		{
+			get { return null; }
+		}
+
+		/// <summary>
+		/// Called when the row is selected.
+		/// </summary>
+		public Action<NSIndexPath> Selected;
+
 		public override void LayoutSubviews ()
 		{
 			// Elements with no section have no width yet and are skipped.
@@ -95,6 +108,8 @@ namespace Circuit.Touch {
 	{
 		UILabel _label;
 		UISwitch _switch;
+
+		public DialogSwitch (EditInfo val) : base (val) { }
 		
 		void HandleSwitchValueChanged (object sender, EventArgs e)
 		{
@@ -102,12 +117,14 @@ namespace Circuit.Touch {
 			// it was.
 			var i = 0;
 			foreach (var e1 in Value.Choices)	{
-				if (e1 == Value.Choice) {
+				if (i == (_switch.On ? 1 : 0)) {
 					Value.ChoiceIndexA = i;
 					break;
 				}
 				i++;
 			}
+			if (Value.checkbox != null)
+				Value.checkbox.Checked = _switch.On;
 			Circuit.MarkChanged ();
 		}
 
@@ -151,6 +168,8 @@ namespace Circuit.Touch {
     {
         UIView _view;
 
+        public DialogView (EditInfo val) : base (val) { }
+
         public override void LayoutSubviews(float width)
         {
             var v = (DialogViewValue)Value;
@@ -175,6 +194,13 @@ namespace Circuit.Touch {
         UILabel _label;
         UILabel _val;
 
+        public DialogChoice (EditInfo val) : base (val) { }
+
+        public override UIViewController Dialog
+        {
+            get { return new SelVC (this); }
+        }
+
         class SelVC : UITableViewController
         {
             DialogChoice C;
@@ -184,7 +210,7 @@ namespace Circuit.Touch {
             {
                 C = c;
 
-                TableView.BackgroundColor = Dialog.TableBackgroundColor;
+                TableView.BackgroundColor = global::Circuit.Touch.Dialog.TableBackgroundColor;
                 TableView.BackgroundView = null;
 				TableView.Delegate = new ChoiceDel (this);
                 TableView.DataSource = new ChoiceData (this);
@@ -243,6 +269,19 @@ namespace Circuit.Touch {
                 {
                     S = s;
                 }
+
+                public override int RowsInSection (UITableView tableView, int section)
+                {
+                    return S.C.RowCount;
+                }
+
+                public override UITableViewCell GetCell (UITableView tableView, NSIndexPath indexPath)
+                {
+                    var cell = new UITableViewCell (UITableViewCellStyle.Default, null);
+                    cell.TextLabel.Text = S.C.Value.Choices [indexPath.Row];
+                    cell.Accessory = indexPath.Row == S.C.Value.ChoiceIndex ? UITableViewCellAccessory.Checkmark : UITableViewCellAccessory.None;
+                    return cell;
+                }
             }
         }
 
@@ -289,7 +328,7 @@ namespace Circuit.Touch {
                 if (Value.Choices.Length <= 10) {
                     AddSubview (_val);
                     for (var j = 0; j < Value.Choices.Length; j++) {
-                        if (Value.Choices [j] == Value.Choice) {
+                        if (Value.Choices [j] == Value.Choice.SelectedItem) {
                             Value.ChoiceIndex = j;
                             break;
                         }
@@ -340,6 +379,8 @@ namespace Circuit.Touch {
 	{
 		UILabel _label;
 
+		protected DialogButton (EditInfo val) : base (val) { }
+
 		protected abstract void OnTapped ();
 
 		public override void TouchesEnded (NSSet touches, UIEvent evt)
@@ -379,6 +420,8 @@ namespace Circuit.Touch {
 
 	public class DialogAction : DialogButton
 	{
+		public DialogAction (EditInfo val) : base (val) { }
+
 		protected override void OnTapped ()
 		{
 			Value.Action ();
@@ -387,6 +430,8 @@ namespace Circuit.Touch {
 
 	public class DialogLink : DialogButton
 	{
+		public DialogLink (EditInfo val) : base (val) { }
+
 		protected override void OnTapped ()
 		{
 			var a = (DialogButtonValue)Value;
@@ -400,10 +445,12 @@ namespace Circuit.Touch {
 		UILabel _label;
 		UITextField _input;
 
+		public DialogText (EditInfo val) : base (val) { }
+
 		void Commit ()
 		{
-			if (_input.Text != ((string)Value.Value)) {
-				Value.Value = _input.Text;
+			if (_input.Text != Value.textf.Text) {
+				Value.textf.Text = _input.Text;
 				Circuit.MarkChanged ();
 			}
 		}
@@ -435,7 +482,7 @@ namespace Circuit.Touch {
 					AutocorrectionType = UITextAutocorrectionType.No,
 					AutocapitalizationType = UITextAutocapitalizationType.None,
 					Delegate = new InTextDel (),
-					Text = "" + Value.Value,
+					Text = Value.textf.Text,
 				};
 				_input.Frame = new RectangleF (125, 7, width - 44 - (30 + 125), 32);
 
@@ -466,6 +513,8 @@ namespace Circuit.Touch {
 		UIButton _leftButton, _rightButton;
 
         static UIImage _leftImage, _rightImage;
+
+		public DialogValue (EditInfo val) : base (val) { }
 
 		double _sliderPow;
 		double _sliderMin, _sliderMax;
@@ -620,6 +669,7 @@ namespace Circuit.Touch {
 				_rightButton.Frame = new RectangleF (width - 32 - 2, 7 - 2, 30, 30);
 				_rightButton.TouchUpInside += HandleRightButtonClick;
 				AddSubview (_rightButton);
+				DisplayValue (true, true);
 			}
 
 			_label.Frame = new RectangleF (0, 0, 125, 44);

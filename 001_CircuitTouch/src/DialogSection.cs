@@ -44,6 +44,34 @@ namespace Circuit.Touch
             }
         }
 
+        public IList<DialogElement> Cells
+        {
+            get
+            {
+                return _elements;
+            }
+        }
+
+        /// <summary>
+        /// The width the rows are laid out in: the dialog's, or a phone's before the dialog has one.
+        /// </summary>
+        public float ContentWidth
+        {
+            get
+            {
+                var w = _dlg == null ? 0 : _dlg.TableView.Bounds.Width;
+                return w > 0 ? w : 320;
+            }
+        }
+
+        public UIFont ValueFont
+        {
+            get
+            {
+                return UIFont.SystemFontOfSize (17);
+            }
+        }
+
         public IList<DialogElement> Elements
         {
             get
@@ -59,7 +87,7 @@ namespace Circuit.Touch
 
         public void Add (EditInfo ei)
         {
-            var elem = new DialogValue (ei);
+            var elem = MultimeterEdit.RowFor (ei);
             Add (elem);
         }
 

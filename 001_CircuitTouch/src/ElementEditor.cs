@@ -18,7 +18,7 @@ namespace Circuit.Touch
         {
             _toggleScopeValue = toggleScopeValue;
 
-            _dlg = new Dialog () {
+            _dlg = new Dialog (this) {
                 Style = UITableViewStyle.Grouped,
             };
             _dlg.ContentSizeChanged += HandleDlgFrameChanged;

@@ -1,6 +1,7 @@
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 using MonoTouch.CoreGraphics;
+using System.Drawing;
 
 namespace Circuit.Touch
 {
@@ -35,22 +36,85 @@ namespace Circuit.Touch
 		public abstract ExportedData Export();
 
 		const float UnitsToPixelsScale = 2.3438f;
+
+		/// <summary>
+		/// Output units per canvas unit at the given scale.
+		/// </summary>
+		protected float PixelScale (float scale)
+		{
+			return UnitsToPixelsScale * scale;
+		}
+
+		/// <summary>
+		/// The part of the canvas drawn: the element alone, the circuit when cropping, else the whole canvas.
+		/// </summary>
+		protected RectangleF Area (CircuitElm only)
+		{
+			if (only != null)
+				return RectangleF.Inflate (only.BoundingBox, 8, 8);
+			if (Options.CropToCircuit)
+				return RectangleF.Inflate (Circuit.CircuitBoundingBox, 8, 8);
+			var s = Circuit.CanvasSizeInPixels;
+			return new RectangleF (0, 0, s.Width, s.Height);
+		}
 	}
 
 	public class PdfExporter : Exporter
 	{
+		public PdfExporter (CirSim circuit, ExportOptions options) : base (circuit, options)
+		{
+			DocumentInfo = new NSMutableDictionary ();
+		}
+
 		public NSMutableDictionary DocumentInfo { get; private set; }
+
+		/// <summary>
+		/// One page the size of the drawn area.
+		/// </summary>
+		public override ExportedData Export ()
+		{
+			var area = Area (null);
+			var scale = PixelScale (1);
+			var data = new NSMutableData ();
+			UIGraphics.BeginPDFContext (data, new RectangleF (0, 0, area.Width * scale, area.Height * scale), DocumentInfo);
+			UIGraphics.BeginPDFPage ();
+			ExportDrawing.Draw (Circuit, Options, UIGraphics.GetCurrentContext (), area, scale, null);
+			UIGraphics.EndPDFContext ();
+			return new ExportedData (data, "application/pdf", "pdf");
+		}
 	}
 
 	public class PngExporter : Exporter
 	{
+		float _scale = 1;
+
+		public PngExporter (CirSim circuit, ExportOptions options) : base (circuit, options)
+		{
+		}
+
+		public PngExporter (CirSim circuit, ExportOptions options, CircuitElm specificElement) : this (circuit, options)
+		{
+			SpecificElement = specificElement;
+		}
+
 		public NSMutableDictionary DocumentInfo { get; private set; }
+
+		public override ExportedData Export ()
+		{
+			var area = Area (SpecificElement);
+			var scale = PixelScale (_scale);
+			UIGraphics.BeginImageContext (new SizeF (area.Width * scale, area.Height * scale));
+			ExportDrawing.Draw (Circuit, Options, UIGraphics.GetCurrentContext (), area, scale, SpecificElement);
+			var image = UIGraphics.GetImageFromCurrentImageContext ();
+			UIGraphics.EndImageContext ();
+			return new ExportedData (image.AsPNG (), "image/png", "png");
+		}
 
 		/// <summary>
 		/// Export only this thing instead of the whole circuit
 		/// </summary>
 		public CircuitElm SpecificElement { get; private set; }
 
-		public float Scale { set { } }
+		public float Scale { set { _scale = value; } }
 	}
 }

@@ -3,13 +3,14 @@ using System.Linq;
 using MonoTouch.UIKit;
 using System.Drawing;
 using MonoTouch.Foundation;
+using CrossGraphics;
 
 namespace Circuit.Touch
 {
 	/// <summary>
 	/// Draws a Multimeter for one element and reports touched values through ToggleScopeValue.
 	/// </summary>
-	public class MultimeterContent : PadContent
+	public partial class MultimeterContent : PadContent
 	{
 		private Multimeter _mm;
 		private NSTimer _updateTimer;
@@ -22,7 +23,8 @@ namespace Circuit.Touch
 		public CircuitElm Element {
 			// Each set replaces the meter. Draw and touch handling use _mm, so an element must be
 			// set first.
-			set { _mm = new Multimeter (value); }
+			get { return _mm == null ? null : _mm.Element; }
+			set { _mm = new Multimeter { Element = value }; }
 		}
 
 		public void Start ()
@@ -33,7 +35,7 @@ namespace Circuit.Touch
 
 		public void Stop ()
 		{
-			e.CurrentTouches = null;
+			atouches.Clear ();
 			// The field is nulled after Invalidate, so a second Stop leaves the timer alone.
 			if (_updateTimer != null) {
 				_updateTimer.Invalidate ();
@@ -80,8 +82,8 @@ namespace Circuit.Touch
 		public override void Draw (RectangleF rect)
 		{
 			base.Draw (rect);
-			var r = new Rectangle (Bounds);
-			_mm.Draw (new Graphics (new Context (), r.Size, 1), r, e);
+			var r = Bounds;
+			_mm.Draw (new CGGraphics { Context = UIGraphics.GetCurrentContext () }, r, atouches.Points);
 		}
 
 		void HandleUpdateTimer(object a, EventArgs b)

@@ -31,6 +31,7 @@ namespace Circuit.Touch
 				BackgroundColor = UIColor.Clear,
 				Lines = 4,
 			};
+			View.AddSubview (noSel);
 		}
 
 		static bool ios7 = IOSVersion >= 7;

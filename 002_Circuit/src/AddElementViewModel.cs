@@ -22,7 +22,57 @@ namespace Circuit
             bool supportsAudioRecording = true,
             bool supportsAudioPlayback = true)
         {
+            allElements = new List<LibraryElement>();
+            // Makes the template circuit first, so the templates belong to it.
+            FindElements();
+            if (theme != null)
+                _circuit.Theme = theme;
 
+            AddElement(new WireElm(), LibraryCategory.Basic, "w");
+            AddElement(new ResistorElm(), LibraryCategory.Basic, "r");
+            AddElement(new SwitchElm(), LibraryCategory.Basic, "s");
+            AddElement(new Switch2Elm(), LibraryCategory.Basic, "S");
+            AddElement(new DcVoltageElm(), LibraryCategory.Basic, "v");
+            AddElement(new RailElm(), LibraryCategory.Basic);
+            AddElement(new ProbeElm(), LibraryCategory.Basic);
+
+            AddElement(new PhotoresistorElm(), LibraryCategory.Analog);
+            AddElement(new ThermistorElm(), LibraryCategory.Analog);
+            AddElement(new TransLineElm(), LibraryCategory.Analog);
+            AddElement(new RelayElm(), LibraryCategory.Analog);
+            AddElement(new DCMotorElm(), LibraryCategory.Analog);
+            if (supportsAudioPlayback)
+                AddElement(new SpeakerElm(), LibraryCategory.Analog);
+            if (supportsAudioRecording)
+                AddElement(new MicrophoneElm(), LibraryCategory.Analog);
+            if (supportsAccelerometer)
+                AddElement(new AccelerometerElm(), LibraryCategory.Analog);
+
+            AddElement(new DiodeElm(), LibraryCategory.Silicon, "d");
+            AddElement(new ZenerElm(), LibraryCategory.Silicon, "z");
+            AddElement(new IC78xxElm(), LibraryCategory.Silicon);
+
+            AddElement(new OrGateElm(), LibraryCategory.Digital);
+            AddElement(new XorGateElm(), LibraryCategory.Digital);
+            AddElement(new IC7400Elm(), LibraryCategory.Digital);
+            AddElement(new JKFlipFlopElm(), LibraryCategory.Digital);
+            AddElement(new BcdToSevenSegElm(), LibraryCategory.Digital);
+            AddElement(new SevenSegElm(), LibraryCategory.Digital);
+            FindElements();
+        }
+
+        public const int MinWidth = 320;
+
+        /// <summary>
+        /// Turning a category's filter on shows that category.
+        /// </summary>
+        private void FilterToggle(bool on, LibraryCategory category)
+        {
+            if (!on || category == filterCategory)
+                return;
+            filterCategory = category;
+            FindElements();
+            Invalidate([nameof(Elements)]);
         }
 
         public IEnumerable<LibraryElement> Elements => elements;
@@ -41,6 +91,7 @@ namespace Circuit
                 if (value == searchText)
                     return;
                 searchText = value;
+                FindElements();
                 Invalidate([nameof(Elements)]);
             }
         }

@@ -130,7 +130,7 @@ namespace Circuit
             }
 
             _avoidBoxes = boxList.ToArray();
-            _gridSize = CirSim.GridSize;
+            _gridSize = circuit.GridSize;
             // Same inclusive grid-to-pixel scaling as WireRouter: left 2, right 5 gives a width of
             // 4 grid cells.
             _circuitBounds = new Rectangle(

@@ -18,6 +18,9 @@ namespace Circuit
 
         public AutoRoute(ConnectionPath path, CircuitPoint fromPoint, CircuitPoint toPoint)
         {
+            Path = path;
+            FromPoint = fromPoint;
+            ToPoint = toPoint;
         }
 
         public AutoRoute(ConnectionPath path, CircuitPoint fromPoint)

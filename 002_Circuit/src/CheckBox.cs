@@ -17,6 +17,7 @@ namespace Circuit
 
 		}
 		public bool Checked {
+			get { return this._checked; }
 			set { this._checked = value; }
 		}
 	}

@@ -29,10 +29,12 @@ namespace Circuit
 		}
 
 		public bool CanAdd {
+			get { return this._canAdd; }
 			set { this._canAdd = value; }
 		}
 
 		public string SelectedItem {
+			get { return _selectedIndex >= 0 && _selectedIndex < _items.Count ? _items[_selectedIndex] : null; }
 			set {
 				// Exact, case-sensitive match. An unknown item selects index 0 instead of keeping
 				// the previous selection.
@@ -44,6 +46,7 @@ namespace Circuit
 
 		}
 		public int SelectedIndex {
+			get { return this._selectedIndex; }
 			set { this._selectedIndex = value; }
 		}
 

@@ -6,6 +6,7 @@ using System.Threading;
 using System.IO;
 using System.Runtime.InteropServices;
 using Circuit.Elements;
+using CircuitLib.Audio;
 using CrossGraphics;
 using SimpleDependencyInjection;
 using Color = CrossGraphics.Color;
@@ -69,6 +70,7 @@ namespace Circuit {
         private bool _showVoltage;
 
         public bool ShowPosts {
+            get { return _showPosts; }
             set { _showPosts = value; }
         }
         private bool _showPosts;
@@ -170,6 +172,7 @@ namespace Circuit {
         /// Spacing between grid points.
         /// </summary>
         public int GridSize {
+            get { return _gridSize; }
             set {
                 // Assumes value is a power of two: for 16, gridMask is ~15 so ANDing a coordinate
                 // clears its low four bits and snaps it down to a multiple of 16. A value that is
@@ -192,6 +195,7 @@ namespace Circuit {
         public Theme Theme {
             set {
                 _theme = value;
+                Theme.Current = value;
                 // The background colour sits at index 2, so this array is rebuilt on every theme
                 // change. ThemeChanged is raised only after both fields are updated, so handlers
                 // see the new theme.
@@ -247,7 +251,7 @@ namespace Circuit {
         /// <summary>
         /// List of circuit elements
         /// </summary>
-        List<CircuitElm> elmList;
+        public List<CircuitElm> elmList;
 
         /// <summary>
         /// List of nodes in the circuit. The list is used during circuit analysis, which can change the nodes contents (by
@@ -490,8 +494,8 @@ namespace Circuit {
 
         public void SetSimTimeToNow() {
             // Moves the epoch back by SimTime so that NowWallTime equals SimTime at this moment.
-            // SimTime is cast straight to ticks here, so both share one scale of 100 ns units.
-            _wallTimeEpoch = DateTime.Now.Ticks - (long)SimTime;
+            // SimTime is in seconds and is turned into ticks of 100 ns, the scale of NowWallTime.
+            _wallTimeEpoch = DateTime.Now.Ticks - (long)(SimTime * TimeSpan.TicksPerSecond);
         }
 
         private void UnregisterScope(Scope scope) {

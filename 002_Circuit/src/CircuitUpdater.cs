@@ -21,6 +21,11 @@ namespace Circuit
         private bool _shouldStop;
         private NSAutoreleasePool _pool;
 
+        /// <summary>
+        /// Seconds the view wants between redraws of the running circuit.
+        /// </summary>
+        public double UpdateInterval { get; set; }
+
         public CircuitUpdater(CirSim circuit)
         {
             _circuit = circuit;

@@ -10,6 +10,8 @@ namespace Circuit
 
         public Connections(PostRef start)
         {
+            Start = start;
+            Paths = new List<ConnectionPath>();
         }
 
         /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Circuit.Elements;
 
@@ -10,6 +11,16 @@ namespace Circuit
         public ConstExpression(double val)
         {
             _value = val;
+        }
+
+        public override double Eval(double time)
+        {
+            return _value;
+        }
+
+        protected override string InternalDump(IFormatProvider provider, List<ScopeTrack> tracks, List<CircuitElm> elms)
+        {
+            return _value.ToString("R", NumberFormat(provider));
         }
 
         public override IEnumerable<CircuitElm> Elements

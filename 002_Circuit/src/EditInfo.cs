@@ -1,4 +1,6 @@
 using System;
+using System.Collections.Generic;
+using System.Globalization;
 
 namespace Circuit
 {
@@ -74,43 +76,58 @@ namespace Circuit
 		}
 
 		public string Name {
+			get { return this._name; }
 			set { this._name = value; }
 		}
 
 		public int ValueIndex {
+			get { return this._valueIndex; }
 			set { this._valueIndex = value; }
 		}
 
 		public IEditable Circuit {
+			get { return this._circuit; }
 			set { this._circuit = value; }
 		}
 
 		public CircuitElm Element {
+			get { return this._element; }
 			set { this._element = value; }
 		}
 		public string Section {
+			get { return this._section; }
 			set { this._section = value; }
 		}
 
 		public bool NeedsNewDialog {
+			get { return this._needsNewDialog; }
 			set { this._needsNewDialog = value; }
 		}
 
 		public bool IsPositive {
+			get { return this._isPositive; }
 			set { this._isPositive = value; }
 		}
 
 		public bool IsIntegral {
+			get { return this._isIntegral; }
 			set { this._isIntegral = value; }
 		}
 
 		public bool IsPercentage {
+			get { return this._isPercentage; }
 			set { this._isPercentage = value; }
 		}
 
+		/// <summary>
+		/// The number; a checkbox reads 1 when checked, a choice its selected index.
+		/// </summary>
 		public double Value {
+			get { return checkbox != null ? (checkbox.Checked ? 1 : 0) : Choice != null ? Choice.SelectedIndex : this._value; }
 			set
 			{
+				if (checkbox != null) checkbox.Checked = value > 0.1;
+				if (Choice != null) Choice.SelectedIndex = (int)value;
 				if (Math.Abs(this._value - value) == 0) return;
 				this._value = value;
 			}
@@ -124,21 +141,120 @@ namespace Circuit
 		}
 
 		public string ValueText {
+			get { return IsIntegral ? IntegralValue.ToString(CultureInfo.InvariantCulture) : _value.ToString("G", CultureInfo.InvariantCulture); }
 			set {
-
+				// Text that is not a number leaves the value as it was.
+				if (TryParseUnitText(value, out double v))
+					Value = v;
 			}
 		}
 
 		public bool IsPhysical {
+			get { return this._isPhysical; }
 			set { this._isPhysical = value; }
 		}
 
 		public string ValidValuesText {
 			get
 			{
-				string temp=null;
+				string temp = IsIntegral ? "a whole number" : "a number";
+				if (IsFixedRange)
+					temp += " from " + FixedMin.ToString(CultureInfo.InvariantCulture) + " to " + FixedMax.ToString(CultureInfo.InvariantCulture);
+				else if (IsPositive)
+					temp = "a positive " + temp.Substring(2);
 				return temp;
 			}
+		}
+
+		/// <summary>
+		/// Marks a row that carries no number, such as a lone checkbox.
+		/// </summary>
+		public const double None = double.NaN;
+
+		/// <summary>
+		/// A number with a suggested range; unlike the five-argument form the range is not fixed.
+		/// </summary>
+		public EditInfo(string name, double val, double mn, double mx) : this(name, val)
+		{
+			FixedMin = mn;
+			FixedMax = mx;
+		}
+
+		public bool IsClassic { get; set; } = true;
+
+		public bool IsChecked {
+			get { return checkbox != null ? checkbox.Checked : _isChecked; }
+			set { if (checkbox != null) checkbox.Checked = value; else _isChecked = value; }
+		}
+		bool _isChecked;
+
+		public bool CheckboxChecked => IsChecked;
+
+		public double value => Value;
+
+		public Choice choice => Choice;
+
+		public string Unit { get; set; }
+
+		public float UnitWidth { get; set; }
+
+		public static string getUnitText(double v, string u) => Utils.getUnitText(v, u);
+
+		/// <summary>
+		/// The label of the row, the same thing as Name.
+		/// </summary>
+		public string Text => _name;
+
+		public string[] Choices => Choice == null ? new string[0] : new List<string>(Choice.Items).ToArray();
+
+		public int ChoiceIndex {
+			get { return Choice == null ? -1 : Choice.SelectedIndex; }
+			set { if (Choice != null) Choice.SelectedIndex = value; }
+		}
+
+		public int ChoiceIndexA {
+			set { ChoiceIndex = value; }
+		}
+
+		public bool CanAdd => Choice != null && Choice.CanAdd;
+
+		/// <summary>
+		/// Height of the row that edits this value: a multi-line text needs more.
+		/// </summary>
+		public float EditorHeight => textf != null && textf.IsMultiline ? 132 : 44;
+
+		/// <summary>
+		/// The value as entered; false when there is no number.
+		/// </summary>
+		public bool TryParse(out double val)
+		{
+			val = Value;
+			return !double.IsNaN(val);
+		}
+
+		static readonly string Prefixes = "fpnuµmkMGT";
+		static readonly double[] PrefixScales = { 1e-15, 1e-12, 1e-9, 1e-6, 1e-6, 1e-3, 1e3, 1e6, 1e9, 1e12 };
+
+		/// <summary>
+		/// Reads a number with an optional SI prefix and unit, as getUnitText writes it:
+		/// "2200", "2.2k", "2.2 kΩ", "5 mA", "-3.1 V", "1e-3".
+		/// </summary>
+		public static bool TryParseUnitText(string text, out double val)
+		{
+			val = double.NaN;
+			if (text == null)
+				return false;
+			var m = System.Text.RegularExpressions.Regex.Match(text.Trim(), @"^([-+]?(\d+\.?\d*|\.\d+)([eE][-+]?\d+)?)\s*(\S?)");
+			if (!m.Success || !double.TryParse(m.Groups[1].Value, NumberStyles.Float, CultureInfo.InvariantCulture, out val))
+				return false;
+			var rest = text.Trim().Substring(m.Groups[4].Index);
+			var p = m.Groups[4].Value.Length == 1 ? Prefixes.IndexOf(m.Groups[4].Value[0]) : -1;
+			// A prefix letter scales the number ("5 mA" is 5e-3); any other letter is the unit.
+			if (p >= 0)
+				val *= PrefixScales[p];
+			else if (rest.Length > 0 && !char.IsLetter(rest[0]) && rest[0] != 'Ω' && rest[0] != '%')
+				return false;
+			return true;
 		}
 	}
 

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Circuit.Elements;
 
@@ -15,10 +16,29 @@ namespace Circuit
         {
             Element = elm;
             ValueIndex = index;
+            UpdateTitle();
         }
 
+        /// <summary>
+        /// Titled from the element: its label, then the value index.
+        /// </summary>
         void UpdateTitle()
         {
+            _titleName = Element.LabelName;
+            _title = _titleName + "." + ValueIndex;
+        }
+
+        public override double Eval(double time)
+        {
+            return Element.GetScopeValue(ValueIndex);
+        }
+
+        /// <summary>
+        /// Written as E, the element's index in elms, a dot and the value index.
+        /// </summary>
+        protected override string InternalDump(IFormatProvider provider, List<ScopeTrack> tracks, List<CircuitElm> elms)
+        {
+            return "E" + elms.IndexOf(Element) + "." + ValueIndex;
         }
 
         public override IEnumerable<CircuitElm> Elements

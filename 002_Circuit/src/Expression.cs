@@ -10,7 +10,7 @@ namespace Circuit
     {
         private string _sourceText;
 
-        private class ParseEnvironment
+        private partial class ParseEnvironment
         {
             private IFormatProvider _format;
             public readonly char DecimalSeparator;
@@ -141,6 +141,35 @@ namespace Circuit
 
         protected Expression()
         {
+        }
+
+        /// <summary>
+        /// Parses the text: numbers in the format's culture, t for the time, the built-in functions by
+        /// name, + - * / and parentheses, and En.v for value v of elms[n]. Throws a FormatException
+        /// with a message when the text does not parse.
+        /// </summary>
+        public static Expression Parse(string text, IFormatProvider format, List<CircuitElm> elms)
+        {
+            var expression = new ParseEnvironment(text ?? "", format, elms).ParseAll();
+            expression.SourceText = text;
+            return expression;
+        }
+
+        /// <summary>
+        /// Writes text, without spaces in the invariant culture, that parses back to this expression.
+        /// </summary>
+        public string Dump(IFormatProvider provider, List<ScopeTrack> tracks, List<CircuitElm> elms)
+        {
+            return InternalDump(provider, tracks, elms);
+        }
+
+        /// <summary>
+        /// The number format the parser takes from provider: its own when it is a NumberFormatInfo,
+        /// otherwise the current culture's.
+        /// </summary>
+        protected static NumberFormatInfo NumberFormat(IFormatProvider provider)
+        {
+            return provider as NumberFormatInfo ?? CultureInfo.CurrentCulture.NumberFormat;
         }
 
         public string SourceText

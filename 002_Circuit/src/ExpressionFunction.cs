@@ -41,6 +41,46 @@ namespace Circuit
         }
 
         /// <summary>
+        /// IsUnop functions take one argument, IsBinop ones two. Those named by a sign are the
+        /// operators; the others are called by name.
+        /// </summary>
+        static ExpressionFunction()
+        {
+            Abs = Unop("abs", Math.Abs);
+            Acos = Unop("acos", Math.Acos);
+            Asin = Unop("asin", Math.Asin);
+            Atan2 = Binop("atan2", Math.Atan2);
+            Cos = Unop("cos", Math.Cos);
+            Cosh = Unop("cosh", Math.Cosh);
+            Exp = Unop("exp", Math.Exp);
+            Log = Unop("log", Math.Log);
+            Max = Binop("max", Math.Max);
+            Min = Binop("min", Math.Min);
+            Pow = Binop("pow", Math.Pow);
+            Sign = Unop("sign", x => double.IsNaN(x) ? x : Math.Sign(x));
+            Sin = Unop("sin", Math.Sin);
+            Sinh = Unop("sinh", Math.Sinh);
+            Sqrt = Unop("sqrt", Math.Sqrt);
+            Tan = Unop("tan", Math.Tan);
+            Tanh = Unop("tanh", Math.Tanh);
+            Add = Binop("+", (a, b) => a + b);
+            Subtract = Binop("-", (a, b) => a - b);
+            Multiply = Binop("*", (a, b) => a * b);
+            Divide = Binop("/", (a, b) => a / b);
+            Negate = Unop("-", x => -x);
+        }
+
+        static ExpressionFunction Unop(string name, Func<double, double> f)
+        {
+            return new ExpressionFunction { Name = name, IsUnop = true, Eval = (args, time) => f(args[0].Eval(time)) };
+        }
+
+        static ExpressionFunction Binop(string name, Func<double, double, double> f)
+        {
+            return new ExpressionFunction { Name = name, IsBinop = true, Eval = (args, time) => f(args[0].Eval(time), args[1].Eval(time)) };
+        }
+
+        /// <summary>
         /// Lists the static instances in declaration order. Any that are unassigned come out as
         /// null.
         /// </summary>

@@ -18,6 +18,7 @@ namespace Circuit
 		}
 
 		public string FilePath {
+			get { return this._filePath; }
 			set { this._filePath = value; }
 			
 
@@ -28,6 +29,7 @@ namespace Circuit
 		}
 
 		public bool Refresh {
+			get { return this._refresh; }
 			set { this._refresh = value; }
 		}
 	}

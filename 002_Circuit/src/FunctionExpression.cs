@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Circuit.Elements;
 
@@ -16,6 +17,19 @@ namespace Circuit
         {
             get { return _function; }
             private set { _function = value; }
+        }
+
+        /// <summary>
+        /// The function called with no arguments.
+        /// </summary>
+        public override double Eval(double time)
+        {
+            return Function.Eval(new Expression[0], time);
+        }
+
+        protected override string InternalDump(IFormatProvider provider, List<ScopeTrack> tracks, List<CircuitElm> elms)
+        {
+            return Function.Name;
         }
 
         public override IEnumerable<CircuitElm> Elements

@@ -21,6 +21,8 @@ namespace Circuit
         {
             Element = elm;
             Category = category;
+            // The name is the description up to its first colon: "relay: can be SPST..." gives "relay".
+            Name = elm.DescriptionText.Split(':')[0];
             UpperName = Name.ToUpper();
         }
 

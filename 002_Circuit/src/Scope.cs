@@ -100,6 +100,8 @@ namespace Circuit
         public Scope()
         {
             _times = new TrackValues();
+            _tracks = new List<ScopeTrack>();
+            _tracksLock = new System.Threading.ReaderWriterLockSlim();
         }
 
         public int NumSamples { private get; set; }
@@ -144,6 +146,13 @@ namespace Circuit
 
         public void BeginEdit(string name)
         {
+            if (recordButton == null)
+            {
+                recordButton = new CrossGraphics.Button("Record");
+                recordButton.Clicked += HandleRecordButton;
+            }
+            recordButton.Visible = true;
+            _savedDuration = DisplayDuration;
         }
 
         public void EndEdit()
@@ -169,13 +178,13 @@ namespace Circuit
                 // by 0.001.
                 var ei = new EditInfo("Display Duration", DisplayDuration * 1000, 0, 0)
                 {
-                    IsClassic = false
+                    IsClassic = false, textf = EditField.Duration
                 };
                 yield return ei;
                 ei = new EditInfo(null, EditInfo.None, double.NaN, double.NaN) {IsChecked = AutoDecideDuration};
                 yield return ei;
 
-                ei = new EditInfo("Manual Range: Min", ManualValueMin, double.NaN, double.NaN);
+                ei = new EditInfo("Manual Range: Min", ManualValueMin, double.NaN, double.NaN) {textf = EditField.Min};
                 // Once the span Max-Min reaches 1000, the unit label is prefixed so it reads as
                 // the span rather than as Min.
                 ei.Unit = ((ManualValueMax - ManualValueMin) >= 1000 ? "Max-Min " : "") +
@@ -183,7 +192,7 @@ namespace Circuit
                 ei.UnitWidth = 100;
                 yield return ei;
 
-                ei = new EditInfo("Manual Range: Max", ManualValueMax, double.NaN, double.NaN);
+                ei = new EditInfo("Manual Range: Max", ManualValueMax, double.NaN, double.NaN) {textf = EditField.Max};
                 ei.Unit = EditInfo.getUnitText(ManualValueMax - ManualValueMin, "");
                 ei.UnitWidth = 100;
                 yield return ei;
@@ -280,8 +289,14 @@ namespace Circuit
         /// </summary>
         public void StartIteration(CirSim circuit)
         {
-            var t = circuit.Time;
+            var t = Time = circuit.SimTime;
+            _numRecords++;
             _times.Add(t);
+            if (_cleanoutPending)
+            {
+                CleanoutDeletedElementTracks();
+                _cleanoutPending = false;
+            }
             var num = 0;
             foreach (var track in _tracks)
             {
@@ -329,7 +344,7 @@ namespace Circuit
             }
         }
 
-        public CirSim Circuit { get; }
+        public CirSim Circuit { get; internal set; }
 
         private static void EndCircuitEdit(CirSim c)
         {

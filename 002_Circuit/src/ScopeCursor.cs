@@ -43,5 +43,39 @@ namespace Circuit
         private const int TriggerIconWidth = 10;
 
         public int TimeIndex => _index;
+
+        public ScopeCursor(int index)
+        {
+            _index = index;
+            _color = CrossGraphics.Color.Orange;
+            _boxBackColor = CrossGraphics.Color.White;
+            _textColor = CrossGraphics.Color.Black;
+            _boxes = new List<ScopeCursorBox>();
+        }
+
+        /// <summary>
+        /// A vertical line at the cursor's sample and, beside it, a box per track with its value.
+        /// </summary>
+        public void Draw(IGraphics g, TimeGraph tg, ValueGraph vg, ScopeTrack[] tracks, TrackValues times)
+        {
+            var x = tg.TimeToX(times[_index]);
+            g.DrawLine(_color, x, vg.Frame.Top, x, vg.Frame.Bottom);
+            _boxes.Clear();
+            foreach (var track in tracks)
+            {
+                var value = track.LabeledValues[_index];
+                var y = vg.ValueToY(value);
+                var box = new ScopeCursorBox
+                {
+                    Track = track, Value = value, TrackValue = value, DesiredY = y,
+                    Frame = new RectangleF(x + marg, y - BoxHeight / 2, 80, BoxHeight),
+                };
+                _boxes.Add(box);
+                g.SetColor(_boxBackColor);
+                g.FillRect(box.Frame.X, box.Frame.Y, box.Frame.Width, box.Frame.Height);
+                g.SetColor(_textColor);
+                g.DrawString(EditInfo.getUnitText(value, ""), box.Frame.X + pad, box.Frame.Y + pad);
+            }
+        }
     }
 }

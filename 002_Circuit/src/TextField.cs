@@ -1,7 +1,7 @@
 namespace Circuit
 {
 	/// <summary>
-	/// Settings are write-only: values are stored but cannot be read back here.
+	/// A text value being edited, possibly over several lines.
 	/// </summary>
 	public class TextField
 	{
@@ -15,11 +15,13 @@ namespace Circuit
 		}
 
 		public string Text {
+			get { return this._text; }
 			set { this._text = value; }
 
 		}
 
 		public bool IsMultiline {
+			get { return this._isMultiline; }
 			set { this._isMultiline = value; }
 
 		}

@@ -1,3 +1,4 @@
+using System;
 using System.Collections.Generic;
 using Circuit.Elements;
 
@@ -7,6 +8,16 @@ namespace Circuit
     {
         public TimeExpression()
         {
+        }
+
+        public override double Eval(double time)
+        {
+            return time;
+        }
+
+        protected override string InternalDump(IFormatProvider provider, List<ScopeTrack> tracks, List<CircuitElm> elms)
+        {
+            return "t";
         }
 
         public override IEnumerable<CircuitElm> Elements

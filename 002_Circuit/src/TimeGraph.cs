@@ -53,7 +53,7 @@ namespace Circuit
             var offsetTime = _nowTime + TimeOffset;
             // dur0 is the time covered by the recorded samples; a nowIndex of -1 takes
             // displayDuration instead.
-            var dur0 = nowIndex == -1 ? displayDuration : _nowTime - times[nowIndex - NumRecordedSamples];
+            var dur0 = nowIndex == -1 ? displayDuration : _nowTime - times[(nowIndex - NumRecordedSamples) & (TrackValues.Capacity - 1)];
             // Enough history: both counts are sample offsets from nowIndex, looked up by time.
             if (dur0 >= displayDuration)
             {

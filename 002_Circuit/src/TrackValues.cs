@@ -16,7 +16,7 @@ namespace Circuit
             _next =(_next + 1) & (Capacity - 1);
         }
 
-        public int NowIndex { set; get; }
+        public int NowIndex { set => _next = value & (Capacity - 1); get => _next; }
 
         public double this[int index] => _values[index];
     }

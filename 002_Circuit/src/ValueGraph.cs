@@ -38,6 +38,24 @@ namespace Circuit
             _minLine = _majorSkip;
         }
 
+        public float ValueToY(double value)
+        {
+            return (float)(_top + _height - (value - _minValue) * _pixelsPerValue);
+        }
+
+        /// <summary>
+        /// Draws the frame and, when it is in range, the zero line.
+        /// </summary>
+        public void Draw(IGraphics g)
+        {
+            var c = CrossGraphics.Color.Gray;
+            g.DrawLine(c, Frame.Left, Frame.Top, Frame.Right, Frame.Top);
+            g.DrawLine(c, Frame.Left, Frame.Bottom, Frame.Right, Frame.Bottom);
+            g.DrawLine(c, Frame.Left, Frame.Top, Frame.Left, Frame.Bottom);
+            if (_minValue < 0 && _maxValue > 0)
+                g.DrawLine(c, Frame.Left, ValueToY(0), Frame.Right, ValueToY(0));
+        }
+
         private static CrossGraphics.Font _font;
         private static float _lineFontHeight;
 

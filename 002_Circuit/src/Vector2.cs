@@ -16,7 +16,7 @@ namespace Circuit
 
 		public float Length {
 			get {
-				return 0;
+				return (float)System.Math.Sqrt(X * X + Y * Y);
 			}
 		}
 	}

@@ -79,7 +79,7 @@ namespace Circuit
             _wires = wireList.ToArray();
             // Element coordinates are in grid units; bounds are scaled to pixels, and +1 keeps the
             // last cell: left 2, right 5 gives a width of 4 * GridSize.
-            const int GridSize = CirSim.GridSize;
+            var GridSize = circuit.GridSize;
             _circuitBounds = new Rectangle(
                 left * GridSize, top * GridSize, (right - left + 1) * GridSize, (bottom - top + 1) * GridSize);
         }

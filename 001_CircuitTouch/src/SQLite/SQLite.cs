@@ -1,4 +1,8 @@
 using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using Microsoft.Data.Sqlite;
 
 namespace SQLite
 {
@@ -56,9 +60,9 @@ namespace SQLite
 	[AttributeUsage (AttributeTargets.Property)]
 	public class IndexedAttribute : Attribute
 	{
-		public string Name { set { } }
-		public int Order { set { } }
-		public virtual bool Unique { set { } }
+		public string Name { get; set; }
+		public int Order { get; set; }
+		public virtual bool Unique { get; set; }
 
 		public IndexedAttribute()
 		{
@@ -69,6 +73,8 @@ namespace SQLite
 		/// </summary>
 		public IndexedAttribute(string name, int order)
 		{
+			Name = name;
+			Order = order;
 		}
 	}
 
@@ -86,7 +92,7 @@ namespace SQLite
 	[AttributeUsage (AttributeTargets.Property)]
 	public class UniqueAttribute : IndexedAttribute
 	{
-		public override bool Unique { set {} }
+		public override bool Unique { get { return true; } set {} }
 	}
 
 	/// <summary>
@@ -116,6 +122,198 @@ namespace SQLite
 	[AttributeUsage (AttributeTargets.Property)]
 	public class NotNullAttribute : Attribute
 	{
+	}
+
+	/// <summary>
+	/// A connection to one database file, handing on to Microsoft.Data.Sqlite. Rows are objects whose
+	/// properties (get and set, not Ignore) are the columns; every value is passed as a parameter.
+	/// </summary>
+	public class SQLiteConnection : IDisposable
+	{
+		readonly SqliteConnection _conn;
+
+		internal SQLiteConnectionString ConnectionString { get; private set; }
+
+		public SQLiteConnection (string databasePath, bool storeDateTimeAsTicks = false)
+		{
+			ConnectionString = new SQLiteConnectionString (databasePath, storeDateTimeAsTicks);
+			_conn = new SqliteConnection (new SqliteConnectionStringBuilder {
+				DataSource = databasePath, Mode = SqliteOpenMode.ReadWriteCreate, Pooling = false }.ToString ());
+			_conn.Open ();
+		}
+
+		class Column
+		{
+			public PropertyInfo Prop;
+			public string Name;
+			public bool PK, AutoInc;
+		}
+
+		static List<Column> Columns (Type t)
+		{
+			return t.GetProperties (BindingFlags.Public | BindingFlags.Instance)
+				.Where (p => p.CanRead && p.CanWrite && p.GetCustomAttribute<IgnoreAttribute> () == null)
+				.Select (p => new Column {
+					Prop = p,
+					Name = p.Name,
+					PK = p.GetCustomAttribute<PrimaryKeyAttribute> () != null,
+					AutoInc = p.GetCustomAttribute<AutoIncrementAttribute> () != null,
+				}).ToList ();
+		}
+
+		static string SqlType (PropertyInfo p)
+		{
+			var t = p.PropertyType;
+			if (t == typeof (double) || t == typeof (float) || t == typeof (decimal))
+				return "real";
+			if (t == typeof (string))
+				return "varchar";
+			return "integer";
+		}
+
+		/// <summary>
+		/// Creates the table of T when missing, and its indexes: Indexed properties sharing a name form
+		/// one index, ordered by Order; an unnamed one is named after its table and column.
+		/// </summary>
+		public int CreateTable<T> ()
+		{
+			var table = typeof (T).Name;
+			var cols = Columns (typeof (T)).Select (c => {
+				var s = "\"" + c.Name + "\" " + SqlType (c.Prop);
+				if (c.PK)
+					s += " primary key";
+				if (c.AutoInc)
+					s += " autoincrement";
+				return s;
+			});
+			var r = Execute ("create table if not exists \"" + table + "\" (" + string.Join (", ", cols) + ")");
+			var indexes = Columns (typeof (T))
+				.SelectMany (c => c.Prop.GetCustomAttributes<IndexedAttribute> ().Select (a => new { c.Name, a }))
+				.GroupBy (x => x.a.Name ?? table + "_" + x.Name);
+			foreach (var ix in indexes) {
+				var names = ix.OrderBy (x => x.a.Order).Select (x => "\"" + x.Name + "\"");
+				Execute ("create " + (ix.Any (x => x.a.Unique) ? "unique " : "") + "index if not exists \"" + ix.Key +
+					"\" on \"" + table + "\" (" + string.Join (", ", names) + ")");
+			}
+			return r;
+		}
+
+		SqliteCommand Command (string sql, object[] args)
+		{
+			var cmd = _conn.CreateCommand ();
+			cmd.CommandText = sql;
+			for (int i = 0; i < args.Length; i++)
+				cmd.Parameters.AddWithValue ("@p" + (i + 1), ToDb (args [i]));
+			return cmd;
+		}
+
+		object ToDb (object v)
+		{
+			if (v == null)
+				return DBNull.Value;
+			if (v is DateTime)
+				return ConnectionString.StoreDateTimeAsTicks ? (object)((DateTime)v).Ticks : ((DateTime)v).ToString ("o");
+			return v;
+		}
+
+		object FromDb (object v, Type t)
+		{
+			if (v is DBNull)
+				return null;
+			if (t == typeof (DateTime))
+				return v is long ? new DateTime ((long)v) : DateTime.Parse ((string)v, null, System.Globalization.DateTimeStyles.RoundtripKind);
+			return t.IsInstanceOfType (v) ? v : Convert.ChangeType (v, t, System.Globalization.CultureInfo.InvariantCulture);
+		}
+
+		/// <summary>
+		/// Runs SQL that returns no rows. Parameters are named @p1, @p2... in the order of args.
+		/// </summary>
+		public int Execute (string sql, params object[] args)
+		{
+			using (var cmd = Command (sql, args))
+				return cmd.ExecuteNonQuery ();
+		}
+
+		/// <summary>
+		/// Runs a query and fills one T per row from the columns whose names match T's columns.
+		/// </summary>
+		public List<T> Query<T> (string sql, params object[] args) where T : new()
+		{
+			var cols = Columns (typeof (T));
+			var list = new List<T> ();
+			using (var cmd = Command (sql, args))
+			using (var r = cmd.ExecuteReader ()) {
+				while (r.Read ()) {
+					var row = new T ();
+					for (int i = 0; i < r.FieldCount; i++) {
+						var c = cols.FirstOrDefault (x => string.Equals (x.Name, r.GetName (i), StringComparison.OrdinalIgnoreCase));
+						if (c != null)
+							c.Prop.SetValue (row, FromDb (r.GetValue (i), c.Prop.PropertyType));
+					}
+					list.Add (row);
+				}
+			}
+			return list;
+		}
+
+		/// <summary>
+		/// Inserts the row; an AutoIncrement key is set to the id the database gave it.
+		/// </summary>
+		public int Insert (object obj)
+		{
+			var t = obj.GetType ();
+			var cols = Columns (t).Where (c => !c.AutoInc).ToList ();
+			var n = Execute ("insert into \"" + t.Name + "\" (" + string.Join (", ", cols.Select (c => "\"" + c.Name + "\"")) +
+				") values (" + string.Join (", ", cols.Select ((c, i) => "@p" + (i + 1))) + ")",
+				cols.Select (c => c.Prop.GetValue (obj)).ToArray ());
+			var auto = Columns (t).FirstOrDefault (c => c.AutoInc);
+			if (auto != null) {
+				using (var cmd = Command ("select last_insert_rowid()", new object[0]))
+					auto.Prop.SetValue (obj, FromDb (cmd.ExecuteScalar (), auto.Prop.PropertyType));
+			}
+			return n;
+		}
+
+		/// <summary>
+		/// Writes every column of the row whose primary key equals obj's.
+		/// </summary>
+		public int Update (object obj)
+		{
+			var t = obj.GetType ();
+			var all = Columns (t);
+			var pk = all.First (c => c.PK);
+			var cols = all.Where (c => !c.PK).ToList ();
+			var args = cols.Select (c => c.Prop.GetValue (obj)).Concat (new[] { pk.Prop.GetValue (obj) }).ToArray ();
+			return Execute ("update \"" + t.Name + "\" set " + string.Join (", ", cols.Select ((c, i) => "\"" + c.Name + "\" = @p" + (i + 1))) +
+				" where \"" + pk.Name + "\" = @p" + args.Length, args);
+		}
+
+		public int Delete (object obj)
+		{
+			var t = obj.GetType ();
+			var pk = Columns (t).First (c => c.PK);
+			return Execute ("delete from \"" + t.Name + "\" where \"" + pk.Name + "\" = @p1", pk.Prop.GetValue (obj));
+		}
+
+		/// <summary>
+		/// Runs action in one transaction: committed when it returns, rolled back when it throws.
+		/// </summary>
+		public void RunInTransaction (Action action)
+		{
+			Execute ("begin transaction");
+			try {
+				action ();
+				Execute ("commit");
+			} catch {
+				Execute ("rollback");
+				throw;
+			}
+		}
+
+		public void Dispose ()
+		{
+			_conn.Dispose ();
+		}
 	}
 
 	/// <summary>

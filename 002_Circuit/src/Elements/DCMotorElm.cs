@@ -30,6 +30,46 @@ namespace Circuit.Elements
     double _lastDrawAngle;
     long _lastDrawTime;
 
+    public DCMotorElm()
+    {
+      CalculateModelParams();
+    }
+
+    public DCMotorElm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f)
+    {
+      _nomivalVoltage = st.nextTokenDouble();
+      _freeRunningRPM = st.nextTokenDouble();
+      _freeRunningCurrent = st.nextTokenDouble();
+      _stallTorqueOzIn = st.nextTokenDouble();
+      _stallCurrent = st.nextTokenDouble();
+      _inductance = st.nextTokenDouble();
+      _inertia = st.nextTokenDouble();
+      CalculateModelParams();
+    }
+
+    protected override System.Collections.Generic.IEnumerable<object> DumpValues()
+    {
+      yield return _nomivalVoltage;
+      yield return _freeRunningRPM;
+      yield return _freeRunningCurrent;
+      yield return _stallTorqueOzIn;
+      yield return _stallCurrent;
+      yield return _inductance;
+      yield return _inertia;
+    }
+
+    /// <summary>
+    /// The winding (inductance with R) runs from post 0 to internal node 2; the back emf is a voltage
+    /// source from node 2 to post 1.
+    /// </summary>
+    public override int getInternalNodeCount() => 1;
+
+    public override int getVoltageSourceCount() => 1;
+
+    public override double? getCurrent() => _ind == null ? 0 : _ind.Current[0];
+
+    public double AngularVelocity => _angularVel;
+
     public override string DescriptionText => "dc motor: motor driven by rotating magnetic field";
 
     public override string WikipediaUrl => "Brush_%28electric%29#DC_motors";
@@ -52,13 +92,14 @@ namespace Circuit.Elements
       // kphi * freeRunningVel - freeRunningCurrent * R = volts
       _kphi = (_nomivalVoltage - _freeRunningCurrent * _resistance) / _freeRunningVel;
 
-      // stallTorque / kphi - freeRunningVel * DRAG = volts
-      _angularFriction = (_stallTorqueOzIn * 7.06e-3 / _kphi - _nomivalVoltage / _resistance) / _freeRunningVel;
+      // At free-running speed all the torque of the free-running current goes to friction:
+      // kphi * freeRunningCurrent = DRAG * freeRunningVel
+      _angularFriction = _kphi * _freeRunningCurrent / _freeRunningVel;
     }
 
     public override void reset()
     {
-      _ind.Reset();
+      _ind?.Reset();
       _torque = _angularVel = 0;
     }
 
@@ -76,8 +117,8 @@ namespace Circuit.Elements
 
     public override void calculateCurrent()
     {
-      // Current is the voltage across the winding divided by R alone.
-      _ind.Current[0] = (getVoltageDelta()) / _resistance;
+      // Current is the winding's: the voltage across it through its inductance and R.
+      current = _ind.Current[0] = _ind.CurrentFor(volts[0] - volts[2]);
     }
 
     public override void stamp()
@@ -86,25 +127,26 @@ namespace Circuit.Elements
       // voltage source in doStep.
       _ind = new Inductor(sim, this, _inductance);
       _ind.Setup(_resistance, 0); // internal resistance is contained in back emf
-      _ind.Stamp(nodes[0], nodes[1]);
+      _ind.Stamp(nodes[0], nodes[2]);
+      sim.stampVoltageSource(nodes[1], nodes[2], voltSource);
     }
 
     public override void doStep()
     {
-      _ind.Voltage[0] = -voltsDiff[0] + volts[0] - volts[1];
+      _ind.Voltage[0] = volts[0] - volts[2];
       // When Guess(1) returns true, mechanics and source stamping are skipped for this pass.
       if (_ind.Guess(1))
         return;
       SimulateMechanics();
       //Load better reject the power, or induce a breaking torque.
-      sim.stampVoltageSource(nodes[0], nodes[1], voltSourceStamp!.Value, (_kphi * _angularVel));
+      sim.UpdateVoltageSource(nodes[1], nodes[2], voltSource, (_kphi * _angularVel));
       sim.stampRightSide(nodes[0]);
       sim.stampRightSide(nodes[1]);
     }
 
     public override void startIteration()
     {
-      _ind.StartIteration(volts[0] - volts[1]);
+      _ind.StartIteration(volts[0] - volts[2]);
     }
 
     public override void UpdatePoints()
@@ -120,20 +162,20 @@ namespace Circuit.Elements
 
     protected override void draw(IGraphics g)
     {
-      // The drawn angle is recomputed only when the time step value changed since the last draw.
-      if (_lastDrawTime != timeStep)
+      // The drawn angle is recomputed only when the clock moved since the last draw.
+      if (_lastDrawTime != g.Timer)
       {
         _lastDrawAngle = _angularVel * g.Timer * 360 / 1000;
-        _lastDrawTime = timeStep;
+        _lastDrawTime = g.Timer;
       }
 
       const double terminalMarks = 3.0 / 32;
-      drawLead(0, point1, _bottom);
-      drawLead(1, point2, _top);
+      drawLead(g, 0, point1, _bottom);
+      drawLead(g, 1, point2, _top);
       drawSpinny(g, 3.0 / 8, _lastDrawAngle, true);
       setPowerColor(false);
       setVoltageColor(g, volts[0]);
-      drawThickLine(_top, _bottom, 3);
+      drawThickLine(g, _top, _bottom, 3);
       setVoltageColor(g, volts[1]);
       drawCoil(g, _bottom, _top, _center, _center, volts[0], volts[1], terminalMarks, terminalMarks);
 
@@ -148,10 +190,32 @@ namespace Circuit.Elements
 
     public override void getInfo(string[] arr)
     {
+      arr[0] = "DC motor";
+      getBasicInfo(arr);
+      arr[3] = "speed = " + Utils.getUnitText(_angularVel * 60 / (2 * pi), "rpm");
+      arr[4] = "torque = " + Utils.getUnitText(_torque, "N·m");
+      arr[5] = "back emf = " + Utils.getVoltageText(_kphi * _angularVel);
     }
 
+    /// <summary>
+    /// 0: nominal voltage, 1: free-running rpm, 2: free-running current, 3: stall torque (oz-in),
+    /// 4: stall current, 5: inductance, 6: inertia; the model is worked out again after each.
+    /// </summary>
     public override void setEditValue(int n, EditInfo ei)
     {
+      if (ei.Value <= 0)
+        return;
+      switch (n)
+      {
+        case 0: _nomivalVoltage = ei.Value; break;
+        case 1: _freeRunningRPM = ei.Value; break;
+        case 2: _freeRunningCurrent = ei.Value; break;
+        case 3: _stallTorqueOzIn = ei.Value; break;
+        case 4: _stallCurrent = ei.Value; break;
+        case 5: _inductance = ei.Value; break;
+        case 6: _inertia = ei.Value; break;
+      }
+      CalculateModelParams();
     }
   }
 }

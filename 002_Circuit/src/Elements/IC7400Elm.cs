@@ -25,6 +25,25 @@ namespace Circuit.Elements
         private int _postCount;
         private string _chipLabel;
 
+        public IC7400Elm()
+        {
+            Name = "7400";
+        }
+
+        public IC7400Elm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f)
+        {
+            Name = st.nextToken();
+        }
+
+        protected override IEnumerable<object> DumpValues()
+        {
+            yield return _name;
+        }
+
+        protected override int NumPins => _postCount;
+
+        protected override double HighVoltage => _ic == null ? base.HighVoltage : _ic.HighOutputVoltage;
+
         static IC7400Elm()
         {
             _icTypes = new Dictionary<string, Type> {
@@ -69,8 +88,8 @@ namespace Circuit.Elements
 
         /// <summary>
         /// Without a chip there is nothing to reset. Otherwise the chip's internal state is cleared
-        /// first and then one step runs, so the outputs match the cleared state before the next
-        /// simulation step.
+        /// first and then its logic runs once, so the outputs match the cleared state before the next
+        /// simulation step drives them.
         /// </summary>
         public override void reset()
         {
@@ -80,7 +99,7 @@ namespace Circuit.Elements
             }
 
             _ic.Reset();
-            doStep();
+            execute();
         }
 
         protected override void CreatePins()
@@ -90,7 +109,7 @@ namespace Circuit.Elements
 
         public override void doStep()
         {
-            execute();
+            base.doStep();
         }
 
         protected override void execute()
@@ -140,8 +159,8 @@ namespace Circuit.Elements
         }
 
         /// <summary>
-        /// Only field 0 is handled. Its value is cut to at most 255 and turned into the chip name,
-        /// so an entry of 300 sets the name "255".
+        /// Only field 0 is handled. Its value is turned into the chip name, so an entry of 7432 sets
+        /// the name "7432".
         /// </summary>
         public override void setEditValue(int n, EditInfo ei)
         {
@@ -149,7 +168,7 @@ namespace Circuit.Elements
             {
                 // Invariant culture keeps digit grouping and localised digits out of the text used
                 // for the table lookup.
-                Name = Math.Min(255, (int)ei.Value).ToString(CultureInfo.InvariantCulture);
+                Name = ((int)ei.Value).ToString(CultureInfo.InvariantCulture);
             }
         }
 

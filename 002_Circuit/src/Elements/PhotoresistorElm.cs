@@ -60,16 +60,46 @@ namespace Circuit.Elements
             get { return "https://en.wikipedia.org/wiki/Photoresistor"; }
         }
 
+        public PhotoresistorElm()
+        {
+            _sensorInput = 100;
+        }
+
+        public PhotoresistorElm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f, st)
+        {
+            _sensorInput = st.nextTokenDouble();
+        }
+
+        protected override IEnumerable<object> DumpValues()
+        {
+            yield return r;
+            yield return _sensorInput;
+        }
+
         /// <summary>
-        /// Sets the resistance to 100 Ω whatever the light level is, and only when the table has at
-        /// least one point.
+        /// Sets the resistance the table gives for the light level: between two of its points it is
+        /// interpolated on log scales, outside them it holds the end value.
         /// </summary>
         private void SetResistance()
         {
             for (int i = 0; i != Vals.Count; i++)
             {
-                SimResistance = 100;
+                if (i == Vals.Count - 1 || _light < Vals.LightAt(i + 1))
+                {
+                    r = Vals.ResistanceAt(i, _light);
+                    break;
+                }
             }
+        }
+
+        /// <summary>
+        /// The light level sets the resistance before it is stamped.
+        /// </summary>
+        public override void stamp()
+        {
+            _light = CalcValue();
+            SetResistance();
+            base.stamp();
         }
 
         public override void UpdatePoints()
@@ -98,8 +128,8 @@ namespace Circuit.Elements
                 CalculateCurrentText();
             }
             // draw light symbol
-            g.FillPolygon(Color.LightGray, _arrow0);
-            g.FillPolygon(Color.LightGray, _arrow1);
+            g.FillPolygon(Color.LightGray, new Polygon(Array.ConvertAll(_arrow0, p => (System.Drawing.PointF)p)));
+            g.FillPolygon(Color.LightGray, new Polygon(Array.ConvertAll(_arrow1, p => (System.Drawing.PointF)p)));
             base.draw(g);
             DrawPost(g, Point1);
             DrawPost(g, Point2);
@@ -115,7 +145,7 @@ namespace Circuit.Elements
         }
 
         /// <summary>
-        /// Field 0 sets the resistance and field 1 goes to the point-length check.
+        /// Field 0 sets the resistance and field 1 the light level (through the point-length check).
         /// </summary>
         public override void setEditValue(int n, EditInfo ei)
         {

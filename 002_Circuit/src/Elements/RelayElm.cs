@@ -1,3 +1,4 @@
+using System;
 using CrossGraphics;
 
 namespace Circuit.Elements
@@ -64,13 +65,13 @@ namespace Circuit.Elements
     public bool IsFlipped => 0 != (_flags & FLAG_FLIP);
 
     /// <summary>
-    /// Clears coil state; the inductor comes from stamp, so stamp has to run first.
+    /// Clears coil state; the inductor comes from stamp, so before the first stamp there is none to clear.
     /// </summary>
     public override void reset()
     {
       _coilCurrent = 0;
       _energized = false;
-      _ind.Reset();
+      _ind?.Reset();
     }
 
     public override void stamp()
@@ -79,11 +80,7 @@ namespace Circuit.Elements
       _ind = new Inductor(sim, this, _coilInductance*1e-3);
       _ind.Setup(_coilResistance, 0);
 
-      stampIndVoltageSource(1, 0, _coilN, 0);
-      for (int i = 0; i != NumSwitches; i++)
-      {
-        stampIndVoltageSource(2, 3 + (IsDT ? i : 0), 3 + NumSwitches + i, 0);
-      }
+      _ind.Stamp(nodes[0], nodes[1]);
 
       stampPins();
     }
@@ -104,19 +101,26 @@ namespace Circuit.Elements
     public override void startIteration()
     {
       _ind.StartIteration(volts[0] - volts[1]);
+      _coilCurrent = _ind.Current[0];
+      // Energized once the coil carries the current it takes at OnVoltageP of its nominal voltage.
+      _energized = Math.Abs(_coilCurrent) >= _onCurrent;
     }
 
     public override void doStep()
     {
-      _ind.Voltage[0] = -voltsDiff[0] + volts[0] - volts[1];
+      _ind.Voltage[0] = volts[0] - volts[1];
       // When the coil inductor asks for another guess, the switches are not stamped this pass.
       if (_ind.Guess(1)) return;
 
       for (int i = 0; i != NumSwitches; i++)
       {
-        var src = 2 + (IsDT ? i : 0);
+        // Post 2 is the common; a switch's make contact is post 3 + i (single throw) or 3 + NumSwitches + i
+        // (double throw, whose break contact is 3 + i). Inverting swaps the two states.
+        var closed = _energized != IsInverted;
         // Resistance follows _energized: the on value when energized, otherwise the off value.
-        stampResistor(nodes[src], nodes[3 + NumSwitches + i], _energized ? _onResistance : _offResistance);
+        sim.stampResistor(nodes[2], nodes[3 + (IsDT ? NumSwitches : 0) + i], closed ? _onResistance : _offResistance);
+        if (IsDT)
+          sim.stampResistor(nodes[2], nodes[3 + i], closed ? _offResistance : _onResistance);
       }
     }
 
@@ -125,14 +129,32 @@ namespace Circuit.Elements
       base.UpdatePoints();
       // On current is refreshed on every geometry update.
       SetOnCurrent();
+      UpdateContactPoints();
     }
 
     public override void getInfo(string[] arr)
     {
+      arr[0] = IsDT ? "relay (double throw)" : "relay";
+      arr[1] = "coil I = " + Utils.getCurrentText(_coilCurrent);
+      arr[2] = "coil Vd = " + Utils.getVoltageText(volts[0] - volts[1]);
+      arr[3] = _energized ? "energized" : "not energized";
+      arr[4] = "R on = " + Utils.getUnitText(_onResistance, CircuitElm.ohmString);
     }
 
+    /// <summary>
+    /// 0: nominal voltage, 1: coil resistance, 2: coil inductance (mH), 3: on resistance (at least
+    /// MinimumResistance), 4: off resistance.
+    /// </summary>
     public override void setEditValue(int n, EditInfo ei)
     {
+      if (ei.Value <= 0)
+        return;
+      if (n == 0) _nominalVoltage = ei.Value;
+      if (n == 1) _coilResistance = ei.Value;
+      if (n == 2) _coilInductance = ei.Value;
+      if (n == 3) _onResistance = Math.Max(MinimumResistance, ei.Value);
+      if (n == 4) _offResistance = ei.Value;
+      SetOnCurrent();
     }
   }
 }

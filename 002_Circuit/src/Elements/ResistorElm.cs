@@ -12,6 +12,22 @@ namespace Circuit.Elements
 
 		const int FLAG_REVERSE_POLARITY = 8;
 
+		protected double r = 1000;
+
+		public ResistorElm ()
+		{
+		}
+
+		public ResistorElm (CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base (sim, xa, ya, xb, yb, f)
+		{
+			r = st.nextTokenDouble ();
+		}
+
+		protected override System.Collections.Generic.IEnumerable<object> DumpValues ()
+		{
+			yield return r;
+		}
+
 		public override string DescriptionText {
 			get {
 				return Strings.SystemStrings ["Resistor"];
@@ -25,6 +41,7 @@ namespace Circuit.Elements
 		}
 
 		public double Resistance {
+			get { return r; }
 			set {
 				r = value;
 			}
@@ -43,6 +60,8 @@ namespace Circuit.Elements
 
 		public override void UpdatePoints ()
 		{
+			base.UpdatePoints ();
+			calcLeads (32);
 		}
 
 		protected override void draw (IGraphics g)
@@ -91,6 +110,11 @@ namespace Circuit.Elements
 		}
 
 		double ng;
+
+		public override EditInfo getEditInfo (int n)
+		{
+			return n == 0 ? new EditInfo ("Resistance (ohms)", r) : null;
+		}
 
 		public override void setEditValue (int n, EditInfo ei)
 		{

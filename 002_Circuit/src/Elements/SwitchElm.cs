@@ -11,6 +11,39 @@ namespace Circuit.Elements
 
 
 		CircuitPoint sps, sps2, mp1, mp2;
+
+		/// <summary>
+		/// A closed switch joins its posts through this resistance.
+		/// </summary>
+		protected const double ClosedResistance = 1e-3;
+
+		/// <summary>
+		/// Half the opening of the drawn switch, in pixels.
+		/// </summary>
+		protected const int openhs = 16;
+
+		public SwitchElm ()
+		{
+			posCount = 2;
+		}
+
+		/// <summary>
+		/// Dump values: position, then whether the switch is momentary.
+		/// </summary>
+		public SwitchElm (CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base (sim, xa, ya, xb, yb, f)
+		{
+			posCount = 2;
+			position = st.nextTokenInt ();
+			momentary = bool.Parse (st.nextToken ());
+		}
+
+		protected override IEnumerable<object> DumpValues ()
+		{
+			yield return position;
+			yield return momentary ? "true" : "false";
+		}
+
+		public override bool getConnection (int n1, int n2) => position == 1;
 		#region implemented abstract members of CircuitElm
 
 		public override string DescriptionText {
@@ -38,10 +71,22 @@ namespace Circuit.Elements
 
 		public override void UpdatePoints ()
 		{
+			base.UpdatePoints ();
+			calcLeads (32);
+			sps = InterpPoint (point1, point2, (dn - 32) / (2 * dn));
+			mp1 = point1;
+			mp2 = point2;
 		}
 
 		protected override void draw (IGraphics g)
 		{
+			// The blade runs from the first lead to the second when closed, or swings aside when open.
+			sps2 = InterpPoint (point1, point2, (dn + 32) / (2 * dn), position == 1 ? 0 : openhs);
+			DrawLead (g, mp1, lead1);
+			DrawLead (g, lead2, mp2);
+			DrawLead (g, sps, sps2);
+			DrawPosts (g);
+			setBbox (point1, point2, openhs);
 		}
 
 		int _interactionStartPosition;
@@ -80,6 +125,7 @@ namespace Circuit.Elements
 
 		public override void calculateCurrent ()
 		{
+			current = position == 1 ? (volts [0] - volts [1]) / ClosedResistance : 0;
 		}
 
 		public override void stamp ()
@@ -88,7 +134,7 @@ namespace Circuit.Elements
 			if (position == 1) {
 				nodeMatrix.stampNonLinear (nodes [0]);
 				nodeMatrix.stampNonLinear (nodes [1]);
-				current = nodeVoltages [0] - nodeVoltages [1];
+				nodeMatrix.stampResistor (nodes [0], nodes [1], ClosedResistance);
 			} else {
 				current = 0;
 			}
@@ -103,6 +149,8 @@ namespace Circuit.Elements
 			if (position >= posCount) {
 				position = 0;
 			}
+			// The new position stamps differently, so the circuit is analysed again.
+			circuitBase?.needAnalyze ();
 		}
 
 		public override void getInfo (string[] arr)
@@ -113,10 +161,22 @@ namespace Circuit.Elements
 			arr [3] = position == 0 ? "open" : "closed";
 		}
 
+		public override EditInfo getEditInfo (int n)
+		{
+			if (n != 0) {
+				return null;
+			}
+			var ei = new EditInfo ("Position");
+			ei.Choice = new Choice ("open", "closed");
+			ei.Choice.SelectedIndex = position;
+			return ei;
+		}
+
 		public override void setEditValue (int n, EditInfo ei)
 		{
 			if (n == 0) {
 				position = ei.choice.SelectedIndex;
+				circuitBase?.needAnalyze ();
 			}
 		}
 	}

@@ -24,6 +24,22 @@ namespace Circuit.Elements
             get { return "https://en.wikipedia.org/wiki/Thermistor"; }
         }
 
+        public ThermistorElm()
+        {
+            _sensorInput = 298.15;
+        }
+
+        public ThermistorElm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f, st)
+        {
+            _sensorInput = st.nextTokenDouble();
+        }
+
+        protected override System.Collections.Generic.IEnumerable<object> DumpValues()
+        {
+            yield return r;
+            yield return _sensorInput;
+        }
+
         /// <summary>
         /// Clamps the temperature above zero so 1/_t stays finite.
         /// </summary>
@@ -31,15 +47,16 @@ namespace Circuit.Elements
         {
             if (_t < MinTemperature)
                 _t = MinTemperature;
-            // When any coefficient is almost zero, all three are derived again from the current
-            // temperature. This can itself give a near-zero _b, for example when 1/_t equals _a.
+            // When any coefficient is almost zero, all three are set again: an NTC thermistor of
+            // 10 kΩ at 25 °C with B = 3950 K, so 1/T = _a + _b ln R; this model has no use for _c.
             if (Math.Abs(_a) < MinParam || Math.Abs(_b) < MinParam || Math.Abs(_c) < MinParam)
             {
-                _a = 2.1601306e-5;
-                _b = Math.Log(1000.0 / 255000.0) * (_a - (1.0 / _t));
-                _c = 1 / ((1 / _t) + _b);
+                _b = 1 / 3950.0;
+                _a = 1 / 298.15 - _b * Math.Log(10000);
+                _c = 1;
             }
-            SimResistance = (Math.Pow(Math.E, ((_a - (1.0 / _t)) / _b)) - _c / _b);
+            // Falls as the temperature rises: 10 kΩ at 25 °C, about 3.6 kΩ at 50 °C.
+            r = Math.Exp(((1.0 / _t) - _a) / _b);
         }
 
         public override void UpdatePoints()
@@ -65,8 +82,8 @@ namespace Circuit.Elements
             double baseOffset = -(Dy / Dn) - 9;
             CircuitPoint origin = Point1;
             CircuitPoint basePoint = InterpPoint(origin, Point2, baseOffset);
-            CircuitPoint lineStart = new CircuitPoint((center.X - basePoint.X) * 1.6 * temperatureRatio - (center.X - basePoint.X) * .4 + basePoint.X, (center.Y - basePoint.Y) * 1.6 * temperatureRatio - (center.Y - basePoint.Y) * .4 + basePoint.Y);
-            CircuitPoint lineEnd = new CircuitPoint((center.X - basePoint.X) * 1.3 * temperatureRatio - (center.X - basePoint.X) * .3 + basePoint.X, (center.Y - basePoint.Y) * 1.3 * temperatureRatio - (center.Y - basePoint.Y) * .3 + basePoint.Y);
+            CircuitPoint lineStart = new CircuitPoint((float)((center.X - basePoint.X) * 1.6 * temperatureRatio - (center.X - basePoint.X) * .4 + basePoint.X), (float)((center.Y - basePoint.Y) * 1.6 * temperatureRatio - (center.Y - basePoint.Y) * .4 + basePoint.Y));
+            CircuitPoint lineEnd = new CircuitPoint((float)((center.X - basePoint.X) * 1.3 * temperatureRatio - (center.X - basePoint.X) * .3 + basePoint.X), (float)((center.Y - basePoint.Y) * 1.3 * temperatureRatio - (center.Y - basePoint.Y) * .3 + basePoint.Y));
 
             double rectOffset = -(Dy / Dn / 2) - 2;
             Rectangle = InterpPointRect(Point2, rectOffset, -right - 10);

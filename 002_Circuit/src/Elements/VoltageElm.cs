@@ -8,6 +8,22 @@ namespace Circuit.Elements
 	{
 		const int FLAG_COS = 2;
 
+		/// <summary>
+		/// Radius of a source's circle, for laying out the side bar.
+		/// </summary>
+		public const int SeVoltageCircleRadius = circleSize;
+
+		double maxVoltage;
+		double omega;
+
+		public VoltageElm ()
+		{
+		}
+
+		public VoltageElm (CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base (sim, xa, ya, xb, yb, f, st)
+		{
+		}
+
 		#region implemented abstract members of CircuitElm
 
 		public override string DescriptionText {
@@ -35,12 +51,12 @@ namespace Circuit.Elements
 		{
 			// During DC analysis a noise source is stamped at 0 V.
 			if (circuitBase.IsDCAnalysis && waveform == CircuitElm.WaveformType.Noise) {
-				nodeMatrix.stampVoltageSource (0, 1, voltSource, 0);
+				nodeMatrix.stampVoltageSource (nodes [0], nodes [1], voltSource, 0);
 			} else if (waveform == CircuitElm.WaveformType.AM) {
 				// AM passes its present voltage at stamp time. Other waveforms get it from doStep.
-				nodeMatrix.stampVoltageSource (0, 1, voltSource, getVoltage ());
+				nodeMatrix.stampVoltageSource (nodes [0], nodes [1], voltSource, getVoltage ());
 			} else {
-				nodeMatrix.stampVoltageSource (0, 1, voltSource);
+				nodeMatrix.stampVoltageSource (nodes [0], nodes [1], voltSource);
 			}
 		}
 
@@ -49,7 +65,7 @@ namespace Circuit.Elements
 			// The wave value is computed first so that getVoltage returns this step's value.
 			ComputeWaveValue ();
 			if (waveform == CircuitElm.WaveformType.AM) {
-				nodeMatrix.UpdateVoltageSource (0, 1, voltSource, getVoltage ());
+				nodeMatrix.UpdateVoltageSource (nodes [0], nodes [1], voltSource, getVoltage ());
 			} else {
 				nodeMatrix.UpdateVoltageSource (voltSource, getVoltage ());
 			}
@@ -74,6 +90,10 @@ namespace Circuit.Elements
 
 		public override void UpdatePoints ()
 		{
+			base.UpdatePoints ();
+			// The + and - marks of a dependent source, on either side of its circle.
+			_dependentPlusPoint = InterpPoint (point1, point2, (dn / 2 + 10) / dn, 10);
+			_dependentMinusPoint = InterpPoint (point1, point2, (dn / 2 - 10) / dn, 10);
 		}
 
 		#endregion

@@ -34,6 +34,156 @@ namespace Circuit.Elements
 
         protected const int circleSize = 17;
 
+        double _waveValue;
+
+        protected WaveformElm()
+        {
+            waveform = WF_DC;
+            maxValue = 5;
+            frequency = 40;
+            dutyCycle = 0.5;
+        }
+
+        /// <summary>
+        /// Dump values: waveform frequency maxValue bias phaseShift dutyCycle, and for a dependent
+        /// source its expression.
+        /// </summary>
+        protected WaveformElm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f)
+        {
+            waveform = st.nextTokenInt();
+            frequency = st.nextTokenDouble();
+            maxValue = st.nextTokenDouble();
+            bias = st.nextTokenDouble();
+            phaseShift = st.nextTokenDouble();
+            dutyCycle = st.nextTokenDouble();
+            if (waveform == WF_DEPENDENT && st.hasMoreTokens())
+                _customExpressionText = st.nextToken();
+        }
+
+        protected override System.Collections.Generic.IEnumerable<object> DumpValues()
+        {
+            yield return waveform;
+            yield return frequency;
+            yield return maxValue;
+            yield return bias;
+            yield return phaseShift;
+            yield return dutyCycle;
+            if (waveform == WF_DEPENDENT && !string.IsNullOrEmpty(_customExpressionText))
+                yield return _customExpressionText.Replace(" ", "");
+        }
+
+        public override int getVoltageSourceCount() => 1;
+
+        /// <summary>
+        /// A source reads plus (post 1) against minus (post 0).
+        /// </summary>
+        public override double getVoltageDelta() => volts[1] - volts[0];
+
+        /// <summary>
+        /// The source's voltage at this moment: its waveform at SimTime.
+        /// </summary>
+        protected void ComputeWaveValue()
+        {
+            double t = circuitBase.SimTime;
+            double w = 2 * System.Math.PI * (t - freqTimeZero) * frequency + phaseShift * System.Math.PI / 180;
+            double p = w % (2 * System.Math.PI);
+            if (p < 0)
+                p += 2 * System.Math.PI;
+            switch (waveform)
+            {
+                case WF_DC:
+                    _waveValue = maxValue + bias;
+                    break;
+                case WF_AC:
+                    _waveValue = System.Math.Sin(w) * maxValue + bias;
+                    break;
+                case WF_SQUARE:
+                    _waveValue = bias + (p > 2 * System.Math.PI * dutyCycle ? -maxValue : maxValue);
+                    break;
+                case WF_TRIANGLE:
+                    _waveValue = bias + maxValue * (p < System.Math.PI ? p * (2 / System.Math.PI) - 1 : 1 - (p - System.Math.PI) * (2 / System.Math.PI));
+                    break;
+                case WF_SAWTOOTH:
+                    _waveValue = bias + p * (maxValue / System.Math.PI) - maxValue;
+                    break;
+                case WF_PULSE:
+                    _waveValue = p < 2 * System.Math.PI * dutyCycle ? maxValue + bias : bias;
+                    break;
+                case WaveformType.Noise:
+                    _waveValue = bias + (circuitBase.Random.NextDouble() * 2 - 1) * maxValue;
+                    break;
+                case WaveformType.AM:
+                    // A carrier at the frequency whose amplitude a tone at dutyCycle times the frequency swings between 0 and maxValue.
+                    _waveValue = bias + maxValue * System.Math.Sin(w) * (1 + System.Math.Sin(w * dutyCycle)) / 2;
+                    break;
+                case WF_DEPENDENT:
+                    if (!_customExpressionParsed)
+                    {
+                        _customExpressionParsed = true;
+                        try
+                        {
+                            _customExpression = Expression.Parse(_customExpressionText, System.Globalization.NumberFormatInfo.InvariantInfo, circuitBase.elmList);
+                        }
+                        catch (System.FormatException ex)
+                        {
+                            _customExpression = null;
+                            circuitBase.ReportError(ex.Message, this);
+                        }
+                    }
+                    _waveValue = _customExpression == null ? 0 : _customExpression.Eval(t);
+                    break;
+            }
+        }
+
+        public double getVoltage()
+        {
+            return _waveValue;
+        }
+
+        public double GetVoltage() => getVoltage();
+
+        static readonly string[] WaveformNames = { "DC", "AC", "Square Wave", "Triangle", "Sawtooth", "Pulse", "Dependent", "Noise", "AM" };
+
+        public override void getInfo(string[] arr)
+        {
+            arr[0] = waveform == WF_DC ? "voltage source" : WaveformNames[waveform].ToLowerInvariant() + " source";
+            getBasicInfo(arr);
+            arr[3] = (waveform == WF_DC ? "V = " : "Vmax = ") + Utils.getVoltageText(maxValue);
+            if (waveform != WF_DC && waveform != WaveformType.Noise && waveform != WF_DEPENDENT)
+                arr[4] = "f = " + Utils.getUnitText(frequency, "Hz");
+            if (bias != 0)
+                arr[5] = "Voff = " + Utils.getVoltageText(bias);
+        }
+
+        /// <summary>
+        /// 0 the voltage, 1 the waveform, 2 the frequency, 3 the DC offset, 4 the equation (dependent
+        /// sources), 5 the phase in degrees, 6 the duty cycle.
+        /// </summary>
+        public override EditInfo getEditInfo(int n)
+        {
+            switch (n)
+            {
+                case 0:
+                    return new EditInfo(waveform == WF_DC ? "Voltage" : "Max Voltage", maxValue);
+                case 1:
+                    var ei = new EditInfo("Waveform");
+                    ei.Choice = new Choice(WaveformNames);
+                    ei.Choice.SelectedIndex = waveform;
+                    return ei;
+                case 2:
+                    return new EditInfo("Frequency (Hz)", frequency);
+                case 3:
+                    return new EditInfo("DC Offset (V)", bias);
+                case 4:
+                    return new EditInfo("Equation", _customExpressionText ?? "");
+                case 5:
+                    return new EditInfo("Phase Offset (degrees)", phaseShift);
+                case 6:
+                    return new EditInfo("Duty Cycle", dutyCycle);
+            }
+            return null;
+        }
+
         #region Calcs
 
         protected abstract void DrawDC(IGraphics g);
@@ -176,6 +326,23 @@ namespace Circuit.Elements
         /// </summary>
         public override void setEditValue(int n, EditInfo ei)
         {
+            if (n == 0)
+                maxValue = ei.Value;
+            if (n == 1)
+                waveform = ei.Choice.SelectedIndex;
+            if (n == 2)
+            {
+                // The phase of the wave carries on from where it is at the old frequency.
+                double oldfreq = frequency;
+                frequency = ei.Value;
+                freqTimeZero = frequency == 0 ? 0 : circuitBase.SimTime - oldfreq * (circuitBase.SimTime - freqTimeZero) / frequency;
+            }
+            if (n == 3)
+                bias = ei.Value;
+            if (n == 5)
+                phaseShift = ei.Value;
+            if (n == 6)
+                dutyCycle = ei.Value;
             if (n == 4)
                 CircuitEditInfo.Instance.StartDialog(EditDialogType.Equations, this, Dump());
         }

@@ -12,11 +12,27 @@ namespace Circuit.Elements
 
 		public bool IsAutoRouted { set { autoRouted = value; } }
 
+		public AutoRoute AutoRoute { get; set; }
+
+		public WireElm ()
+		{
+		}
+
+		public WireElm (CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base (sim, xa, ya, xb, yb, f)
+		{
+		}
+
+		public override int getVoltageSourceCount () => 1;
+
 		CircuitPoint _innerPoint1;
 		CircuitPoint _innerPoint2;
 
 		public override void UpdatePoints ()
 		{
+			base.UpdatePoints ();
+			_innerPoint1 = point1;
+			_innerPoint2 = point2;
+			CreateArrow ();
 		}
 
 		CircuitPoint _arrowPoint1;
@@ -33,7 +49,7 @@ namespace Circuit.Elements
 			// The arrow is a quarter as wide as it is long: 5.5 by 1.375, tip at the origin.
 			const double width = length / 4.0;
 
-			_posTip = new Polygon(new CircuitPoint(0, 0), new CircuitPoint(-length, -width), new CircuitPoint(-length, width));
+			_posTip = new Polygon(new CircuitPoint(0, 0), new CircuitPoint((float)-length, (float)-width), new CircuitPoint((float)-length, (float)width));
 		}
 
 		#endregion
@@ -46,6 +62,15 @@ namespace Circuit.Elements
 
 		protected override void draw (IGraphics g)
 		{
+			DrawLead (g, _innerPoint1, _innerPoint2);
+			setBbox (point1, point2, 3);
+			if ((flags & FLAG_SHOWVOLTAGE) != 0) {
+				g.DrawString (Utils.getVoltageText (_volts [0]), center.X, center.Y);
+			}
+			if ((flags & ElementFlags.FLAG_SHOWCURRENT) != 0) {
+				g.DrawString (Utils.getCurrentText (current), center.X, center.Y + 12);
+			}
+			DrawPosts (g);
 		}
 
 		#region implemented abstract members of CircuitElm
@@ -59,9 +84,9 @@ namespace Circuit.Elements
 
 		#endregion
 
-		public bool ShowsCurrent { set { ElementFlags.flagsi (ElementFlags.FLAG_SHOWCURRENT, value ? 1 : 0); } }
+		public bool ShowsCurrent { set { flags = value ? flags | ElementFlags.FLAG_SHOWCURRENT : flags & ~ElementFlags.FLAG_SHOWCURRENT; } }
 
-		public bool ShowsVoltage { set { ElementFlags.flagsi (FLAG_SHOWVOLTAGE, value ? 1 : 0); } }
+		public bool ShowsVoltage { set { flags = value ? flags | FLAG_SHOWVOLTAGE : flags & ~FLAG_SHOWVOLTAGE; } }
 
 		public override void getInfo (string[] arr)
 		{
@@ -72,8 +97,22 @@ namespace Circuit.Elements
 			arr [2] = "V = " + Utils.getVoltageText (_volts [0]);
 		}
 
+		public override EditInfo getEditInfo (int n)
+		{
+			if (n == 0) {
+				return new EditInfo ("Show Current", (flags & ElementFlags.FLAG_SHOWCURRENT) != 0);
+			}
+			return n == 1 ? new EditInfo ("Show Voltage", (flags & FLAG_SHOWVOLTAGE) != 0) : null;
+		}
+
 		public override void setEditValue (int n, EditInfo ei)
 		{
+			if (n == 0) {
+				ShowsCurrent = ei.checkbox.Checked;
+			}
+			if (n == 1) {
+				ShowsVoltage = ei.checkbox.Checked;
+			}
 		}
 
 

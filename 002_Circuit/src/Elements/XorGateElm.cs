@@ -4,6 +4,14 @@ namespace Circuit.Elements
 {
 	public class XorGateElm : OrGateElm
 	{
+		public XorGateElm ()
+		{
+		}
+
+		public XorGateElm (CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base (sim, xa, ya, xb, yb, f, st)
+		{
+		}
+
 		#region implemented abstract members of GateElm
 		public override string DescriptionText {
 			get {
@@ -14,6 +22,13 @@ namespace Circuit.Elements
 			get {
 				return "XOR_gate";
 			}
+		}
+		protected override bool calcFunction ()
+		{
+			bool f = false;
+			for (int i = 0; i != inputCount; i++)
+				f ^= getInput (i);
+			return f;
 		}
 		#endregion
 	}

@@ -1,0 +1,279 @@
+using System;
+using System.Collections;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+
+using MonoTouch.UIKit;
+
+namespace Circuit.Touch
+{
+	/// <summary>
+	/// The palette the Add item shows beside the canvas.
+	/// </summary>
+	public class AddElementView : UIView
+	{
+		public void Show ()
+		{
+			Hidden = false;
+		}
+
+		public void Hide ()
+		{
+			Hidden = true;
+		}
+	}
+
+	/// <summary>
+	/// The help shown while wiring; its Done button ends wiring.
+	/// </summary>
+	public class WiringView : UIView
+	{
+		public WiringView ()
+		{
+			Frame = new RectangleF (0, 0, 320, 88);
+			BackgroundColor = UIColor.White;
+			AddSubview (new UILabel (new RectangleF (8, 0, 304, 44)) {
+				Text = "Drag from post to post to add a wire",
+				BackgroundColor = UIColor.Clear,
+			});
+			var done = UIButton.FromType (UIButtonType.System);
+			done.Frame = new RectangleF (8, 44, 304, 44);
+			done.SetTitle ("Done", UIControlState.Normal);
+			done.TouchUpInside += (sender, e) => {
+				var d = Done;
+				if (d != null)
+					d (this, EventArgs.Empty);
+			};
+			AddSubview (done);
+		}
+
+		public event EventHandler Done;
+
+		public void Show ()
+		{
+			Hidden = false;
+		}
+
+		public void Hide ()
+		{
+			Hidden = true;
+		}
+	}
+
+	/// <summary>
+	/// A toolbar item that shows when its mode is on, and may carry a menu of the actions it offers.
+	/// </summary>
+	public class SelectableButtonItem : UIBarButtonItem
+	{
+		public SelectableButtonItem ()
+		{
+			View = new UIView (new RectangleF (0, 0, 60, 44));
+		}
+
+		public bool Selected { get; set; }
+		public IEnumerable Menu { get; set; }
+		public UIView View { get; private set; }
+	}
+
+	/// <summary>
+	/// The info and add buttons shown as one toolbar item.
+	/// </summary>
+	public class ElementEditorView : UIView
+	{
+		public ElementEditorView (UIButton goButton, UIButton addButton)
+		{
+			Frame = new RectangleF (0, 0, 60, 30);
+			GoButton = goButton;
+			AddButton = addButton;
+			GoButton.Frame = new RectangleF (0, 0, 30, 30);
+			AddButton.Frame = new RectangleF (30, 0, 30, 30);
+			AddSubview (GoButton);
+			AddSubview (AddButton);
+		}
+
+		public UIButton GoButton { get; private set; }
+		public UIButton AddButton { get; private set; }
+	}
+
+	/// <summary>
+	/// Shows a view as a controller, for popovers and windows.
+	/// </summary>
+	public class SimpleContentViewController : UIViewController
+	{
+		public SimpleContentViewController (UIView content)
+		{
+			View = content;
+		}
+
+		public IDock Dock { get; set; }
+	}
+
+	/// <summary>
+	/// A hint over the status bar; a tap closes it.
+	/// </summary>
+	public class TouchOverlayView : UIViewController
+	{
+		readonly Action _closed;
+
+		public TouchOverlayView (string text, Action closed)
+		{
+			_closed = closed;
+			var label = new OverlayLabel (this) {
+				Text = text,
+				Lines = 2,
+				BackgroundColor = UIColor.White,
+				TextAlignment = UITextAlignment.Center,
+			};
+			View = label;
+		}
+
+		void Close ()
+		{
+			View.RemoveFromSuperview ();
+			if (_closed != null)
+				_closed ();
+		}
+
+		class OverlayLabel : UILabel
+		{
+			readonly TouchOverlayView _o;
+
+			public OverlayLabel (TouchOverlayView o)
+			{
+				_o = o;
+				UserInteractionEnabled = true;
+			}
+
+			public override void TouchesEnded (MonoTouch.Foundation.NSSet touches, UIEvent evt)
+			{
+				_o.Close ();
+			}
+		}
+	}
+
+	/// <summary>
+	/// The canvas as the phone's screen holds it.
+	/// </summary>
+	public class PhoneCanvasView : CircuitViewCanvas
+	{
+	}
+
+	/// <summary>
+	/// What a touch on the canvas does to the circuit: a tap selects the element under it, and an element that takes
+	/// touches (a switch) gets the touch.
+	/// </summary>
+	public class EditingMode
+	{
+		public CirSim Circuit { get; set; }
+		public object Canvas { get; set; }
+
+		public event Action<CircuitElm> SelectedElementChanged;
+
+		/// <summary>
+		/// A tap at x, y in canvas units.
+		/// </summary>
+		public void Tap (float x, float y)
+		{
+			var elm = Circuit.elmList.LastOrDefault (e => e.BoundingBox.Contains ((int)x, (int)y));
+			if (elm != null && elm.UserInteractionEnabled) {
+				var touches = new [] { new CanvasTouch (0, Canvas, new PointF (x, y), DateTimeOffset.UtcNow.ToUnixTimeMilliseconds ()) };
+				elm.TouchesBegan (touches);
+				touches [0].IsInactive = true;
+				elm.TouchesEnded (touches);
+				Circuit.MarkChanged ();
+			}
+			Circuit.mouseElm = elm;
+			Circuit.selectedElements.Clear ();
+			if (elm != null)
+				Circuit.selectedElements.Add (elm);
+			var h = SelectedElementChanged;
+			if (h != null)
+				h (elm);
+		}
+
+		public void EditSelectedElement ()
+		{
+			if (Circuit.mouseElm != null)
+				Circuit.RequestElementEdit (Circuit.mouseElm);
+		}
+
+		/// <summary>
+		/// A group of elements moved as one; it lists the lines its members cover.
+		/// </summary>
+		public abstract class ElementsContainer : CircuitElm, IEnumerable<Member>
+		{
+			public PointF Position { get; set; }
+
+			protected readonly List<Member> Members = new List<Member> ();
+
+			public IEnumerator<Member> GetEnumerator ()
+			{
+				return Members.GetEnumerator ();
+			}
+
+			IEnumerator IEnumerable.GetEnumerator ()
+			{
+				return GetEnumerator ();
+			}
+		}
+
+		/// <summary>
+		/// A member's line (p) and where it has been moved to (p2).
+		/// </summary>
+		public class Member
+		{
+			public Line p, p2;
+		}
+
+		public struct Line
+		{
+			public PointF P1, P2;
+
+			public static SizeF operator - (Line a, Line b)
+			{
+				return new SizeF (a.P2.X - b.P1.X, a.P2.Y - b.P1.Y);
+			}
+		}
+	}
+
+	/// <summary>
+	/// Works out the part of the canvas to zoom to so the whole circuit shows.
+	/// </summary>
+	public static class AutoZoomer
+	{
+		public enum Orientation
+		{
+			Default,
+			Landscape,
+		}
+
+		const float Margin = 32;
+
+		public static CratesAndBoxes get_best_bounds (CirSim circuit, Orientation orientation)
+		{
+			var r = circuit.CircuitBoundingBox;
+			var box = new CratesAndBoxes {
+				Left = r.Left - Margin,
+				Top = r.Top - Margin,
+				Width = r.Width + 2 * Margin,
+				Height = r.Height + 2 * Margin,
+			};
+			// A landscape screen is 4:3, so a taller box is widened about its centre.
+			if (orientation == Orientation.Landscape && box.Width < box.Height * 4 / 3) {
+				var w = box.Height * 4 / 3;
+				box.Left -= (w - box.Width) / 2;
+				box.Width = w;
+			}
+			return box;
+		}
+	}
+
+	/// <summary>
+	/// A box on the canvas, in canvas units.
+	/// </summary>
+	public class CratesAndBoxes
+	{
+		public float Left, Top, Width, Height;
+	}
+}

@@ -1,0 +1,28 @@
+using System.Collections.Generic;
+
+namespace Circuit
+{
+    /// <summary>
+    /// The store behind one circuit: CirSim tells it of added elements and finished edits.
+    /// </summary>
+    public interface ICircuitRepository
+    {
+        string Name { set; }
+        IEnumerable<string> Folders { get; }
+        string Folder { set; }
+        void Save(string editTitle, string prevState, string currentState);
+        string CurrentRevisionDump { get; }
+        void AddElement(CircuitElm element);
+        void Register(AtomicAction action);
+    }
+
+    /// <summary>
+    /// An edit made of several changes; optional, looked up through SimpleDependencies.
+    /// </summary>
+    public interface AtomicAction
+    {
+        void BeginAction(string title);
+        void Include(List<CircuitElm> elements);
+        AtomicAction EndAction();
+    }
+}

@@ -1,0 +1,9 @@
+namespace Circuit
+{
+    /// <summary>
+    /// A background image drawn behind the circuit.
+    /// </summary>
+    public interface IImage
+    {
+    }
+}

@@ -1,0 +1,186 @@
+// Plain stand-in for the iOS host's screens, accelerometer, graphics contexts and printing (MonoTouch.UIKit).
+// A test connects a second screen with UIScreen.Connect and removes it with Disconnect; it reports an acceleration
+// with UIAccelerometer.SharedAccelerometer.Report; what is drawn is recorded by CGContext.
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.Linq;
+using MonoTouch.CoreGraphics;
+using MonoTouch.Foundation;
+
+namespace MonoTouch.UIKit
+{
+	public class UIScreenMode : NSObject
+	{
+		public SizeF Size { get; internal set; }
+	}
+
+	public class UIScreen : NSObject
+	{
+		public static readonly string DidConnectNotification = "UIScreenDidConnectNotification";
+		public static readonly string DidDisconnectNotification = "UIScreenDidDisconnectNotification";
+
+		static readonly List<UIScreen> _screens = new List<UIScreen> { new UIScreen (new SizeF (768, 1024)) };
+
+		UIScreen (SizeF size)
+		{
+			Bounds = new RectangleF (PointF.Empty, size);
+			AvailableModes = new [] { new UIScreenMode { Size = size } };
+			CurrentMode = AvailableModes [0];
+		}
+
+		public static UIScreen MainScreen {
+			get { return _screens [0]; }
+		}
+
+		public static UIScreen[] Screens {
+			get { lock (_screens) return _screens.ToArray (); }
+		}
+
+		public RectangleF Bounds { get; private set; }
+		public float Scale { get { return 1; } }
+		public UIScreenMode[] AvailableModes { get; private set; }
+		public UIScreenMode CurrentMode { get; set; }
+
+		/// <summary>Plugs in a screen of the given size (in points), and posts DidConnectNotification for it.</summary>
+		public static UIScreen Connect (SizeF size)
+		{
+			var s = new UIScreen (size);
+			lock (_screens)
+				_screens.Add (s);
+			NSNotificationCenter.DefaultCenter.PostNotificationName (DidConnectNotification, s);
+			return s;
+		}
+
+		/// <summary>Unplugs this screen, and posts DidDisconnectNotification for it.</summary>
+		public void Disconnect ()
+		{
+			lock (_screens)
+				_screens.Remove (this);
+			NSNotificationCenter.DefaultCenter.PostNotificationName (DidDisconnectNotification, this);
+		}
+	}
+
+	public class UIAcceleration : NSObject
+	{
+		public double X { get; internal set; }
+		public double Y { get; internal set; }
+		public double Z { get; internal set; }
+	}
+
+	public class UIAccelerometerEventArgs : EventArgs
+	{
+		public UIAccelerometerEventArgs (UIAcceleration acceleration)
+		{
+			Acceleration = acceleration;
+		}
+
+		public UIAcceleration Acceleration { get; private set; }
+	}
+
+	public class UIAccelerometerDelegate : NSObject
+	{
+	}
+
+	public class UIAccelerometer : NSObject
+	{
+		public static readonly UIAccelerometer SharedAccelerometer = new UIAccelerometer ();
+
+		public UIAccelerometerDelegate Delegate { get; set; }
+		public double UpdateInterval { get; set; }
+
+		public event EventHandler<UIAccelerometerEventArgs> Acceleration;
+
+		/// <summary>The device reports a reading (in g): raises Acceleration with it.</summary>
+		public void Report (double x, double y, double z)
+		{
+			var a = new UIAcceleration { X = x, Y = y, Z = z };
+			var h = Acceleration;
+			if (h != null)
+				h (this, new UIAccelerometerEventArgs (a));
+		}
+	}
+
+	/// <summary>The current drawing context of the thread, and image and PDF contexts (recording CGContexts).</summary>
+	public static class UIGraphics
+	{
+		[ThreadStatic] static Stack<CGContext> _stack;
+		[ThreadStatic] static NSMutableData _pdfData;
+
+		static Stack<CGContext> Stack {
+			get { return _stack ?? (_stack = new Stack<CGContext> ()); }
+		}
+
+		public static CGContext GetCurrentContext ()
+		{
+			return Stack.Count > 0 ? Stack.Peek () : null;
+		}
+
+		public static void PushContext (CGContext ctx)
+		{
+			Stack.Push (ctx);
+		}
+
+		public static void PopContext ()
+		{
+			if (Stack.Count > 0)
+				Stack.Pop ();
+		}
+
+		public static void BeginImageContext (SizeF size)
+		{
+			PushContext (new CGContext { Size = size });
+		}
+
+		public static void BeginImageContextWithOptions (SizeF size, bool opaque, float scale)
+		{
+			BeginImageContext (size);
+		}
+
+		/// <summary>An image of what was drawn so far in the current image context.</summary>
+		public static UIImage GetImageFromCurrentImageContext ()
+		{
+			var c = GetCurrentContext ();
+			return c == null ? null : new UIImage (c, c.Size);
+		}
+
+		public static void EndImageContext ()
+		{
+			PopContext ();
+		}
+
+		/// <summary>Starts a PDF context drawing pages of the given bounds; EndPDFContext writes its record into data.</summary>
+		public static void BeginPDFContext (NSMutableData data, RectangleF bounds, NSDictionary documentInfo)
+		{
+			_pdfData = data;
+			PushContext (new CGContext { Size = bounds.Size });
+		}
+
+		public static void BeginPDFPage ()
+		{
+			var c = GetCurrentContext ();
+			c.Record ("BeginPage", c.Size);
+		}
+
+		/// <summary>Ends the PDF context: the stand-in's document is the text listing of what was drawn (see CGContext.ToString).</summary>
+		public static void EndPDFContext ()
+		{
+			var c = GetCurrentContext ();
+			PopContext ();
+			if (_pdfData != null && c != null)
+				_pdfData.AppendBytes (System.Text.Encoding.UTF8.GetBytes (c.ToString ()));
+			_pdfData = null;
+		}
+	}
+
+	public class UIPrintPageRenderer : NSObject
+	{
+		public virtual void DrawContentForPage (int index, RectangleF contentRect) { }
+
+		/// <summary>What the host does for each page when printing: draws its content into the current context.</summary>
+		public virtual void DrawPage (int index, RectangleF printableRect)
+		{
+			DrawContentForPage (index, printableRect);
+		}
+	}
+}

@@ -1,0 +1,286 @@
+using System;
+using System.Collections.Generic;
+using System.Drawing;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using Circuit.Elements;
+using Circuit.Touch;
+using MonoTouch.Foundation;
+using MonoTouch.UIKit;
+using Xunit;
+
+namespace Circuit.Tests
+{
+	/// <summary>
+	/// The app on the stand-in host: started as the host starts it, driven as the host drives it.
+	/// </summary>
+	[Collection ("Host")]
+	public class AppTests
+	{
+		// A 10 V source feeding two 1 kΩ resistors in series through a closed switch.
+		const string Dump =
+			"$ 5E-06\n" +
+			"v 100 300 100 100 0 0 40 10 0 0 0.5\n" +
+			"r 100 100 300 100 0 1000\n" +
+			"r 300 100 300 300 0 1000\n" +
+			"s 300 300 100 300 0 1 false\n";
+
+		static string DumpFile ()
+		{
+			var path = Path.Combine (Path.GetTempPath (), "apptest-" + Guid.NewGuid ().ToString ("N") + ".txt");
+			File.WriteAllText (path, Dump);
+			return path;
+		}
+
+		static void Run (double seconds)
+		{
+			NSRunLoop.Main.RunUntil (NSDate.FromTimeIntervalSinceNow (seconds));
+		}
+
+		static bool RunUntil (Func<bool> done)
+		{
+			for (var i = 0; i < 50 && !done (); i++)
+				Run (0.1);
+			return done ();
+		}
+
+		sealed class Launched : IDisposable
+		{
+			public readonly App App = new App ();
+
+			public Launched ()
+			{
+				var options = new NSDictionary ();
+				options [UIApplication.LaunchOptionsUrlKey] = NSUrl.FromFilename (DumpFile ());
+				App.FinishedLaunching (UIApplication.SharedApplication, options);
+				Run (0.3);
+			}
+
+			public CircuitView View => App.CircuitView;
+			public CirSim Circuit => App.DefaultCircuit;
+			public CircuitViewCanvas Canvas => View.Subviews.OfType<CircuitViewCanvas> ().First ();
+
+			public T Elm<T> (int nth = 0) where T : CircuitElm => Circuit.elmList.OfType<T> ().ElementAt (nth);
+
+			public double Current (CircuitElm elm) => elm.getCurrent () ?? 0;
+
+			/// <summary>A finger down and up on the element's middle, as the host sends it.</summary>
+			public void Tap (CircuitElm elm)
+			{
+				var s = Canvas.ViewScale;
+				var touch = new UITouch (Canvas, new PointF ((elm.X + elm.X2) / 2f * s, (elm.Y + elm.Y2) / 2f * s));
+				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+				touch.Phase = UITouchPhase.Ended;
+				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+			}
+
+			public UIBarButtonItem Item (string title) => View.ToolbarItems.Concat (View.RightItems).First (i => i.Title == title);
+
+			public void Info () => ((ElementEditorView)View.RightItems.First (i => i.CustomView is ElementEditorView).CustomView)
+				.GoButton.SendActionForControlEvents (UIControlEvent.TouchUpInside);
+
+			public Dialog Editor => View.Pads.Select (p => p.Controller).OfType<UINavigationController> ()
+				.Select (n => n.TopViewController).OfType<Dialog> ().LastOrDefault ();
+
+			public void Dispose ()
+			{
+				App.WillTerminate (UIApplication.SharedApplication);
+				App.Window.Hidden = true;
+			}
+		}
+
+		static IEnumerable<UIView> All (UIView v) => new [] { v }.Concat (v.Subviews.SelectMany (All));
+
+		[Fact]
+		public void StartCommandOpensTheFileDrawsEveryElementAndSimulates ()
+		{
+			var main = typeof (Circuit.Touch.Application).GetMethod ("Main", BindingFlags.Static | BindingFlags.NonPublic);
+			Environment.SetEnvironmentVariable ("CIRCUIT_RUN_SECONDS", "1");
+			try {
+				main.Invoke (null, new object[] { new [] { DumpFile () } });
+			} finally {
+				Environment.SetEnvironmentVariable ("CIRCUIT_RUN_SECONDS", null);
+			}
+			var app = App.Inst;
+			app.Window.Hidden = true;
+			Assert.NotNull (app.Repo);
+			Assert.EndsWith (".txt", app.Name);
+			var circuit = app.DefaultCircuit;
+			Assert.Equal (4, circuit.elmList.Count);
+			Assert.True (circuit.SimTime > 0);
+			Assert.Equal (0.005, circuit.elmList.OfType<ResistorElm> ().First ().getCurrent () ?? 0, 6);
+
+			var canvas = app.CircuitView.Subviews.OfType<CircuitViewCanvas> ().First ();
+			var drawn = canvas.LastDrawing.Calls.SelectMany (c => c.Args).OfType<CrossGraphics.CGGraphics.DrawOp> ().ToList ();
+			foreach (var elm in circuit.elmList)
+				Assert.Contains (drawn, op => Touches (op.Coords, elm.X, elm.Y) || Touches (op.Coords, elm.X2, elm.Y2));
+		}
+
+		static bool Touches (float[] coords, int x, int y)
+		{
+			for (var i = 0; i + 1 < coords.Length; i += 2)
+				if (Math.Abs (coords [i] - x) < 1 && Math.Abs (coords [i + 1] - y) < 1)
+					return true;
+			return false;
+		}
+
+		[Fact]
+		public void ToolbarItemsAndTouchesDoWhatTheirCodeSays ()
+		{
+			using (var a = new Launched ()) {
+				// Stop stops the circuit, the next tap starts it again.
+				var stop = a.Item ("Stop");
+				stop.Tap ();
+				Assert.True (a.Circuit.IsStopped);
+				Run (0.2); // a frame already running ends
+				var t = a.Circuit.SimTime;
+				Run (0.3);
+				Assert.Equal (t, a.Circuit.SimTime);
+				stop.Tap ();
+				Assert.False (a.Circuit.IsStopped);
+				Assert.True (RunUntil (() => a.Circuit.SimTime > t));
+
+				// A touch selects; the info button opens its editor pad.
+				var r = a.Elm<ResistorElm> ();
+				a.Tap (r);
+				Assert.Same (r, a.Circuit.mouseElm);
+				a.Info ();
+				Assert.NotNull (a.Editor);
+				Assert.Equal ("Resistance (ohms)", a.Editor.Sections [0].Cells [0].Value.Text);
+
+				// Meter shows the meter pad for the selected element.
+				a.Item ("Meter").Tap ();
+				Assert.Contains (a.View.Pads, p => p.Content == a.View.Multimeter && !p.Hidden);
+				Assert.Same (r, a.View.Multimeter.Element);
+
+				// Scope adds a scope and its pad.
+				a.Item ("Scope").Tap ();
+				Assert.Single (a.Circuit.Scopes);
+				Assert.Contains (a.Canvas.Subviews.OfType<ScopeView> ().Single ().Pad, a.View.Pads);
+
+				// Wire enters wiring; tapping it again leaves it.
+				var wiring = a.View.Subviews.OfType<WiringView> ().Single ();
+				a.Item ("Wire").Tap ();
+				Assert.False (wiring.Hidden);
+				a.Item ("Wire").Tap ();
+				Assert.True (wiring.Hidden);
+
+				// Done leaves any mode and clears the selection.
+				a.Item ("Wire").Tap ();
+				a.Item ("Done").Tap ();
+				Assert.True (wiring.Hidden);
+				Assert.Null (a.Circuit.mouseElm);
+				Assert.Empty (a.Circuit.selectedElements);
+			}
+		}
+
+		[Fact]
+		public void TapOnSwitchTogglesItAndTheSimulationFollows ()
+		{
+			using (var a = new Launched ()) {
+				var r = a.Elm<ResistorElm> ();
+				Assert.True (RunUntil (() => Math.Abs (a.Current (r)) > 0.004));
+				a.Tap (a.Elm<SwitchElm> ());
+				Assert.True (RunUntil (() => Math.Abs (a.Current (r)) < 1e-6));
+			}
+		}
+
+		[Fact]
+		public void CircuitErrorShowsMessageThatATapHides ()
+		{
+			using (var a = new Launched ()) {
+				a.Circuit.ReportError ("singular matrix", null);
+				Run (0.1);
+				var label = All (a.View).OfType<UILabel> ().Single (l => l.Text == "Error: singular matrix");
+				var message = label.Superview;
+				Assert.Same (a.View, message.Superview);
+				message.TouchesEnded (null, null);
+				Assert.Null (message.Superview);
+			}
+		}
+
+		static DialogElement Row (Launched a, CircuitElm elm)
+		{
+			a.Tap (elm);
+			a.Info ();
+			return a.Editor.Sections [0].Cells [0];
+		}
+
+		[Fact]
+		public void ValueRowCommitsNumbersOnlyStepsByDecadesAndUndoRestores ()
+		{
+			using (var a = new Launched ()) {
+				var r = a.Elm<ResistorElm> ();
+				var row = (DialogValue)Row (a, r);
+				var input = row.Subviews.OfType<UITextField> ().Single ();
+				var changed = 0;
+				a.Circuit.PropertyChanged += (s, e) => changed++;
+
+				input.Text = "2200";
+				input.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
+				Assert.Equal (2200, r.getEditInfo (0).Value);
+				Assert.True (changed > 0);
+				Assert.True (RunUntil (() => Math.Abs (a.Current (r) - 10 / 3200.0) < 1e-6));
+
+				input.Text = "lots";
+				input.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
+				Assert.Equal (2200, r.getEditInfo (0).Value);
+				Assert.Equal ("2200", input.Text);
+
+				var buttons = row.Subviews.OfType<UIButton> ().ToList ();
+				buttons [1].SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				Assert.Equal (10000, r.getEditInfo (0).Value);
+				buttons [0].SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				Assert.Equal (1000, r.getEditInfo (0).Value);
+
+				buttons [1].SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				a.View.ToolbarItems [7].Tap ();
+				Assert.Equal (1000, a.Elm<ResistorElm> ().getEditInfo (0).Value);
+			}
+		}
+
+		[Fact]
+		public void SwitchRowAndChoiceRowChangeTheirElement ()
+		{
+			using (var a = new Launched ()) {
+				var sw = a.Elm<SwitchElm> ();
+				var row = (DialogSwitch)Row (a, sw); // the tap opened the switch
+				var on = row.Subviews.OfType<UISwitch> ().Single ();
+				Assert.False (on.On);
+				on.On = true;
+				on.SendActionForControlEvents (UIControlEvent.ValueChanged);
+				Assert.Equal (1, sw.getEditInfo (0).ChoiceIndex);
+
+				var v = a.Elm<VoltageElm> ();
+				a.Tap (v);
+				a.Info ();
+				var choice = a.Editor.Sections.SelectMany (s => s.Cells).OfType<DialogChoice> ().First ();
+				var dialog = a.Editor;
+				dialog.TableView.Delegate.RowSelected (dialog.TableView, IndexOf (dialog, choice));
+				var list = (UITableViewController)dialog.NavigationController.TopViewController;
+				list.TableView.Delegate.RowSelected (list.TableView, NSIndexPath.FromRowSection (1, 0));
+				Assert.Equal (1, v.getEditInfo (choice.Value.ValueIndex).ChoiceIndex);
+			}
+		}
+
+		static NSIndexPath IndexOf (Dialog d, DialogElement e)
+		{
+			for (var s = 0; s < d.Sections.Count; s++)
+				for (var r = 0; r < d.Sections [s].Cells.Count; r++)
+					if (d.Sections [s].Cells [r] == e)
+						return NSIndexPath.FromRowSection (r, s);
+			return null;
+		}
+
+		[Fact]
+		public void EditorWithNoElementShowsTheCircuitNameAndNoItemsSelected ()
+		{
+			using (var a = new Launched ()) {
+				var editor = new NoElementEditor ();
+				var text = All (editor.View).OfType<UILabel> ().Select (l => l.Text).First (t => t != null);
+				Assert.Equal (Path.GetFileNameWithoutExtension (a.App.Name) + "\nNo items selected", text);
+			}
+		}
+	}
+}
