@@ -22,6 +22,7 @@ namespace Circuit.Touch {
 		bool _redrawNeeded;
 		MessageView _addViewHelpMessage;
 		CirSim _joined;
+		CircuitViewCanvas _externalCanvas;
 
 		/// <summary>
 		/// Updates per second of the running circuit; zero leaves the interval to the settings.
@@ -88,6 +89,7 @@ namespace Circuit.Touch {
 			_redrawTimer = NSTimer.CreateRepeatingScheduledTimer (1.0 / _curFrameRate, HandleRedrawTimer);
 
 			CreateToolbar ();
+			ListenForScreenChanges ();
 		}
 
 		/// <summary>
@@ -100,6 +102,7 @@ namespace Circuit.Touch {
 				// The circuit reports from its updater thread; the views change on the main thread.
 				Circuit.Analyzed += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitAnalyzed (sender, e));
 				Circuit.Error += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitError (sender, e));
+				SetupExternalScreens ();
 			}
 			if (_updater == null)
 				_updater = new CircuitUpdater (Circuit);
@@ -133,6 +136,8 @@ namespace Circuit.Touch {
 				_canvas.RequestRepaint ();
 				foreach (var sv in _scopeViews)
 					sv.SetNeedsDisplay ();
+				if (_externalCanvas != null)
+					_externalCanvas.RequestRepaint ();
 			}
 		}
 
@@ -274,19 +279,30 @@ namespace Circuit.Touch {
 			ContentSize = new SizeF (s.Width * ZoomScale, s.Height * ZoomScale);
 		}
 
+		/// <summary>
+		/// Whether the system can drive more than one screen.
+		/// </summary>
 		bool HasScreensCheck ()
 		{
-			return UIScreen.Screens.Length > 1;
+			return UIScreen.Screens != null;
 		}
 
+		/// <summary>
+		/// The mirror on an external screen: a second canvas of the circuit filling its window.
+		/// </summary>
 		void AddExternalCanvas (UIScreen screen)
 		{
-			throw new NotImplementedException ();
+			_externalCanvas = new CircuitViewCanvas { Circuit = Circuit, Frame = _externalWindow.Bounds };
+			_externalWindow.AddSubview (_externalCanvas);
+			_externalCanvas.RequestRepaint ();
 		}
 
 		void RemoveExternalCanvas ()
 		{
-			throw new NotImplementedException ();
+			if (_externalCanvas != null) {
+				_externalCanvas.RemoveFromSuperview ();
+				_externalCanvas = null;
+			}
 		}
 	}
 

@@ -10,9 +10,10 @@ namespace Circuit {
     /// </summary>
     public partial class CirSim {
         /// <summary>
-        /// Set by the stop button and by edits: the circuit is analysed again before the next step.
+        /// True while the circuit is analysed and stepped; the stop button turns it off (with
+        /// setStopped), and so does an error.
         /// </summary>
-        public bool analyzeFlag;
+        public bool analyzeFlag = true;
 
         public string stopMessage;
         public CircuitElm stopElm;
@@ -25,7 +26,6 @@ namespace Circuit {
         int _nodeCount;
 
         public void needAnalyze() {
-            analyzeFlag = true;
             _needsAnalysis = true;
         }
 
@@ -43,6 +43,10 @@ namespace Circuit {
 
         public void setStopped(bool stopped) {
             _isPaused = stopped;
+            if (!stopped && stopMessage != null) {
+                // Running again after an error starts with a new analysis.
+                _needsAnalysis = true;
+            }
             if (!stopped) {
                 // Real time carries on from the present SimTime, not from when the circuit stopped.
                 SetSimTimeToNow();
@@ -53,7 +57,6 @@ namespace Circuit {
 
         void analyzeCircuit() {
             _needsAnalysis = false;
-            analyzeFlag = false;
             stopMessage = null;
             stopElm = null;
             _failedToConverge = false;

@@ -83,7 +83,7 @@ namespace Circuit {
         public void RunCircuitIfNeeded() {
             lock (_listLock) {
                 RunQueued();
-                if (analyzeFlag || _needsAnalysis) {
+                if (_needsAnalysis) {
                     analyzing = true;
                     analyzeCircuit();
                     analyzing = false;

@@ -121,12 +121,21 @@ namespace Circuit {
             // An element without connections of its own (a probe) adds nothing to the matrix.
         }
 
+        /// <summary>
+        /// Called once before each time step; an element with no state of its own over time does nothing.
+        /// </summary>
         public virtual void startIteration() {
         }
 
+        /// <summary>
+        /// Called on each sub-iteration of a step; an element whose stamp does not change does nothing.
+        /// </summary>
         public virtual void doStep() {
         }
 
+        /// <summary>
+        /// Works out current from volts; elements whose current the solve gives (sources, wires) leave it.
+        /// </summary>
         public virtual void calculateCurrent() {
         }
 
@@ -182,12 +191,11 @@ namespace Circuit {
         }
 
         /// <summary>
-        /// Fills slots 1 and 2 with the current and the voltage across the element; returns the next free slot.
+        /// Fills slots 1 and 2 with the current and the voltage across the element.
         /// </summary>
-        protected int getBasicInfo(string[] arr) {
+        protected void getBasicInfo(string[] arr) {
             arr[1] = "I = " + Utils.getCurrentText(getCurrent().GetValueOrDefault());
             arr[2] = "Vd = " + Utils.getVoltageText(getVoltageDelta());
-            return 3;
         }
 
         public virtual EditInfo getEditInfo(int n) => null;
@@ -228,7 +236,13 @@ namespace Circuit {
         /// The number on reading line index (after "= ", with its SI prefix), or NaN when there is none.
         /// </summary>
         public double GetScopeValue(int index) {
-            var text = GetScopeText(index);
+            string text;
+            Utils.Exact = true;
+            try {
+                text = GetScopeText(index);
+            } finally {
+                Utils.Exact = false;
+            }
             int eq = text.IndexOf("= ", StringComparison.Ordinal);
             double value;
             return eq >= 0 && EditInfo.TryParseUnitText(text.Substring(eq + 2), out value) ? value : double.NaN;
@@ -401,7 +415,7 @@ namespace Circuit {
         protected bool IsVoltageMode => sim != null && sim.IsVoltageMode;
 
         /// <summary>
-        /// Draws the element and then its posts.
+        /// Draws the element; each element's draw draws its posts too.
         /// </summary>
         public void Draw(IGraphics g) {
             draw(g);
@@ -428,12 +442,7 @@ namespace Circuit {
         }
 
         protected void DrawPolygon(IGraphics g, Polygon p) {
-            var pts = new float[2 * p.Points.Length];
-            for (int i = 0; i != p.Points.Length; i++) {
-                pts[2 * i] = p.Points[i].X;
-                pts[2 * i + 1] = p.Points[i].Y;
-            }
-            g.DrawPolyline(Color.Gray, pts);
+            g.DrawPolygon(Color.Gray, p);
         }
 
         protected void DrawArrow(IGraphics g, PointF a, PointF b) {

@@ -7,11 +7,7 @@ namespace Circuit
     /// </summary>
     public interface ICircuitRepository
     {
-        string Name { set; }
-        IEnumerable<string> Folders { get; }
-        string Folder { set; }
         void Save(string editTitle, string prevState, string currentState);
-        string CurrentRevisionDump { get; }
         void AddElement(CircuitElm element);
         void Register(AtomicAction action);
     }

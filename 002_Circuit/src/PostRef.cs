@@ -1,3 +1,5 @@
+using System.Linq;
+
 namespace Circuit
 {
     /// <summary>
@@ -15,11 +17,11 @@ namespace Circuit
             Element = elm;
             Post = post;
             Point = elm.GetPost(post);
-            // The way from the post into the element, toward the middle of its box: 0 right,
+            // The way from the post into the element, toward the middle of its posts: 0 right,
             // 1 down, 2 left, 3 up.
-            var box = elm.BoundingBox;
-            var dx = box.X + box.Width / 2 - Point.X;
-            var dy = box.Y + box.Height / 2 - Point.Y;
+            var posts = elm.Posts;
+            var dx = posts.Sum(p => p.X) - Point.X * posts.Length;
+            var dy = posts.Sum(p => p.Y) - Point.Y * posts.Length;
             Direction = System.Math.Abs(dx) >= System.Math.Abs(dy) ? (dx >= 0 ? 0 : 2) : (dy >= 0 ? 1 : 3);
         }
     }

@@ -8,7 +8,17 @@ namespace Circuit {
     public static class Utils {
         static readonly string[] Prefixes = { "f", "p", "n", CirSim.MuString, "m", "", "k", "M", "G", "T" };
 
+        /// <summary>
+        /// While set on a thread, readings are written in full (round-trip) precision without a prefix,
+        /// so CircuitElm.GetScopeValue reads back the exact value.
+        /// </summary>
+        [ThreadStatic]
+        internal static bool Exact;
+
         public static string getUnitText(double v, string unit) {
+            if (Exact) {
+                return v.ToString("R", CultureInfo.InvariantCulture) + " " + unit;
+            }
             double va = Math.Abs(v);
             if (va < 1e-15 || double.IsNaN(v) || double.IsInfinity(v)) {
                 return (va < 1e-15 ? "0" : v.ToString(CultureInfo.InvariantCulture)) + " " + unit;

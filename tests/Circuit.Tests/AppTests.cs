@@ -26,10 +26,10 @@ namespace Circuit.Tests
 			"r 300 100 300 300 0 1000\n" +
 			"s 300 300 100 300 0 1 false\n";
 
-		static string DumpFile ()
+		static string DumpFile (string more = "")
 		{
 			var path = Path.Combine (Path.GetTempPath (), "apptest-" + Guid.NewGuid ().ToString ("N") + ".txt");
-			File.WriteAllText (path, Dump);
+			File.WriteAllText (path, Dump + more);
 			return path;
 		}
 
@@ -49,10 +49,10 @@ namespace Circuit.Tests
 		{
 			public readonly App App = new App ();
 
-			public Launched ()
+			public Launched (string more = "")
 			{
 				var options = new NSDictionary ();
-				options [UIApplication.LaunchOptionsUrlKey] = NSUrl.FromFilename (DumpFile ());
+				options [UIApplication.LaunchOptionsUrlKey] = NSUrl.FromFilename (DumpFile (more));
 				App.FinishedLaunching (UIApplication.SharedApplication, options);
 				Run (0.3);
 			}
@@ -112,17 +112,7 @@ namespace Circuit.Tests
 			Assert.Equal (0.005, circuit.elmList.OfType<ResistorElm> ().First ().getCurrent () ?? 0, 6);
 
 			var canvas = app.CircuitView.Subviews.OfType<CircuitViewCanvas> ().First ();
-			var drawn = canvas.LastDrawing.Calls.SelectMany (c => c.Args).OfType<CrossGraphics.CGGraphics.DrawOp> ().ToList ();
-			foreach (var elm in circuit.elmList)
-				Assert.Contains (drawn, op => Touches (op.Coords, elm.X, elm.Y) || Touches (op.Coords, elm.X2, elm.Y2));
-		}
-
-		static bool Touches (float[] coords, int x, int y)
-		{
-			for (var i = 0; i + 1 < coords.Length; i += 2)
-				if (Math.Abs (coords [i] - x) < 1 && Math.Abs (coords [i + 1] - y) < 1)
-					return true;
-			return false;
+			Assert.All (circuit.elmList, e => Assert.True (DrawsAll (canvas.LastDrawing.ToString (), e)));
 		}
 
 		[Fact]
@@ -200,6 +190,24 @@ namespace Circuit.Tests
 			}
 		}
 
+		[Fact]
+		public void SecondScreenMirrorsTheCanvasAndAccelerationReachesTheCircuit ()
+		{
+			using (var a = new Launched ("A 400 100 464 100 0 2\n")) {
+				var screen = UIScreen.Connect (new SizeF (1024, 768));
+				Run (0.3);
+				var mirror = UIApplication.SharedApplication.Windows.Where (w => w.Screen == screen)
+					.SelectMany (w => w.Subviews.OfType<CircuitViewCanvas> ()).Single (c => c.Circuit == a.Circuit);
+				Assert.All (a.Circuit.elmList, e => Assert.True (DrawsAll (mirror.LastDrawing.ToString (), e)));
+				screen.Disconnect ();
+				Assert.Null (mirror.Superview);
+
+				var accel = a.Elm<AccelerometerElm> ();
+				UIAccelerometer.SharedAccelerometer.Report (0.25, 0, 0);
+				Assert.True (RunUntil (() => Math.Abs (accel.Volts [0] - 0.5) < 1e-6));
+			}
+		}
+
 		static DialogElement Row (Launched a, CircuitElm elm)
 		{
 			a.Tap (elm);
@@ -271,6 +279,51 @@ namespace Circuit.Tests
 					if (d.Sections [s].Cells [r] == e)
 						return NSIndexPath.FromRowSection (r, s);
 			return null;
+		}
+
+		static string Drawn (ExportedData d) => System.Text.Encoding.UTF8.GetString (((NSData)d.Value).ToArray ());
+
+		/// <summary>True when the drawing holds every shape the element draws.</summary>
+		static bool DrawsAll (string drawing, CircuitElm elm)
+		{
+			var g = new CrossGraphics.CGGraphics ();
+			elm.Draw (g);
+			return g.Operations.All (o => drawing.Contains (o.Kind + " " + string.Join (" ", o.Coords.Select (c => c.ToString (System.Globalization.CultureInfo.InvariantCulture)))));
+		}
+
+		[Fact]
+		public void ExportsPrintAndMailDrawTheCircuit ()
+		{
+			var sim = new CirSim ();
+			sim.ReadDump (Dump, false);
+			var pdf = new PdfExporter (sim, new ExportOptions ()).Export ();
+			Assert.Equal (("application/pdf", "pdf"), (pdf.MimeType, pdf.Extension));
+			Assert.All (sim.elmList, e => Assert.True (DrawsAll (Drawn (pdf), e)));
+			var png = new PngExporter (sim, new ExportOptions ()) { Scale = 2 }.Export ();
+			Assert.Equal (("image/png", "png"), (png.MimeType, png.Extension));
+			Assert.Contains ("ScaleCTM 4.6876 4.6876", Drawn (png));
+			Assert.All (sim.elmList, e => Assert.True (DrawsAll (Drawn (png), e)));
+
+			var cropped = Drawn (new PngExporter (sim, new ExportOptions { CropToCircuit = true }).Export ());
+			Assert.DoesNotContain ("TranslateCTM -0 -0", cropped);
+			Assert.Contains ("TranslateCTM -0 -0", Drawn (png));
+
+			var r = sim.elmList.OfType<ResistorElm> ().First ();
+			var alone = Drawn (new PngExporter (sim, new ExportOptions (), r).Export ());
+			Assert.True (DrawsAll (alone, r));
+			Assert.False (DrawsAll (alone, sim.elmList.OfType<VoltageElm> ().First ()));
+			Assert.DoesNotContain ("TranslateCTM -0 -0", alone);
+
+			UIGraphics.BeginImageContext (new SizeF (612, 792));
+			new CircuitPrintRenderer (sim, new ExportOptions ()).DrawPage (0, new RectangleF (36, 36, 540, 720));
+			var page = UIGraphics.GetCurrentContext ().ToString ();
+			UIGraphics.EndImageContext ();
+			Assert.Contains ("TranslateCTM 36 36", page);
+			Assert.All (sim.elmList, e => Assert.True (DrawsAll (page, e)));
+
+			var mail = new MonoTouch.MessageUI.MFMailComposeViewController ();
+			App.AddPartsListToMail (mail, sim);
+			Assert.Equal (3, mail.Attachments.Count ());
 		}
 
 		[Fact]

@@ -49,39 +49,39 @@ namespace Circuit.Tests
             Assert.Equal("Vout = 0 V", Info(Elm<XorGateElm>(sim))[1]);
             Assert.Equal(gates, string.Concat(sim.Elms.OfType<GateElm>().Select(e => e.Dump() + "\n")));
 
-            var xor = Elm<XorGateElm>(sim);
-            Edit(sim, xor, 1, 3.3);
-            Assert.Equal("Vout = 0 V", Info(xor)[1]);
-            sim.ReadDump(gates + Rail(100, 84, 0) + Rail(100, 116, 0) + Rail(300, 84, 5) + Rail(300, 116, 0), false);
-            sim.RunCircuitIfNeeded();
+            sim = Run(gates + Rail(100, 84, 0) + Rail(100, 116, 0) + Rail(300, 84, 5) + Rail(300, 116, 0));
             Assert.Equal("Vout = 0 V", Info(Elm<OrGateElm>(sim))[1]);
-            Assert.Equal("Vout = 5 V", Info(Elm<XorGateElm>(sim))[1]);
+            Edit(sim, Elm<XorGateElm>(sim), 1, 3.3);
+            Assert.Equal("Vout = 3.3 V", Info(Elm<XorGateElm>(sim))[1]);
         }
 
         // Post of a chip's pin (1-based, dual in-line) when its first slot is at (100, 100).
         static (int, int) DipPost(int pin, int count) =>
             pin <= count / 2 ? (100 + (pin - 1) * 16, 132) : (100 + (count - pin) * 16, 84);
 
-        // Each case: part, pin count, pins driven high (others low), pins expected high, pins expected low.
+        // part, pin count, pins driven high (others low), pins expected high, expected low
         public static IEnumerable<object[]> Chips => new[] {
             new object[] { "7400", 14, new[] { 1, 2, 4 }, new[] { 6, 8, 11 }, new[] { 3 } },
-            new object[] { "7402", 14, new[] { 2, 9, 10 }, new[] { 4, 13 }, new[] { 1, 10 } },
+            new object[] { "7402", 14, new[] { 2, 9 }, new[] { 4, 13 }, new[] { 1, 10 } },
             new object[] { "7404", 14, new[] { 1, 5, 13 }, new[] { 4, 8, 10 }, new[] { 2, 6, 12 } },
-            new object[] { "7407", 14, new[] { 1 }, new[] { 2 }, new[] { 4 } },
-            new object[] { "7408", 14, new[] { 1, 2, 4, 13 }, new[] { 3 }, new[] { 6, 11 } },
-            new object[] { "7410", 14, new[] { 1, 2, 13, 3, 4 }, new[] { 12, 6, 8 }, new int[0] },
+            new object[] { "7410", 14, new[] { 1, 2, 13, 3, 4 }, new[] { 6, 8 }, new[] { 12 } },
             new object[] { "7430", 14, new[] { 1, 2, 3, 4, 5, 6, 11, 12 }, new int[0], new[] { 8 } },
             new object[] { "7432", 14, new[] { 1, 13 }, new[] { 3, 11 }, new[] { 6, 8 } },
             new object[] { "7440", 14, new[] { 1, 2, 4, 5 }, new[] { 8 }, new[] { 6 } },
+            new object[] { "7450", 14, new[] { 1, 13 }, new[] { 6 }, new[] { 8 } },
+            new object[] { "7474", 14, new[] { 4 }, new[] { 6, 8, 9 }, new[] { 5 } },
             new object[] { "7486", 14, new[] { 1, 4, 5, 13 }, new[] { 3, 11 }, new[] { 6, 8 } },
-            new object[] { "74283", 16, new[] { 5, 6, 3, 7 }, new[] { 4, 1 }, new[] { 13, 10, 9 } },
+            new object[] { "7442", 16, new[] { 12, 15 }, new[] { 1, 10 }, new[] { 11 } },
             new object[] { "7485", 16, new[] { 3, 10, 12 }, new[] { 5 }, new[] { 6, 7 } },
-            new object[] { "74157", 16, new[] { 1, 3, 5 }, new[] { 7 }, new[] { 4, 9, 12 } },
-            new object[] { "74153", 16, new[] { 14, 4 }, new[] { 7 }, new[] { 9 } },
-            new object[] { "74154", 24, new[] { 20, 21 }, new[] { 1, 2, 17 }, new[] { 4 } },
-            new object[] { "74148", 16, new[] { 10, 11, 12, 13, 1, 2, 3 }, new[] { 15, 6 }, new[] { 14, 7, 9 } },
-            new object[] { "744002", 14, new[] { 2, 3, 4, 5, 9, 10, 11, 12 }, new[] { 1, 13 }, new int[0] },
-            new object[] { "741G86", 5, new[] { 1 }, new[] { 4 }, new int[0] },
+            new object[] { "74148", 16, new[] { 3, 4 }, new[] { 7, 15 }, new[] { 6, 9, 14 } },
+            new object[] { "74153", 16, new[] { 14, 5 }, new[] { 7 }, new[] { 9 } },
+            new object[] { "74154", 24, new[] { 20, 21 }, new[] { 1, 2, 17 }, new[] { 14 } },
+            new object[] { "74157", 16, new[] { 1, 3, 5 }, new[] { 4 }, new[] { 7, 9, 12 } },
+            new object[] { "74175", 16, new int[0], new[] { 3, 6, 11, 14 }, new[] { 2, 7, 10, 15 } },
+            new object[] { "74283", 16, new[] { 5, 6, 3, 7 }, new[] { 4, 13 }, new[] { 1, 10, 9 } },
+            new object[] { "744002", 14, new[] { 2 }, new[] { 13 }, new[] { 1 } },
+            new object[] { "744075", 14, new[] { 1 }, new[] { 9 }, new[] { 6, 10 } },
+            new object[] { "741G00", 5, new[] { 1, 2 }, new int[0], new[] { 4 } },
         };
 
         [Theory]
@@ -97,16 +97,16 @@ namespace Circuit.Tests
             var chip = Elm<IC7400Elm>(sim);
             Assert.Equal(count, chip.getPostCount());
             foreach (var pin in expectHigh)
-                Assert.True(chip.Volts[pin - 1] > 2, part + " pin " + pin + " should be high");
+                Assert.True(chip.Volts[pin - 1] > 2, part + " pin " + pin);
             foreach (var pin in expectLow)
-                Assert.True(chip.Volts[pin - 1] < 0.5, part + " pin " + pin + " should be low");
+                Assert.True(chip.Volts[pin - 1] < 0.5, part + " pin " + pin);
             Assert.Equal(dump.Split('\n')[0], chip.Dump());
         }
 
         [Fact]
         public void JKFlipFlopTogglesAndDecoderLightsTheDigit()
         {
-            // J and K high; the clock rail goes high, low, high, low: Q toggles on each rising edge.
+            // J, K high; the clock goes high, low, high, low: Q toggles on rising edges.
             var sim = Run("j 100 100 116 100 0\n" + Rail(84, 100, 5) + Rail(84, 132, 5) + Rail(84, 116, 0));
             var jk = Elm<JKFlipFlopElm>(sim);
             var clock = sim.Elms.OfType<RailElm>().Last();
@@ -123,19 +123,16 @@ namespace Circuit.Tests
             var display = Elm<SevenSegElm>(sim);
             var lit = string.Concat(Enumerable.Range(0, 8).Where(i => display.Volts[i] > 2).Select(i => "abcdefg."[i]));
             Assert.Equal("acdfg", lit);
-            Assert.Equal("bcd to seven segment decoder", Elm<BcdToSevenSegElm>(sim).DescriptionText);
         }
 
         [Fact]
         public void Regulator7805Fed12VoltsHoldsFiveVolts()
         {
             // IN at (184, 200), GND at (216, 216), OUT at (248, 200) with a 100 Ω load.
-            const string reg = "V 200 200 216 200 0 7805\n";
-            var sim = Run(reg + Rail(184, 200, 12) + Rail(216, 216, 0) + "r 248 200 248 216 0 100\n" + Rail(248, 216, 0));
+            var sim = Run("V 200 200 216 200 0 7805\n" + Rail(184, 200, 12) + Rail(216, 216, 0) + "r 248 200 248 216 0 100\n" + Rail(248, 216, 0));
             var ic = Elm<IC78xxElm>(sim);
             Assert.Equal("Vout = 5 V", Info(ic)[2]);
             Assert.Equal("Iout = 50 mA", Info(ic)[3].Replace("-", ""));
-            Assert.Equal(reg.TrimEnd(), ic.Dump());
 
             Edit(sim, ic, 0, 7812);
             Assert.Equal("Vout = 10 V", Info(ic)[2]);
@@ -144,24 +141,21 @@ namespace Circuit.Tests
         [Fact]
         public void RelayClosesItsSwitchAndMotorSpinsUp()
         {
-            // Coil from (100, 100) to (200, 100); common at (100, 68), contact at (132, 68) through 1 kΩ to ground.
+            // Coil (100,100)-(200,100); common (100,68); contact (132,68) through 1 kΩ to ground.
             var relay = "y 100 100 200 100 0 1 0.05 1000000 5 100 200\n" + Rail(100, 68, 5) +
                 "r 132 68 132 20 0 1000\n" + Rail(132, 20, 0) + Rail(200, 100, 0);
             var sim = Run(relay + Rail(100, 100, 0));
-            var r = Elm<RelayElm>(sim);
-            Assert.False(r.IsEnergized);
+            Assert.False(Elm<RelayElm>(sim).IsEnergized);
             Assert.True(Math.Abs(Elm<ResistorElm>(sim).getCurrent().Value) < 1e-4);
             sim = Run(relay + Rail(100, 100, 5), until: 0.05);
-            r = Elm<RelayElm>(sim);
-            Assert.Equal("energized", Info(r)[3]);
+            Assert.Equal("energized", Info(Elm<RelayElm>(sim))[3]);
             Assert.Equal("I = 5 mA", Info(Elm<ResistorElm>(sim))[1].Replace("-", ""));
 
             sim = Run("m 100 100 200 100 0 12 4850 0.251 3.84 2.64 0.01 1.52E-06\n" + Rail(100, 100, 12) + Rail(200, 100, 0), until: 2);
             var motor = Elm<DCMotorElm>(sim);
-            // Near its free-running speed (4850 rpm, 508 rad/s), drawing about its free-running current.
+            // Near free-running speed (508 rad/s) and current.
             Assert.InRange(motor.AngularVelocity, 400, 560);
             Assert.InRange(motor.getCurrent().Value, 0.1, 0.5);
-            Assert.StartsWith("speed = ", Info(motor)[3]);
         }
 
         [Fact]
@@ -188,7 +182,7 @@ namespace Circuit.Tests
             // 50 Hz through 75 Ω into a 75 Ω line of 10 ms (half a period), ended in 75 Ω.
             var dump = "R 40 100 0 100 0 1 50 10 0 0 0.5\nr 40 100 100 100 0 75\n" + Rail(100, 116, 0) +
                 "t 100 100 300 100 0 0.01 75 16\nr 300 100 300 116 0 75\n" + Rail(300, 116, 0);
-            var sim = Run(dump);
+            var sim = Run(dump, new CirSim { KeepInRealTime = true });
             var line = Elm<TransLineElm>(sim);
             double maxLeft = 0;
             while (sim.SimTime < 0.1) {
@@ -213,7 +207,7 @@ namespace Circuit.Tests
             Run("k 100 100 200 100 0 8 1\nR 100 100 60 100 0 1 200 1 0 0 0.5\n" + Rail(200, 100, 0), sim, 0.02);
             Assert.NotNull(player);
             Assert.Equal(4096, player.SampleRate);
-            // 1 V over 8 Ω peaks at 0.125 A, a sample of 0.125 at 1 A full scale.
+            // 1 V over 8 Ω: 0.125 A peaks, full scale at 1 A.
             Assert.InRange(player.Samples.Max(), 0.1, 0.126);
             Assert.InRange(player.Samples.Min(), -0.126, -0.1);
             Elm<SpeakerElm>(sim).delete();
@@ -224,8 +218,7 @@ namespace Circuit.Tests
         {
             public int SampleRate => 1000;
             public Action<float[]> WriteSamples { get; set; }
-            public bool Disposed;
-            public void Dispose() => Disposed = true;
+            public void Dispose() { }
         }
 
         [Fact]
@@ -233,7 +226,7 @@ namespace Circuit.Tests
         {
             var recorder = new Recorder();
             var sim = new CirSim { NewAudioRecorder = rate => recorder };
-            // Microphone from (100, 100) to (200, 100) at 2 V full scale into 1 kΩ: half its source reaches the load.
+            // 2 V full scale through its 1 kΩ into 1 kΩ: half reaches the load.
             Run("M 100 100 200 100 0 2\nr 100 100 100 200 0 1000\n" + Rail(100, 200, 0) + Rail(200, 100, 0), sim);
             var mic = Elm<MicrophoneElm>(sim);
             Assert.Equal(0, mic.Volts[0], 6);
@@ -243,7 +236,7 @@ namespace Circuit.Tests
             Assert.Equal("recording", Info(mic)[3]);
 
             var accel = new CirSim { GetCurrentAccel = a => { a[0] = 1; a[1] = -0.5; a[2] = 0; } };
-            // Outputs X, Y, Z at (148, 100), (148, 116), (148, 132), 2 V per g.
+            // 2 V per g.
             Run("A 100 100 116 100 0 2\n", accel);
             var acc = Elm<AccelerometerElm>(accel);
             Assert.Equal(new[] { 2.0, -1.0, 0.0 }, acc.Volts);

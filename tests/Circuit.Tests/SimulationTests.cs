@@ -123,6 +123,20 @@ namespace Circuit.Tests
         }
 
         [Fact]
+        public void EditListValuesChangeTheSimulation()
+        {
+            var sim = Run(Divider);
+            var lower = sim.elmList[2];
+            var ei = lower.EditInfoList.Single();
+            ei.Value = 3000;
+            lower.setEditValue(0, ei);
+            sim.MarkChanged();
+            sim.RunCircuitIfNeeded();
+            Assert.Equal("I = 2.5 mA", Info(lower)[1]);
+            Assert.Equal("Vd = 7.5 V", Info(lower)[2]);
+        }
+
+        [Fact]
         public void ProbeAcrossResistorReadsItsVoltage()
         {
             var sim = Run(Divider + "p 300 100 300 300 0\n");
@@ -145,6 +159,16 @@ namespace Circuit.Tests
             double t = sim.SimTime;
             sim.RunCircuitIfNeeded();
             Assert.Equal(t, sim.SimTime);
+
+            // With one source removed, the stop button's start runs the circuit again.
+            sim.elmList.RemoveAt(1);
+            sim.MarkChanged();
+            sim.analyzeFlag = true;
+            sim.setStopped(false);
+            sim.RunCircuitIfNeeded();
+            Assert.Null(sim.stopMessage);
+            Assert.True(sim.SimTime > t);
+            Assert.Equal(0.01, sim.elmList[1].getCurrent().Value, 6);
         }
 
         [Fact]
@@ -152,6 +176,25 @@ namespace Circuit.Tests
         {
             var sim = Run("v 100 300 100 100 0 0 40 10 0 0 0.5\nr 100 100 100 300 0 0\n");
             Assert.Equal("Singular matrix!", sim.stopMessage);
+        }
+
+        // A non-linear element that never settles.
+        class NeverConverges : CircuitElm
+        {
+            public override bool nonLinear() => true;
+            public override void doStep() => Circuit.converged = false;
+            protected override void draw(CrossGraphics.IGraphics g) => throw new NotSupportedException();
+        }
+
+        [Fact]
+        public void ElementThatNeverConvergesStopsTheSimulation()
+        {
+            var sim = new CirSim();
+            sim.ReadDump(Divider, false);
+            sim.AddElement(new NeverConverges());
+            sim.RunCircuitIfNeeded();
+            Assert.Equal("Convergence failed!", sim.stopMessage);
+            Assert.True(sim.HasError);
         }
 
         [Fact]

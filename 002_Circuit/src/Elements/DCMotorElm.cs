@@ -197,6 +197,14 @@ namespace Circuit.Elements
       arr[5] = "back emf = " + Utils.getVoltageText(_kphi * _angularVel);
     }
 
+    static readonly string[] _editNames = { "Nominal Voltage (V)", "Free-Running Speed (rpm)", "Free-Running Current (A)", "Stall Torque (oz-in)", "Stall Current (A)", "Inductance (H)", "Inertia (kg·m²)" };
+
+    public override EditInfo getEditInfo(int n)
+    {
+      double[] values = { _nomivalVoltage, _freeRunningRPM, _freeRunningCurrent, _stallTorqueOzIn, _stallCurrent, _inductance, _inertia };
+      return n < values.Length ? new EditInfo(_editNames[n], values[n]) : null;
+    }
+
     /// <summary>
     /// 0: nominal voltage, 1: free-running rpm, 2: free-running current, 3: stall torque (oz-in),
     /// 4: stall current, 5: inductance, 6: inertia; the model is worked out again after each.

@@ -108,6 +108,17 @@ namespace Circuit.Elements
 			arr[2] = "Iout = " + Utils.getCurrentText(current);
 		}
 
+		public override EditInfo getEditInfo(int n)
+		{
+			if (n == 0) {
+				return new EditInfo("Number of Inputs", inputCount) { IsIntegral = true };
+			}
+			if (n == 1) {
+				return new EditInfo("High Voltage (V)", highVoltage);
+			}
+			return n == 2 ? new EditInfo("Low Voltage (V)", lowVoltage) : null;
+		}
+
 		/// <summary>
 		/// 0: number of inputs (at least 1), 1: high voltage, 2: low voltage.
 		/// </summary>

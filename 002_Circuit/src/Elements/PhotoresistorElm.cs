@@ -144,6 +144,11 @@ namespace Circuit.Elements
             arr[4] = "R = " + GetUnitText(Resistance, Strings.Ohms);
         }
 
+        public override EditInfo getEditInfo(int n)
+        {
+            return n == 1 ? new EditInfo("Light Level (lux)", CalcValue()) : base.getEditInfo(n);
+        }
+
         /// <summary>
         /// Field 0 sets the resistance and field 1 the light level (through the point-length check).
         /// </summary>

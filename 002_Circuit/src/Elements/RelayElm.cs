@@ -141,6 +141,14 @@ namespace Circuit.Elements
       arr[4] = "R on = " + Utils.getUnitText(_onResistance, CircuitElm.ohmString);
     }
 
+    static readonly string[] _editNames = { "Nominal Voltage (V)", "Coil Resistance (ohms)", "Coil Inductance (mH)", "On Resistance (ohms)", "Off Resistance (ohms)" };
+
+    public override EditInfo getEditInfo(int n)
+    {
+      double[] values = { _nominalVoltage, _coilResistance, _coilInductance, _onResistance, _offResistance };
+      return n < values.Length ? new EditInfo(_editNames[n], values[n]) : null;
+    }
+
     /// <summary>
     /// 0: nominal voltage, 1: coil resistance, 2: coil inductance (mH), 3: on resistance (at least
     /// MinimumResistance), 4: off resistance.

@@ -112,6 +112,11 @@ namespace Circuit.Elements
             arr[4] = "Temperature = " + (_t - 273.15).ToString(CultureInfo.InvariantCulture) + " degrees C";
         }
 
+        public override EditInfo getEditInfo(int n)
+        {
+            return n == 1 ? new EditInfo("Temperature (K)", CalcValue()) : base.getEditInfo(n);
+        }
+
         public override void setEditValue(int n, EditInfo ei)
         {
             if (n == 0) Resistance = ei.Value;

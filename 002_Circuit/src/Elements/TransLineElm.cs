@@ -108,8 +108,8 @@ namespace Circuit.Elements
                 voltageR = new double[lenSteps];
                 ptr = 0;
             }
-            sim.stampVoltageSource(nodes[4], nodes[1], voltSource1);
-            sim.stampVoltageSource(nodes[5], nodes[3], voltSource2);
+            sim.stampVoltageSource(nodes[1], nodes[4], voltSource1);
+            sim.stampVoltageSource(nodes[3], nodes[5], voltSource2);
             sim.stampResistor(nodes[0], nodes[4], imped);
             sim.stampResistor(nodes[2], nodes[5], imped);
         }
@@ -132,8 +132,8 @@ namespace Circuit.Elements
         /// </summary>
         public override void doStep()
         {
-            sim.UpdateVoltageSource(nodes[4], nodes[1], voltSource1, voltageR[ptr]);
-            sim.UpdateVoltageSource(nodes[5], nodes[3], voltSource2, voltageL[ptr]);
+            sim.UpdateVoltageSource(nodes[1], nodes[4], voltSource1, voltageR[ptr]);
+            sim.UpdateVoltageSource(nodes[3], nodes[5], voltSource2, voltageL[ptr]);
         }
 
         public override void calculateCurrent()
@@ -178,6 +178,13 @@ namespace Circuit.Elements
             arr[4] = "V2 = " + Utils.getVoltageText(volts[2] - volts[3]);
             arr[5] = "I1 = " + Utils.getCurrentText(current1);
             arr[6] = "I2 = " + Utils.getCurrentText(current2);
+        }
+
+        public override EditInfo getEditInfo(int n)
+        {
+            if (n == 0)
+                return new EditInfo("Delay (s)", delay);
+            return n == 1 ? new EditInfo("Impedance (ohms)", imped) : null;
         }
 
         /// <summary>
