@@ -1,5 +1,7 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
+using CircuitLib.Audio;
 
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
@@ -26,6 +28,12 @@ namespace Circuit.Touch
 		public CircuitFile File { get; private set; }
 
 		UIView _statusBarOverlay;
+
+		/// <summary>
+		/// The players the circuit's speakers play through, and the microphones it records from.
+		/// </summary>
+		public readonly List<AudioPlayer> AudioPlayers = new List<AudioPlayer> ();
+		public readonly List<Microphone> Microphones = new List<Microphone> ();
 
 		/// <summary>
 		/// Opens the circuit the app was handed (a dump file, as iOS hands a document to an app), or a new one,
@@ -58,6 +66,19 @@ namespace Circuit.Touch
 			Repo.Add (File);
 			circuit.Repository = new CircuitRepo (Repo, File);
 			circuit.GetCurrentAccel = GetCurrentAccel;
+			circuit.NewAudioPlayer = rate => {
+				var p = new AudioPlayer (rate);
+				lock (AudioPlayers)
+					AudioPlayers.Add (p);
+				return p;
+			};
+			circuit.NewAudioRecorder = rate => {
+				EnableMicrophone ();
+				var m = new Microphone (rate);
+				lock (Microphones)
+					Microphones.Add (m);
+				return m;
+			};
 			DefaultCircuit = circuit;
 
 			Window = new UIWindow (UIScreen.MainScreen.Bounds);
@@ -96,6 +117,32 @@ namespace Circuit.Touch
 				_statusBarOverlay.RemoveFromSuperview ();
 				_statusBarOverlay = null;
 			}
+		}
+	}
+
+	/// <summary>
+	/// The device's microphone: the samples it hears (supplied by the caller, -1..1) go to whoever records.
+	/// </summary>
+	public class Microphone : IAudioRecorder
+	{
+		public Microphone (int sampleRate)
+		{
+			SampleRate = sampleRate;
+		}
+
+		public int SampleRate { get; private set; }
+		public Action<float[]> WriteSamples { get; set; }
+
+		public void Hear (float[] samples)
+		{
+			var w = WriteSamples;
+			if (w != null)
+				w (samples);
+		}
+
+		public void Dispose ()
+		{
+			WriteSamples = null;
 		}
 	}
 }

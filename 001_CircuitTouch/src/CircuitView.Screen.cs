@@ -99,9 +99,12 @@ namespace Circuit.Touch {
 		{
 			if (_joined != Circuit) {
 				_joined = Circuit;
+				_addView.Circuit = Circuit;
+				_addView.DropPoint = new PointF (Frame.Width / 2 / _canvas.ViewScale, Frame.Height / 2 / _canvas.ViewScale);
 				// The circuit reports from its updater thread; the views change on the main thread.
 				Circuit.Analyzed += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitAnalyzed (sender, e));
 				Circuit.Error += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitError (sender, e));
+				Circuit.ElementEditRequested += elm => BeginInvokeOnMainThread (() => ShowElementEditor (elm));
 				SetupExternalScreens ();
 			}
 			if (_updater == null)

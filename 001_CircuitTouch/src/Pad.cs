@@ -159,8 +159,11 @@ namespace Circuit.Touch
 
 		public override void Draw (RectangleF rect)
 		{
-			var g = new CGGraphics { Context = UIGraphics.GetCurrentContext () };
-			Scope.Draw (g);
+			// The scope draws at its place on the canvas, so the view's origin is moved there.
+			var c = UIGraphics.GetCurrentContext ();
+			c.TranslateCTM (-Scope.Position.X, -Scope.Position.Y);
+			Scope.Size = Bounds.Size;
+			Scope.Draw (new CGGraphics { Context = c });
 		}
 	}
 

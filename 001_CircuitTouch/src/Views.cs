@@ -9,13 +9,59 @@ using MonoTouch.UIKit;
 namespace Circuit.Touch
 {
 	/// <summary>
-	/// The palette the Add item shows beside the canvas.
+	/// The palette the Add item shows beside the canvas: a button for each element of the chosen category; a tap adds
+	/// one to the circuit.
 	/// </summary>
 	public class AddElementView : UIView
 	{
+		public AddElementView ()
+		{
+			Frame = new RectangleF (0, 0, AddElementViewModel.MinWidth, 44);
+			BackgroundColor = UIColor.White;
+		}
+
+		public CirSim Circuit { get; set; }
+		public AddElementViewModel ViewModel { get; private set; }
+
+		/// <summary>
+		/// Where an added element is put, in canvas units.
+		/// </summary>
+		public PointF DropPoint { get; set; }
+
 		public void Show ()
 		{
+			if (ViewModel == null)
+				ViewModel = new AddElementViewModel (Theme.Current);
+			foreach (var v in Subviews)
+				v.RemoveFromSuperview ();
+			var y = 0f;
+			foreach (var le in ViewModel.Elements) {
+				var b = UIButton.FromType (UIButtonType.System);
+				b.SetTitle (le.Name, UIControlState.Normal);
+				b.Frame = new RectangleF (0, y, Frame.Width, 44);
+				var template = le.Element;
+				b.TouchUpInside += (sender, e) => Add (template);
+				AddSubview (b);
+				y += 44;
+			}
+			Frame = new RectangleF (Frame.X, Frame.Y, Frame.Width, y);
 			Hidden = false;
+		}
+
+		/// <summary>
+		/// A copy of the template, read from its dump, joins the circuit at the drop point.
+		/// </summary>
+		void Add (CircuitElm template)
+		{
+			int x = (int)DropPoint.X, y = (int)DropPoint.Y;
+			template.X2 = x + template.X2 - template.X;
+			template.Y2 = y + template.Y2 - template.Y;
+			if (template.X2 == x && template.Y2 == y)
+				template.X2 = x + 64;
+			template.X = x;
+			template.Y = y;
+			Circuit.ReadDump (template.Dump (), true, false);
+			Circuit.MarkChanged ();
 		}
 
 		public void Hide ()

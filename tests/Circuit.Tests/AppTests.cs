@@ -149,6 +149,13 @@ namespace Circuit.Tests
 				Assert.Single (a.Circuit.Scopes);
 				Assert.Contains (a.Canvas.Subviews.OfType<ScopeView> ().Single ().Pad, a.View.Pads);
 
+				// Add shows the palette; a tap on a part adds one.
+				a.Item ("Add").Tap ();
+				var palette = a.View.Subviews.OfType<AddElementView> ().Single ();
+				Assert.False (palette.Hidden);
+				palette.Subviews.OfType<UIButton> ().First (b => b.Title (UIControlState.Normal) == "Resistor").SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				Assert.Equal (3, a.Circuit.elmList.OfType<ResistorElm> ().Count ());
+
 				// Wire enters wiring; tapping it again leaves it.
 				var wiring = a.View.Subviews.OfType<WiringView> ().Single ();
 				a.Item ("Wire").Tap ();
@@ -191,9 +198,12 @@ namespace Circuit.Tests
 		}
 
 		[Fact]
-		public void SecondScreenMirrorsTheCanvasAndAccelerationReachesTheCircuit ()
+		public void SecondScreenMirrorsTheCanvasAndTheDevicesReachTheCircuit ()
 		{
-			using (var a = new Launched ("A 400 100 464 100 0 2\n")) {
+			// A microphone driving a speaker, grounded by 0 V rails.
+			var devices = "A 400 100 464 100 0 2\nM 500 100 600 100 0 2\nk 500 100 500 200 0 8 1\n" +
+				"R 500 200 492 160 0 0 40 0 0 0 0.5\nR 600 100 592 60 0 0 40 0 0 0 0.5\n";
+			using (var a = new Launched (devices)) {
 				var screen = UIScreen.Connect (new SizeF (1024, 768));
 				Run (0.3);
 				var mirror = UIApplication.SharedApplication.Windows.Where (w => w.Screen == screen)
@@ -205,6 +215,13 @@ namespace Circuit.Tests
 				var accel = a.Elm<AccelerometerElm> ();
 				UIAccelerometer.SharedAccelerometer.Report (0.25, 0, 0);
 				Assert.True (RunUntil (() => Math.Abs (accel.Volts [0] - 0.5) < 1e-6));
+
+				Assert.True (RunUntil (() => a.App.Microphones.Count == 1 && a.App.AudioPlayers.Count == 1));
+				var played = a.App.AudioPlayers [0].Samples; // written by the updater thread: read by index
+				Func<bool> loud = () => Enumerable.Range (0, played.Count).Any (i => played [i] > 1e-4);
+				Assert.False (loud ());
+				a.App.Microphones [0].Hear (Enumerable.Repeat (0.5f, 100000).ToArray ());
+				Assert.True (RunUntil (loud));
 			}
 		}
 

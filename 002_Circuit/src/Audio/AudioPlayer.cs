@@ -1,3 +1,4 @@
+using System.Collections;
 using System.Collections.Generic;
 
 namespace CircuitLib.Audio
@@ -13,6 +14,7 @@ namespace CircuitLib.Audio
 		public AudioPlayer(int sampleRate)
 		{
 			SampleRate = sampleRate;
+			Samples = new SampleView(_samples);
 		}
 
 		public int SampleRate { get; private set; }
@@ -22,18 +24,49 @@ namespace CircuitLib.Audio
 		/// </summary>
 		public bool IsCleanedUp { get; private set; }
 
-		public IReadOnlyList<float> Samples => _samples;
+		/// <summary>
+		/// The samples written so far, growing while the simulation (on its own thread) writes more.
+		/// </summary>
+		public IReadOnlyList<float> Samples { get; private set; }
 
 		public void WriteSample(float sample)
 		{
-			if (!IsCleanedUp) {
-				_samples.Add(sample);
+			lock (_samples) {
+				if (!IsCleanedUp) {
+					_samples.Add(sample);
+				}
 			}
 		}
 
 		public void CleanUp()
 		{
 			IsCleanedUp = true;
+		}
+
+		/// <summary>
+		/// Reads the samples under the writer's lock; enumerating reads a copy.
+		/// </summary>
+		class SampleView : IReadOnlyList<float>
+		{
+			readonly List<float> _list;
+
+			public SampleView(List<float> list)
+			{
+				_list = list;
+			}
+
+			public float this[int index] { get { lock (_list) { return _list[index]; } } }
+
+			public int Count { get { lock (_list) { return _list.Count; } } }
+
+			public IEnumerator<float> GetEnumerator()
+			{
+				lock (_list) {
+					return new List<float>(_list).GetEnumerator();
+				}
+			}
+
+			IEnumerator IEnumerable.GetEnumerator() => GetEnumerator();
 		}
 	}
 }

@@ -212,7 +212,7 @@ namespace Circuit.Elements
 			for (int i = 0; i != pins.Length && a != arr.Length; i++) {
 				var p = pins[i];
 				if (p.Input || p.Output) {
-					arr[a++] = p.Text + " = " + (p.Value ? "H" : "L");
+					arr[a++] = p.Text + (p.LineOver ? "'" : "") + " = " + (p.Value ? "H" : "L");
 				}
 			}
 		}

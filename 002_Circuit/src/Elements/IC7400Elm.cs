@@ -2,7 +2,6 @@ using System;
 using System.Collections.Generic;
 using System.Globalization;
 using System.Linq;
-using System.Text.RegularExpressions;
 using Circuit.Editors;
 using CrossGraphics;
 using CrossPlatformLibrary.Interface;
@@ -18,8 +17,8 @@ namespace Circuit.Elements
         private IC _ic;
         /// <summary>
         /// Maps a part-number string to the IC subclass to create. Several keys share one type, for
-        /// example "7404" and "744004" both create IC7404, and "7442" and "7442.2" both create
-        /// IC7442.
+        /// example "741G00" and "7400" both create IC7400, and "7442", "7442.2" and "744002" all
+        /// create IC744002.
         /// </summary>
         private static Dictionary<string, Type> _icTypes;
         private int _numVoltSources;
@@ -53,14 +52,14 @@ namespace Circuit.Elements
                 { "7410", typeof(IC7410) }, { "7414", typeof(IC7414) }, { "7416", typeof(IC7416) },
                 { "7417", typeof(IC7417) }, { "7430", typeof(IC7430) }, { "7432", typeof(IC7432) },
                 { "7437", typeof(IC7437) }, { "7438", typeof(IC7438) }, { "7440", typeof(IC7440) },
-                { "7442", typeof(IC7442) }, { "7442.2", typeof(IC7442) }, { "7450", typeof(IC7450) },
+                { "7442", typeof(IC744002) }, { "7442.2", typeof(IC744002) }, { "7450", typeof(IC7450) },
                 { "7474", typeof(IC7474) }, { "7485", typeof(IC7485) }, { "7486", typeof(IC7486) },
                 { "7493", typeof(IC7493) }, { "74148", typeof(IC74148) }, { "74153", typeof(IC74153) },
                 { "74154", typeof(IC74154) }, { "74157", typeof(IC74157) }, { "74163", typeof(IC74163) },
                 { "74164", typeof(IC74164) }, { "74166", typeof(IC74166) }, { "74175", typeof(IC74175) },
                 { "74283", typeof(IC74283) }, { "74393", typeof(IC74393) }, { "74595", typeof(IC74595) },
-                { "74832", typeof(IC74832) }, { "741G00", typeof(IC741G00) }, { "741G02", typeof(IC741G02) },
-                { "741G04", typeof(IC741G04) }, { "741G32", typeof(IC741G32) }, { "741G86", typeof(IC741G86) },
+                { "74832", typeof(IC74832) }, { "741G00", typeof(IC7400) }, { "741G02", typeof(IC741G02) },
+                { "741G04", typeof(IC7404) }, { "741G32", typeof(IC741G32) }, { "741G86", typeof(IC741G86) },
                 { "744002", typeof(IC744002) }, { "744004", typeof(IC7404) }, { "744074", typeof(IC7474) },
                 { "744075", typeof(IC744075) },
             };
@@ -105,7 +104,7 @@ namespace Circuit.Elements
 
         protected override void CreatePins()
         {
-            _ic.SetupPins(_pins);
+            _ic?.SetupPins(_pins);
         }
 
         public override void doStep()
@@ -115,7 +114,7 @@ namespace Circuit.Elements
 
         protected override void execute()
         {
-            _ic.Execute(_pins);
+            _ic?.Execute(_pins);
         }
 
         protected override string ChipLabel
@@ -161,7 +160,7 @@ namespace Circuit.Elements
 
         public override EditInfo getEditInfo(int n)
         {
-            return n == 0 ? new EditInfo("Part Number", _ic == null ? 7400 : double.Parse(Regex.Replace(_name, "[^0-9].*$", ""), CultureInfo.InvariantCulture)) { IsIntegral = true } : null;
+            return n == 0 ? new EditInfo("Part Number", _ic == null ? 7400 : double.Parse(new string(_name.TakeWhile(char.IsDigit).ToArray()), CultureInfo.InvariantCulture)) { IsIntegral = true } : null;
         }
 
         /// <summary>
@@ -240,24 +239,24 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[2].Output = pins[5].Output = pins[7].Output = pins[10].Output = true;
-                pins[0].Input = pins[1].Input = pins[3].Input = pins[4].Input = true;
-                pins[8].Input = pins[9].Input = pins[11].Input = pins[12].Input = true;
-                // Pin 7 is ground and pin 14 the supply; neither is a logic input.
+                pins[3].Output = pins[10].Output = pins[8].Output = pins[1].Output = true;
+                pins[7].Input = pins[2].Input = pins[13].Input = pins[0].Input = true;
+                pins[4].Input = pins[5].Input = pins[11].Input = pins[12].Input = true;
+                // Pin 6 is marked as power and held high, and pin 9 as power held low; neither is
+                // read as an input.
                 pins[6].IsPower = true;
-                pins[6].Value = false;
-                pins[13].IsPower = true;
-                pins[13].Value = true;
+                pins[6].Value = true;
+                pins[9].IsPower = true;
+                pins[9].Value = false;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[2].Value = pins[0].Value || pins[1].Value;
-                pins[5].Value = pins[3].Value || pins[4].Value;
-                pins[7].Value = pins[8].Value || pins[9].Value;
-                pins[10].Value = pins[11].Value || pins[12].Value;
+                pins[3].Value = pins[2].Value || pins[4].Value;
+                pins[10].Value = pins[7].Value || pins[11].Value;
+                pins[8].Value = pins[12].Value || pins[13].Value;
+                pins[1].Value = pins[0].Value || pins[5].Value;
             }
-
         }
 
         private class IC7400 : IC
@@ -271,19 +270,18 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[2].Output = pins[5].Output = pins[7].Output = pins[10].Output = true;
+                pins[2].Output = pins[5].Output = pins[8].Output = pins[11].Output = true;
                 pins[1].Input = pins[0].Input = pins[4].Input = pins[3].Input = true;
-                pins[8].Input = pins[9].Input = pins[11].Input = pins[12].Input = true;
+                pins[9].Input = pins[10].Input = pins[12].Input = pins[13].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
                 pins[2].Value = !(pins[0].Value && pins[1].Value);
                 pins[5].Value = !(pins[3].Value && pins[4].Value);
-                pins[7].Value = !(pins[8].Value && pins[9].Value);
-                pins[10].Value = !(pins[11].Value && pins[12].Value);
+                pins[8].Value = !(pins[9].Value && pins[10].Value);
+                pins[11].Value = !(pins[12].Value && pins[13].Value);
             }
-
         }
 
         private class IC7410 : IC
@@ -297,24 +295,23 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[11].Output = pins[5].Output = pins[7].Output = true;
-                pins[0].Input = pins[1].Input = pins[12].Input = true;
-                pins[2].Input = pins[3].Input = pins[4].Input = true;
-                pins[8].Input = pins[9].Input = pins[10].Input = true;
+                pins[12].Output = pins[6].Output = pins[8].Output = true;
+                pins[0].Input = pins[1].Input = pins[10].Input = true;
+                pins[3].Input = pins[13].Input = pins[11].Input = true;
+                pins[2].Input = pins[4].Input = pins[5].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[11].Value = !(pins[0].Value && pins[1].Value && pins[12].Value);
-                pins[5].Value = !(pins[2].Value && pins[3].Value && pins[4].Value);
-                pins[7].Value = !(pins[8].Value && pins[9].Value && pins[10].Value);
+                pins[12].Value = !(pins[0].Value && pins[1].Value && pins[10].Value);
+                pins[6].Value = !(pins[3].Value && pins[13].Value && pins[11].Value);
+                pins[8].Value = !(pins[2].Value && pins[4].Value && pins[5].Value);
             }
-
         }
 
         private class IC744075 : IC
         {
-            public override string Description { get { return "triple 3-input OR gates"; } }
+            public override string Description { get { return "4 input OR gate"; } }
             public override string DataSheet
             {
                 get { return "ic744075.pdf"; }
@@ -323,19 +320,14 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[8].Output = pins[5].Output = pins[9].Output = true;
-                pins[0].Input = pins[1].Input = pins[7].Input = true;
-                pins[2].Input = pins[3].Input = pins[4].Input = true;
-                pins[10].Input = pins[11].Input = pins[12].Input = true;
+                pins[5].Output = pins[9].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[8].Value = pins[0].Value || pins[1].Value || pins[7].Value;
-                pins[5].Value = pins[2].Value || pins[3].Value || pins[4].Value;
-                pins[9].Value = pins[10].Value || pins[11].Value || pins[12].Value;
+                pins[5].Value = pins[0].Value || pins[1].Value || pins[2].Value || pins[3].Value;
+                pins[9].Value = pins[4].Value || pins[8].Value || pins[10].Value || pins[13].Value;
             }
-
         }
 
         private class IC741G32 : IC
@@ -350,15 +342,14 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[3].Output = true;
+                pins[2].Output = true;
                 pins[0].Input = pins[1].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[3].Value = pins[0].Value || pins[1].Value;
+                pins[2].Value = pins[0].Value || pins[1].Value;
             }
-
         }
 
         private class IC74832 : IC
@@ -389,21 +380,18 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[7].Output = pins[5].Output = true;
-                pins[0].Input = pins[12].Input = pins[8].Input = pins[9].Input = true;
-                pins[1].Input = pins[2].Input = pins[3].Input = pins[4].Input = true;
+                pins[1].Output = pins[7].Output = true;
+                pins[9].Input = pins[0].Input = pins[8].Input = pins[13].Input = true;
+                pins[10].Input = pins[11].Input = pins[4].Input = pins[5].Input = true;
                 pins[6].IsPower = true;
-                pins[6].Value = false;
-                pins[13].IsPower = true;
-                pins[13].Value = true;
+                pins[6].Value = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[7].Value = !((pins[0].Value && pins[12].Value) || (pins[8].Value && pins[9].Value));
-                pins[5].Value = !((pins[1].Value && pins[2].Value) || (pins[3].Value && pins[4].Value));
+                pins[1].Value = !((pins[9].Value && pins[0].Value) || (pins[8].Value && pins[13].Value));
+                pins[7].Value = !((pins[10].Value && pins[11].Value) || (pins[5].Value && pins[4].Value));
             }
-
         }
 
         /// <summary>
@@ -424,31 +412,36 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[4].Output = true;
                 pins[5].Output = true;
-                pins[7].Output = true;
+                pins[9].Output = true;
+                pins[6].Output = true;
                 pins[8].Output = true;
+                pins[4].Input = true;
                 pins[0].Input = true;
-                pins[1].Input = true;
-                pins[2].Input = true;
-                pins[3].Input = true;
-                pins[9].Input = true;
-                pins[10].Input = true;
-                pins[11].Input = true;
                 pins[12].Input = true;
+                pins[2].Input = true;
+                pins[1].Input = true;
+                pins[3].Input = true;
+                pins[11].Input = true;
+                pins[13].Input = true;
             }
 
             /// <summary>
-            /// Preset and clear are active low and act at once: a low preset sets Q, a low clear
-            /// clears it (both low drive Q and QN high). Otherwise a rising clock edge copies D to Q
-            /// and its inverse to QN, and between edges both outputs keep their values.
+            /// Preset (active low) has the highest priority and sets Q, then clear (active low) clears
+            /// it, then a rising clock edge copies D to Q and its inverse to QN. When none of these apply, both outputs keep their
+            /// values.
             /// </summary>
             private static void ExecuteDFlipFlop(int pr, int clr, int d, int q, int qn, bool lclk, bool clk, Pin[] pins)
             {
-                if (!pins[pr].Value || !pins[clr].Value)
+                if (!pins[pr].Value)
                 {
-                    pins[q].Value = !pins[pr].Value;
-                    pins[qn].Value = !pins[clr].Value;
+                    pins[q].Value = true;
+                    pins[qn].Value = false;
+                }
+                else if (!pins[clr].Value)
+                {
+                    pins[q].Value = false;
+                    pins[qn].Value = true;
                 }
                 else if (!lclk && clk)
                 {
@@ -459,15 +452,14 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                ExecuteDFlipFlop(3, 0, 1, 4, 5, _lastClk1, pins[2].Value, pins);
-                ExecuteDFlipFlop(9, 12, 11, 8, 7, _lastClk2, pins[10].Value, pins);
+                ExecuteDFlipFlop(1, 3, 0, 6, 8, _lastClk1, pins[2].Value, pins);
+                ExecuteDFlipFlop(4, 13, 12, 9, 5, _lastClk2, pins[11].Value, pins);
 
                 // The clock levels are saved only after both flip-flops have run, so this step
                 // sees the level from the previous step.
                 _lastClk1 = pins[2].Value;
-                _lastClk2 = pins[10].Value;
+                _lastClk2 = pins[11].Value;
             }
-
         }
 
         private class IC7404 : IC
@@ -481,20 +473,19 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[1].Output = pins[3].Output = pins[5].Output = pins[7].Output = pins[9].Output = pins[11].Output = true;
+                pins[1].Output = pins[3].Output = pins[5].Output = pins[9].Output = pins[11].Output = pins[13].Output = true;
                 pins[0].Input = pins[2].Input = pins[4].Input = pins[8].Input = pins[10].Input = pins[12].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[11].Value = !pins[12].Value;
-                pins[9].Value = !pins[10].Value;
-                pins[7].Value = !pins[8].Value;
+                pins[13].Value = !pins[12].Value;
+                pins[11].Value = !pins[10].Value;
+                pins[9].Value = !pins[8].Value;
                 pins[5].Value = !pins[4].Value;
                 pins[3].Value = !pins[2].Value;
                 pins[1].Value = !pins[0].Value;
             }
-
         }
 
         /// <summary>
@@ -515,7 +506,7 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[1].Output = pins[3].Output = pins[5].Output = pins[7].Output = pins[9].Output = pins[11].Output = true;
+                pins[1].Output = pins[3].Output = pins[5].Output = pins[9].Output = pins[11].Output = pins[13].Output = true;
                 pins[0].Input = pins[2].Input = pins[4].Input = pins[8].Input = pins[10].Input = pins[12].Input = true;
             }
 
@@ -543,14 +534,13 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                ExecuteScmittInverter(12, 11, pins);
-                ExecuteScmittInverter(10, 9, pins);
-                ExecuteScmittInverter(8, 7, pins);
+                ExecuteScmittInverter(12, 13, pins);
+                ExecuteScmittInverter(10, 11, pins);
+                ExecuteScmittInverter(8, 9, pins);
                 ExecuteScmittInverter(4, 5, pins);
                 ExecuteScmittInverter(2, 3, pins);
                 ExecuteScmittInverter(0, 1, pins);
             }
-
         }
 
         /// <summary>
@@ -621,15 +611,14 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[3].Output = true;
-                pins[0].Input = pins[1].Input = true;
+                pins[4].Output = true;
+                pins[3].Input = pins[1].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[3].Value = (pins[0].Value && !pins[1].Value) || (!pins[0].Value && pins[1].Value);
+                pins[4].Value = (pins[3].Value && !pins[1].Value) || (!pins[3].Value && pins[1].Value);
             }
-
         }
 
         private class IC7440 : IC
@@ -643,19 +632,23 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Input = pins[1].Input = pins[3].Input = pins[4].Input = true;
-                pins[8].Input = pins[9].Input = pins[11].Input = pins[12].Input = true;
+                pins[0].Input = true;
+                pins[1].Input = pins[6].Input = true;
+                pins[2].Input = pins[5].Input = true;
+                pins[3].Input = pins[4].Input = true;
+                pins[8].Input = true;
+                pins[12].Input = true;
+                pins[11].Input = pins[10].Input = true;
                 pins[13].IsPower = true;
-                pins[5].Output = pins[7].Output = true;
+                pins[7].Output = pins[9].Output = true;
                 pins[13].Value = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[5].Value = !(pins[0].Value && pins[1].Value && pins[3].Value && pins[4].Value);
-                pins[7].Value = !(pins[8].Value && pins[9].Value && pins[11].Value && pins[12].Value);
+                pins[9].Value = !(pins[8].Value && pins[12].Value && pins[11].Value && pins[10].Value);
+                pins[7].Value = !(pins[6].Value && pins[5].Value && pins[4].Value && pins[3].Value);
             }
-
         }
 
         private class IC7485 : IC
@@ -669,35 +662,38 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                // A3..A0 on pins 15, 13, 12, 10 and B3..B0 on pins 1, 14, 11, 9; cascade inputs
-                // A<B, A=B, A>B on pins 2, 3, 4; outputs A>B, A=B, A<B on pins 5, 6, 7.
-                pins[14].Input = pins[12].Input = pins[11].Input = pins[9].Input = true;
-                pins[0].Input = pins[13].Input = pins[10].Input = pins[8].Input = true;
-                pins[1].Input = pins[2].Input = pins[3].Input = true;
-                pins[4].Output = pins[5].Output = pins[6].Output = true;
+                pins[3].Input = pins[2].Input = true;
+                pins[6].Input = pins[7].Input = pins[9].Input = pins[10].Input = true;
+                pins[13].Input = pins[14].Input = pins[15].Input = pins[0].Input = true;
+                pins[11].Input = true;
+                pins[4].Output = pins[1].Output = pins[12].Output = true;
+                pins[5].Input = true;
+                pins[4].Value = true;
+                pins[11].Value = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                int a = (pins[14].Value ? 8 : 0) | (pins[12].Value ? 4 : 0) | (pins[11].Value ? 2 : 0) | (pins[9].Value ? 1 : 0);
-                int b = (pins[0].Value ? 8 : 0) | (pins[13].Value ? 4 : 0) | (pins[10].Value ? 2 : 0) | (pins[8].Value ? 1 : 0);
-                bool agtb = a > b;
-                bool altb = a < b;
-                bool aeqb = false;
-                // Equal words pass the cascade inputs on: A=B in wins; otherwise each output is high
-                // unless the opposite cascade input is (so both low in give both high out).
-                if (a == b)
+                // The three results start from the cascade inputs on pins 2, 3 and 5, which
+                // decide only when the two words are equal.
+                bool agtb = pins[2].Value;
+                bool altb = pins[3].Value;
+                bool aeqb = pins[5].Value;
+                int a = (pins[10].Value ? 8 : 0) | (pins[9].Value ? 4 : 0) | (pins[7].Value ? 2 : 0) | (pins[6].Value ? 1 : 0);
+                int b = (pins[15].Value ? 8 : 0) | (pins[14].Value ? 4 : 0) | (pins[13].Value ? 2 : 0) | (pins[0].Value ? 1 : 0);
+                if (a != b)
                 {
-                    aeqb = pins[2].Value;
-                    agtb = !aeqb && !pins[1].Value;
-                    altb = !aeqb && !pins[3].Value;
+                    agtb = a > b;
+                    altb = a < b;
+                    aeqb = false;
                 }
 
-                pins[4].Value = agtb;
-                pins[5].Value = aeqb;
-                pins[6].Value = altb;
+                // Pin 11 gates all three results, so when it is low, pins 4, 1 and 12 all go low.
+                // SetupPins starts pin 11 high.
+                pins[4].Value = aeqb && pins[11].Value;
+                pins[1].Value = agtb && pins[11].Value;
+                pins[12].Value = altb && pins[11].Value;
             }
-
         }
 
         /// <summary>
@@ -747,41 +743,43 @@ namespace Circuit.Elements
                 _b = new JK();
                 _c = new JK();
                 _d = new JK();
-                // Clock A on pin 14, clock B on pin 1, reset R0(1), R0(2) on pins 2 and 3; QA, QB,
-                // QC, QD on pins 12, 9, 8, 11; supply on pin 5 and ground on pin 10.
-                pins[13].Input = pins[0].Input = true;
-                pins[1].Input = pins[2].Input = true;
-                pins[11].Output = pins[8].Output = pins[7].Output = pins[10].Output = true;
-                pins[4].IsPower = pins[9].IsPower = true;
-                pins[4].Value = true;
+                pins[0].Input = pins[2].Input = pins[3].Input = true;
+                pins[12].Input = pins[1].Input = true;
+                pins[9].Input = pins[8].Input = pins[11].Input = pins[10].Input = true;
+                pins[4].Output = pins[5].Output = pins[6].Output = pins[7].Output = true;
+                pins[5].Value = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                // Both reset inputs high clear all four stages; the clocks are still followed, so
-                // no edge is seen when the reset ends.
-                bool reset = pins[1].Value && pins[2].Value;
-                bool toggle = !reset;
-                if (reset)
+                bool clear1 = pins[2].Value;
+                bool clear2 = pins[3].Value;
+                bool jk1 = pins[12].Value;
+                bool jk2 = pins[1].Value;
+                // A clear takes effect when both clear pins are high. It forces all four stages to
+                // false before any clocking in this step.
+                if (clear1 && clear2)
                     _a.Q = _b.Q = _c.Q = _d.Q = false;
 
-                // QA counts clock A on its own; QB, QC, QD ripple from clock B, each stage clocked
-                // by the falling edge of the one before.
-                _a.Execute(pins[13].Value, toggle, toggle);
-                _b.Execute(pins[0].Value, toggle, toggle);
-                _c.Execute(_b.Q, toggle, toggle);
-                _d.Execute(_c.Q, toggle, toggle);
-                pins[11].Value = _a.Q;
-                pins[8].Value = _b.Q;
-                pins[7].Value = _c.Q;
-                pins[10].Value = _d.Q;
-            }
+                // first half
+                _a.Execute(pins[0].Value, jk1, jk1);
+                // The second stage is clocked by the first stage's Q, so it toggles on each
+                // falling edge of the first stage's output, which makes a ripple counter.
+                _b.Execute(_a.Q, jk1, jk1);
+                pins[5].Value = _a.Q;
+                pins[6].Value = _b.Q;
 
+                // second half
+                _c.Execute(_b.Q, jk2, jk2);
+                _d.Execute(_c.Q, jk2, jk2);
+                pins[4].Value = _c.Q;
+                pins[7].Value = _d.Q;
+            }
         }
 
-        private class IC744002 : IC
+        private class IC744002 : IC // also used for sn7442 14-pin version
         {
-            public override string Description { get { return "dual 4-input NOR gates"; } }
+            public override string Description { get { return "dual 4-line to 10-line decoder/driver"; } }
             public override string DataSheet
             {
                 get { return "ic744002.pdf"; }
@@ -789,46 +787,33 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[1].Input = pins[2].Input = pins[3].Input = pins[4].Input = true;
-                pins[8].Input = pins[9].Input = pins[10].Input = pins[11].Input = true;
-                pins[13].IsPower = true;
-                pins[13].Value = true;
-
-                pins[0].Output = true;
-                pins[12].Output = true;
+                pins[0].Input = true;
+                pins[9].Input = true;
+                pins[10].Input = true;
+                pins[11].Input = true;
+                pins[1].Output = pins[2].Output = pins[3].Output = pins[12].Output = pins[13].Output = true;
+                pins[4].Output = true;
+                pins[5].Output = true;
+                pins[6].Output = true;
+                pins[7].Output = true;
+                pins[8].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[0].Value = !(pins[1].Value || pins[2].Value || pins[3].Value || pins[4].Value);
-                pins[12].Value = !(pins[8].Value || pins[9].Value || pins[10].Value || pins[11].Value);
-            }
-        }
+                // Pin 0 is the most significant bit and pin 11 the least. For example, pins 0 and
+                // 11 high give input 9.
+                int input = (pins[0].Value ? 8 : 0) | (pins[9].Value ? 4 : 0) |
+                            (pins[10].Value ? 2 : 0) | (pins[11].Value ? 1 : 0);
 
-        /// <summary>
-        /// BCD to decimal decoder: outputs 0 to 9 (pins 1-7, 9-11) are active low; D, C, B, A
-        /// on pins 12 to 15. Codes 10 to 15 leave every output high.
-        /// </summary>
-        private class IC7442 : IC
-        {
-            public override string Description { get { return "4-line to 10-line BCD to decimal decoder"; } }
-            public override int NumPins { get { return 16; } }
-
-            public override void SetupPins(Pin[] pins)
-            {
-                pins[11].Input = pins[12].Input = pins[13].Input = pins[14].Input = true;
                 for (int i = 0; i < 10; i++)
-                    pins[i < 7 ? i : i + 1].Output = true;
+                {
+                    bool isInput = (i == input);
+                    // Maps output index i to a pin: 0–7 go to pins 1–8, 8 to pin 12 and 9 to pin 13.
+                    // The selected output is driven low and all others high.
+                    pins[i < 8 ? (1 + i) : (i + 4)].Value = !isInput;
+                }
             }
-
-            public override void Execute(Pin[] pins)
-            {
-                int input = (pins[11].Value ? 8 : 0) | (pins[12].Value ? 4 : 0) |
-                            (pins[13].Value ? 2 : 0) | (pins[14].Value ? 1 : 0);
-                for (int i = 0; i < 10; i++)
-                    pins[i < 7 ? i : i + 1].Value = i != input;
-            }
-
         }
 
         private class IC7468 : IC74393
@@ -863,33 +848,40 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                // Counter 1: clock pin 1, clear pin 2, QA..QD pins 3-6. Counter 2: clock pin 13,
-                // clear pin 12, QA..QD pins 11 down to 8.
-                pins[0].Input = pins[1].Input = true;
-                pins[12].Input = pins[11].Input = true;
-                pins[2].Output = pins[3].Output = pins[4].Output = pins[5].Output = true;
-                pins[10].Output = pins[9].Output = pins[8].Output = pins[7].Output = true;
+                pins[0].Input = pins[3].Input = true;
+                pins[13].Input = true;
+                pins[1].Input = pins[2].Input = true;
+                pins[12].Input = true;
+                pins[4].Output = pins[5].Output = pins[6].Output = pins[7].Output = true;
+                pins[9].Output = pins[8].Output = pins[10].Output = pins[11].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                // A high clear holds the count at 0; otherwise it counts on each falling clock edge.
-                // The & 0xF wraps the count, so 15 + 1 gives 0.
-                if (pins[1].Value)
+                if (pins[3].Value)
                     _count1 = 0;
-                else if (_lastCp1 && !pins[0].Value) // falling edge
-                    _count1 = (_count1 + 1) & 0xF;
-                _lastCp1 = pins[0].Value;
-                Write4BitBinary(_count1, 2, 3, 4, 5, pins);
+                else
+                {
+                    // Counts on a falling edge of pin 2 only while pin 1 is also low. The & 0xF
+                    // wraps the count, so 15 + 1 gives 0.
+                    if (_lastCp1 && !pins[2].Value && !pins[1].Value) // falling edge
+                        _count1 = (_count1 + 1) & 0xF;
+                    // While reset is high the last clock level is not updated, so the first edge
+                    // after reset is judged against the level saved before reset.
+                    _lastCp1 = pins[2].Value;
+                }
+                Write4BitBinary(_count1, 7, 6, 5, 4, pins);
 
-                if (pins[11].Value)
+                if (pins[13].Value)
                     _count2 = 0;
-                else if (_lastCp2 && !pins[12].Value) // falling edge
-                    _count2 = (_count2 + 1) & 0xF;
-                _lastCp2 = pins[12].Value;
-                Write4BitBinary(_count2, 10, 9, 8, 7, pins);
+                else
+                {
+                    if (_lastCp2 && !pins[12].Value && !pins[0].Value) // falling edge
+                        _count2 = (_count2 + 1) & 0xF;
+                    _lastCp2 = pins[12].Value;
+                }
+                Write4BitBinary(_count2, 8, 9, 10, 11, pins);
             }
-
         }
 
         private class IC74595 : IC
@@ -908,18 +900,20 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                // SER pin 14, SRCLK pin 11, RCLK pin 12, SRCLR (active low) pin 10, OE (active
-                // low) pin 13; QA on pin 15, QB..QH on pins 1-7, QH' on pin 9.
-                pins[13].Input = true;
+                pins[14].Input = true;
                 pins[10].Input = true;
                 pins[11].Input = true;
-                pins[9].Input = true;
                 pins[12].Input = true;
+                pins[13].Input = true;
 
-                pins[14].Output = pins[0].Output = pins[1].Output = pins[2].Output = pins[3].Output = pins[4].Output = pins[5].Output = pins[6].Output = pins[8].Output = true;
+                pins[9].Output = pins[15].Output = pins[7].Output = pins[6].Output = pins[5].Output = pins[4].Output = pins[3].Output = pins[2].Output = pins[1].Output = pins[0].Output = true;
                 Reset();
             }
 
+            /// <summary>
+            /// Reset allocates both 8-bit arrays. Execute uses them without a null check, so it
+            /// depends on Reset having run first.
+            /// </summary>
             public override void Reset()
             {
                 _q = new[] { false, false, false, false, false, false, false, false };
@@ -928,16 +922,18 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                bool ds = pins[13].Value;
-                bool shcp = pins[10].Value;
-                bool stcp = pins[11].Value;
+                bool ds = pins[14].Value;
+                bool shcp = pins[11].Value;
+                bool stcp = pins[12].Value;
 
-                // A low SRCLR clears the shift stages; otherwise, on a rising edge each stage moves
-                // up one place and SER goes into stage 0. Array.Copy handles the overlapping ranges
-                // as if through a temporary buffer, so nothing is overwritten before it is copied.
-                if (!pins[9].Value)
+                // A high pin 13 clears the shift stage before the shift runs in this step.
+                if (pins[13].Value)
                     Array.Clear(_q, 0, 8);
-                else if (!_lastShcp && shcp) // rising edge on shcp
+
+                // On a rising edge each shift stage moves up one place, and the serial input pin
+                // 14 goes into stage 0. Array.Copy handles the overlapping ranges as if through a
+                // temporary buffer, so nothing is overwritten before it is copied.
+                if (!_lastShcp && shcp) // rising edge on shcp
                 {
                     Array.Copy(_q, 0, _q, 1, 7);
                     _q[0] = ds;
@@ -955,19 +951,18 @@ namespace Circuit.Elements
 
                 for (int i = 0; i < 8; i++)
                 {
-                    // Latch 0 goes to pin 15 (index 14), latches 1-7 to pins 1-7. A high OE turns the
-                    // outputs off (low here).
-                    pins[i == 0 ? 14 : i - 1].Value = _qs[i] && !pins[12].Value;
+                    // Latch i shows on pin i. Pin 10 acts as an output enable gate.
+                    pins[i].Value = _qs[i] && pins[10].Value;
                 }
 
-                pins[8].Value = _q[7];
+                pins[9].Value = _q[7];
+                pins[15].Value = _q[7];
 
                 // Both clock levels are saved last, so the edge tests above compare against the
                 // previous step.
                 _lastStcp = stcp;
                 _lastShcp = shcp;
             }
-
         }
 
         private class IC741G02 : IC
@@ -981,46 +976,13 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[3].Output = pins[0].Input = pins[1].Input = true;
+                pins[2].Output = pins[4].Input = pins[3].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[3].Value = !(pins[0].Value || pins[1].Value);
+                pins[2].Value = !(pins[3].Value || pins[4].Value);
             }
-        }
-
-        private class IC741G00 : IC
-        {
-            public override string Description { get { return "single 2-input NAND gate"; } }
-            public override int NumPins { get { return 5; } }
-
-            public override void SetupPins(Pin[] pins)
-            {
-                pins[3].Output = pins[0].Input = pins[1].Input = true;
-            }
-
-            public override void Execute(Pin[] pins)
-            {
-                pins[3].Value = !(pins[0].Value && pins[1].Value);
-            }
-        }
-
-        private class IC741G04 : IC
-        {
-            public override string Description { get { return "single inverter"; } }
-            public override int NumPins { get { return 5; } }
-
-            public override void SetupPins(Pin[] pins)
-            {
-                pins[3].Output = pins[1].Input = true;
-            }
-
-            public override void Execute(Pin[] pins)
-            {
-                pins[3].Value = !pins[1].Value;
-            }
-
         }
 
         private class IC7430 : IC
@@ -1034,17 +996,16 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Input = pins[1].Input = pins[2].Input = pins[3].Input = true;
-                pins[4].Input = pins[5].Input = pins[10].Input = pins[11].Input = true;
-                pins[7].Output = true;
+                pins[12].Input = pins[11].Input = pins[10].Input = pins[9].Input = true;
+                pins[8].Input = pins[7].Input = pins[6].Input = pins[5].Input = true;
+                pins[4].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[7].Value = !(pins[0].Value && pins[1].Value && pins[2].Value && pins[3].Value &&
-                                  pins[4].Value && pins[5].Value && pins[10].Value && pins[11].Value);
+                pins[4].Value = !(pins[12].Value && pins[11].Value && pins[10].Value && pins[9].Value &&
+                                  pins[8].Value && pins[7].Value && pins[6].Value && pins[5].Value);
             }
-
         }
 
         private class IC7408 : IC
@@ -1060,20 +1021,19 @@ namespace Circuit.Elements
             {
                 pins[0].Input = pins[3].Input = true;
                 pins[1].Input = pins[4].Input = true;
-                pins[8].Input = pins[11].Input = true;
                 pins[9].Input = pins[12].Input = true;
+                pins[10].Input = pins[13].Input = true;
 
-                pins[7].Output = pins[10].Output = pins[5].Output = pins[2].Output = true;
+                pins[8].Output = pins[11].Output = pins[5].Output = pins[2].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
                 pins[2].Value = pins[0].Value && pins[1].Value;
                 pins[5].Value = pins[3].Value && pins[4].Value;
-                pins[7].Value = pins[8].Value && pins[9].Value;
-                pins[10].Value = pins[11].Value && pins[12].Value;
+                pins[8].Value = pins[9].Value && pins[10].Value;
+                pins[11].Value = pins[12].Value && pins[13].Value;
             }
-
         }
 
         private class IC7438 : IC7408
@@ -1090,16 +1050,15 @@ namespace Circuit.Elements
             {
                 pins[2].Value = !(pins[0].Value && pins[1].Value);
                 pins[5].Value = !(pins[3].Value && pins[4].Value);
-                pins[7].Value = !(pins[8].Value && pins[9].Value);
-                pins[10].Value = !(pins[11].Value && pins[12].Value);
+                pins[8].Value = !(pins[9].Value && pins[10].Value);
+                pins[11].Value = !(pins[12].Value && pins[13].Value);
             }
-
         }
 
         private class IC7437 : IC7438
         {
             // quad 2-input NAND buffer with open collector/drain
-            public override string Description { get { return "quad 2-input NAND buffer"; } }
+            public override string Description { get { return "quad 2-input AND buffer with open collector/drain"; } }
             public override string DataSheet
             {
                 get { return "ic7437.pdf"; }
@@ -1116,25 +1075,24 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Output = true;
-                pins[3].Output = true;
-                pins[9].Output = true;
-                pins[12].Output = true;
+                pins[2].Output = true;
+                pins[5].Output = true;
+                pins[8].Output = true;
+                pins[11].Output = true;
 
-                pins[1].Input = pins[2].Input = true;
-                pins[4].Input = pins[5].Input = true;
-                pins[7].Input = pins[8].Input = true;
-                pins[10].Input = pins[11].Input = true;
+                pins[1].Input = pins[12].Input = true;
+                pins[0].Input = pins[13].Input = true;
+                pins[3].Input = pins[10].Input = true;
+                pins[4].Input = pins[9].Input = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                pins[0].Value = !(pins[1].Value || pins[2].Value);
-                pins[3].Value = !(pins[4].Value || pins[5].Value);
-                pins[9].Value = !(pins[7].Value || pins[8].Value);
-                pins[12].Value = !(pins[10].Value || pins[11].Value);
+                pins[2].Value = !(pins[0].Value || pins[1].Value);
+                pins[5].Value = !(pins[3].Value || pins[4].Value);
+                pins[8].Value = !(pins[9].Value || pins[10].Value);
+                pins[11].Value = !(pins[12].Value || pins[13].Value);
             }
-
         }
 
         private class IC7486 : IC
@@ -1147,28 +1105,26 @@ namespace Circuit.Elements
             public override int NumPins { get { return 14; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Input = pins[1].Input = pins[3].Input = pins[4].Input = true;
-                pins[8].Input = pins[9].Input = pins[11].Input = pins[12].Input = true;
-                pins[2].Output = pins[5].Output = pins[7].Output = pins[10].Output = true;
+                pins[1].Input = pins[2].Input = pins[4].Input = pins[5].Input = true;
+                pins[8].Input = pins[10].Input = pins[11].Input = true;
+                pins[12].Input = pins[13].Input = true;
+                pins[0].Output = pins[3].Output = pins[6].Output = pins[7].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
                 int i;
-                // Gates 1 and 2 take pins 1-2 and 4-5 into pins 3 and 6; gates 3 and 4 take pins
-                // 9-10 and 12-13 into pins 8 and 11.
                 for (i = 0; i < 2; i++)
                 {
-                    int a = i * 3;
+                    int a = 1 + i * 3;
                     int b = a + 1;
-                    int y = a + 2;
+                    int y = 3 + i * 3;
                     pins[y].Value = (pins[a].Value && !pins[b].Value) || (!pins[a].Value && pins[b].Value);
                 }
 
-                pins[7].Value = (pins[8].Value && !pins[9].Value) || (!pins[8].Value && pins[9].Value);
-                pins[10].Value = (pins[11].Value && !pins[12].Value) || (!pins[11].Value && pins[12].Value);
+                pins[0].Value = (pins[8].Value && !pins[10].Value) || (!pins[8].Value && pins[10].Value);
+                pins[7].Value = (pins[11].Value && !pins[12].Value) || (!pins[11].Value && pins[12].Value);
             }
-
         }
 
         private class IC74148 : IC
@@ -1179,48 +1135,51 @@ namespace Circuit.Elements
             {
                 get { return "ic74148.pdf"; }
             }
-            /// <summary>
-            /// Inputs 0 to 7 (active low) on pins 10-13 and 1-4, in input order.
-            /// </summary>
-            private static readonly int[] _inputs = { 9, 10, 11, 12, 0, 1, 2, 3 };
-
             public override void SetupPins(Pin[] pins)
             {
-                foreach (var i in _inputs)
-                    pins[i].Input = true;
-                pins[4].Input = true; // EI (active low)
+                pins[0].Input = true;
+                pins[8].Input = true;
+                pins[7].Input = true;
+                pins[6].Input = true;
+                pins[5].Input = true;
+                pins[4].Input = true;
+                pins[3].Input = true;
+                pins[2].Input = true;
+                pins[1].Input = true;
 
-                pins[8].Output = true; // A0
-                pins[6].Output = true; // A1
-                pins[5].Output = true; // A2
-                pins[13].Output = true; // GS
-                pins[14].Output = true; // EO
+                pins[9].Output = true;
+                pins[11].Output = true;
+                pins[12].Output = true;
+                pins[13].Output = true;
+                pins[14].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                // A high enable input turns every output high.
-                if (pins[4].Value)
+                bool en = pins[0].Value;
+
+                int i;
+                if (en)
                 {
-                    pins[8].Value = pins[6].Value = pins[5].Value = pins[13].Value = pins[14].Value = true;
+                    for (i = 0; i < 6; i++)
+                        pins[9 + i].Value = true;
                     return;
                 }
 
-                // The highest low input wins; its number goes out inverted on A2..A0.
-                int i;
+                // Scans inputs 7 down to 0 (pins 1 to 8) and stops at the first low one. When no
+                // input is low, i ends at -1.
                 for (i = 7; i >= 0; i--)
                 {
-                    if (!pins[_inputs[i]].Value)
+                    if (!pins[8 - i].Value)
                         break;
                 }
 
-                // With no input low, i = -1: the address pins all go high, GS stays high and EO
-                // goes low.
-                Write3BitBinary(7 - i, 8, 6, 5, pins);
-                pins[13].Value = i < 0;
-                pins[14].Value = i >= 0;
+                // The encoded value is input i inverted, all ones when no input is low.
+                int val2 = i < 0 ? 7 : 7 - i;
+                pins[14].Value = i < 0;
+                Write3BitBinary(val2, 13, 12, 11, pins);
+                pins[9].Value = i >= 0;
             }
-
         }
 
         private class IC74153 : IC
@@ -1234,25 +1193,25 @@ namespace Circuit.Elements
 
             public override void SetupPins(Pin[] pins)
             {
-                pins[6].Output = true; // 1Y
-                pins[8].Output = true; // 2Y
-                pins[0].Input = true; // 1E (inverted)
-                pins[14].Input = true; // 2E (inverted)
-                pins[1].Input = true; // S1
-                pins[13].Input = true; // S0
-                pins[5].Input = true; // 1I0
-                pins[4].Input = true; // 1I1
-                pins[3].Input = true; // 1I2
-                pins[2].Input = true; // 1I3
-                pins[9].Input = true; // 2I0
-                pins[10].Input = true; // 2I1
-                pins[11].Input = true; // 2I2
-                pins[12].Input = true; // 2I3
+                pins[15].Output = true; // Z
+                pins[7].Output = true; // Z
+                pins[0].Input = true; // E (inverted)
+                pins[8].Input = true; // E (inverted)
+                pins[14].Input = true; // S1
+                pins[1].Input = true; // S0
+                pins[13].Input = true; // I3
+                pins[12].Input = true; // I2
+                pins[11].Input = true; // I1
+                pins[10].Input = true; // I0
+                pins[6].Input = true; // I0
+                pins[5].Input = true; // I1
+                pins[4].Input = true; // I2
+                pins[3].Input = true; // I3
             }
 
             /// <summary>
-            /// When the enable pin is high the output is low. Otherwise the select pins (S1 S0 as
-            /// a binary number) choose one of the four inputs.
+            /// When the enable pin is high the output is low. Otherwise the select pins choose one of
+            /// the four inputs, so with both selects low the output is read from i0.
             /// </summary>
             private static void ExecuteMultiplexer4(int s0, int s1, int e, int i0, int i1, int i2, int i3, int z, Pin[] pins)
             {
@@ -1263,15 +1222,16 @@ namespace Circuit.Elements
                 }
 
                 int x = (pins[s0].Value ? 1 : 0) + (pins[s1].Value ? 2 : 0);
-                pins[z].Value = pins[x == 0 ? i0 : x == 1 ? i1 : x == 2 ? i2 : i3].Value;
+                // Only i0 is used, and the other three are reached as offsets from it, so they
+                // must lie on consecutive pins after i0.
+                pins[z].Value = pins[x + i0].Value;
             }
 
             public override void Execute(Pin[] pins)
             {
-                ExecuteMultiplexer4(13, 1, 0, 5, 4, 3, 2, 6, pins);
-                ExecuteMultiplexer4(13, 1, 14, 9, 10, 11, 12, 8, pins);
+                ExecuteMultiplexer4(1, 14, 0, 10, 11, 12, 13, 15, pins);
+                ExecuteMultiplexer4(1, 14, 8, 3, 4, 5, 6, 7, pins);
             }
-
         }
 
         private class IC74154 : IC
@@ -1284,33 +1244,30 @@ namespace Circuit.Elements
             public override int NumPins { get { return 24; } }
             public override void SetupPins(Pin[] pins)
             {
-                // D, C, B, A on pins 20-23, enables G1, G2 (active low) on pins 18 and 19; outputs
-                // 0-10 on pins 1-11 and 11-15 on pins 13-17 (active low).
-                pins[17].Input = pins[18].Input = true;
-                pins[19].Input = pins[20].Input = pins[21].Input = pins[22].Input = true;
-                pins[23].IsPower = true;
-                pins[23].Value = true;
+                pins[11].Input = pins[10].Input = pins[9].Input = pins[8].Input = true;
+                pins[23].Input = pins[22].Input = true;
+                pins[12].IsPower = true;
+                pins[12].Value = true;
 
                 for (int i = 0; i < 16; i++)
-                    pins[i < 11 ? i : i + 1].Output = true;
+                    pins[i < 8 ? i : 5 + i].Output = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                // The chip is enabled only while both G1 and G2 are low.
-                var isIn = !pins[17].Value && !pins[18].Value;
+                // isIn is true when both enables, pins 22 and 23, are low.
+                var isIn = !pins[23].Value && !pins[22].Value;
 
-                var val = (pins[19].Value ? 8 : 0) | (pins[20].Value ? 4 : 0) |
-                          (pins[21].Value ? 2 : 0) | (pins[22].Value ? 1 : 0);
+                var val = (pins[8].Value ? 8 : 0) | (pins[11].Value ? 4 : 0) |
+                          (pins[10].Value ? 2 : 0) | (pins[9].Value ? 1 : 0);
 
                 for (int i = 0; i < 16; i++)
                 {
                     var isBit = (i == val);
-                    // The selected output goes low; the others, and all of them when disabled, stay high.
-                    pins[i < 11 ? i : i + 1].Value = !isIn || !isBit;
+                    // Maps output i to a pin: 0–7 go to pins 0–7 and 8–15 to pins 13–20.
+                    pins[i < 8 ? i : 5 + i].Value = !isIn || !isBit;
                 }
             }
-
         }
 
         private class IC74157 : IC
@@ -1323,26 +1280,26 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Input = true; // S
+                pins[11].Input = true; // S
                 pins[14].Input = true; // E
-                pins[1].Input = true; // A0
-                pins[2].Input = true; // B0
-                pins[4].Input = true; // A1
-                pins[5].Input = true; // B1
-                pins[10].Input = true; // A2
-                pins[9].Input = true; // B2
-                pins[13].Input = true; // A3
-                pins[12].Input = true; // B3
+                pins[7].Input = true; // A0
+                pins[9].Input = true; // B0
+                pins[6].Input = true; // A1
+                pins[10].Input = true; // B1
+                pins[2].Input = true; // A2
+                pins[12].Input = true; // B2
+                pins[1].Input = true; // A3
+                pins[13].Input = true; // B3
 
-                pins[3].Output = true; // Y0
-                pins[6].Output = true; // Y1
-                pins[8].Output = true; // Y2
-                pins[11].Output = true; // Y3
+                pins[4].Output = true; // Y0
+                pins[5].Output = true; // Y1
+                pins[3].Output = true; // Y2
+                pins[0].Output = true; // Y3
             }
 
             private static void ExecuteMultiplexer2(int s, int e, int a, int b, int y, Pin[] pins)
             {
-                // When enable (pin 15) is high, all outputs are forced low no matter what the
+                // When enable (pin 14) is high, all outputs are forced low no matter what the
                 // select pin says.
                 if (pins[e].Value)
                     pins[y].Value = false;
@@ -1355,12 +1312,11 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                ExecuteMultiplexer2(0, 14, 1, 2, 3, pins);
-                ExecuteMultiplexer2(0, 14, 4, 5, 6, pins);
-                ExecuteMultiplexer2(0, 14, 10, 9, 8, pins);
-                ExecuteMultiplexer2(0, 14, 13, 12, 11, pins);
+                ExecuteMultiplexer2(11, 14, 7, 9, 4, pins);
+                ExecuteMultiplexer2(11, 14, 6, 10, 5, pins);
+                ExecuteMultiplexer2(11, 14, 2, 12, 3, pins);
+                ExecuteMultiplexer2(11, 14, 1, 13, 0, pins);
             }
-
         }
 
         private class IC74163 : IC
@@ -1376,48 +1332,63 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[0].Input = true; // clr (active low)
+                pins[0].Input = true; // mr (active low)
                 pins[1].Input = true; // cp
-                pins[2].Input = true; // a
-                pins[3].Input = true; // b
+                pins[2].Input = true; // e
+                pins[3].Input = true; // d
                 pins[4].Input = true; // c
-                pins[5].Input = true; // d
-                pins[6].Input = true; // enp
-                pins[8].Input = true; // load (active low)
-                pins[9].Input = true; // ent
+                pins[5].Input = true; // b
+                pins[6].Input = true; // a
+                pins[7].Input = true; // pe (active low)
+                pins[8].Input = true; // gnd
+                pins[9].Input = true; // ep (active low)
 
-                pins[14].Output = true; // RCO
-                pins[10].Output = true; // QD
-                pins[11].Output = true; // QC
+                pins[15].Output = true; // TC
+                pins[14].Output = true; // QD
+                pins[13].Output = true; // QC
                 pins[12].Output = true; // QB
-                pins[13].Output = true; // QA
+                pins[11].Output = true; // QA
+
+                pins[0].Value = true;
             }
 
             public override void Execute(Pin[] pins)
             {
-                // cp is true only on a rising edge: pin 2 high now and low on the previous step.
+                bool mr = pins[0].Value; // active low
+                // cp is true only on a rising edge: pin 1 high now and low on the previous step.
                 bool cp = pins[1].Value && !_lastCp;
-                bool enp = pins[6].Value;
-                bool ent = pins[9].Value;
+                bool e = pins[2].Value;
+                bool d = pins[3].Value;
+                bool c = pins[4].Value;
+                bool b = pins[5].Value;
+                bool a = pins[6].Value;
+                bool pe = pins[7].Value; // active low
+                bool ep = pins[9].Value; // active low
 
-                // Clear, load and count all wait for the clock edge, in that order of priority.
+                _count &= 0xF;
+
                 if (cp)
                 {
-                    if (!pins[0].Value)
+                    // Counting happens first and parallel load second, so a low load input
+                    // overrides the count on the same edge.
+                    if (e && ep)
+                        _count++;
+                    if (!pe)
+                    {
+                        _count = (d ? 8 : 0) | (c ? 4 : 0) | (b ? 2 : 0) | (a ? 1 : 0);
+                        _count &= 0xF;
+                    }
+                    // Master reset is synchronous too, and wins over both.
+                    if (!mr)
                         _count = 0;
-                    else if (!pins[8].Value)
-                        _count = (pins[5].Value ? 8 : 0) | (pins[4].Value ? 4 : 0) | (pins[3].Value ? 2 : 0) | (pins[2].Value ? 1 : 0);
-                    else if (enp && ent)
-                        _count = (_count + 1) & 0xF;
                 }
 
                 _lastCp = pins[1].Value;
-                Write4BitBinary(_count, 13, 12, 11, 10, pins);
+                Write4BitBinary(_count, 14, 13, 12, 11, pins);
 
-                // Ripple carry is high when the count is 15 and ENT is high.
-                pins[14].Value = _count == 15 && ent;
+                // Terminal count is high when the count is 15 and both count enables are high.
+                pins[15].Value = _count == 15 && ep && e;
             }
-
         }
 
         private class IC74164 : IC
@@ -1434,17 +1405,19 @@ namespace Circuit.Elements
             {
                 pins[0].Input = true; // a
                 pins[1].Input = true; // b
-                pins[7].Input = true; // cp
-                pins[8].Input = true; // mr (active low)
+                pins[2].Input = true; // c (active low -- inverted later)
+                pins[8].Input = true; // cp
+                pins[10].Input = true; // mr (active low)
+                pins[6].Input = true; // gnd
 
-                pins[2].Output = true; // qa
-                pins[3].Output = true; // qb
+                pins[3].Output = true; // qd
                 pins[4].Output = true; // qc
-                pins[5].Output = true; // qd
+                pins[5].Output = true; // qb
+                pins[13].Output = true; // qh
+                pins[12].Output = true; // qg
+                pins[11].Output = true; // qf
                 pins[9].Output = true; // qe
-                pins[10].Output = true; // qf
-                pins[11].Output = true; // qg
-                pins[12].Output = true; // qh
+                pins[7].Output = true; // qa
             }
 
             private readonly bool[] _q = new bool[8];
@@ -1453,26 +1426,29 @@ namespace Circuit.Elements
             {
                 bool a = pins[0].Value;
                 bool b = pins[1].Value;
-                bool cp = pins[7].Value;
-                bool mr = pins[8].Value; // active low
+                // The c input is inverted here and ANDed with a and b to form the serial bit.
+                bool c = !pins[2].Value; // low
+                bool cp = pins[8].Value;
+                bool mr = pins[10].Value; // active low
 
                 if (!mr)
                     Array.Clear(_q, 0, 8); // Q7-Q0 = 0
-                else if (!_lastCp && cp) // rising edge
+
+                if (!_lastCp && cp) // rising edge
                 {
                     Array.Copy(_q, 0, _q, 1, 7);
-                    _q[0] = a && b;
+                    _q[0] = a && c && b;
                 }
 
                 for (int i = 0; i < 8; i++)
                 {
-                    // Stages 0-3 go to pins 3-6 and 4-7 to pins 10-13.
-                    pins[i < 4 ? (2 + i) : (5 + i)].Value = _q[i];
+                    // Maps stage 7 - i to a pin: qh, qg, qf, qe on pins 13, 12, 11, 9, then qd, qc,
+                    // qb, qa on pins 3, 4, 5, 7.
+                    pins[new[] { 13, 12, 11, 9, 3, 4, 5, 7 }[i]].Value = _q[7 - i];
                 }
 
                 _lastCp = cp;
             }
-
         }
 
         private class IC74166 : IC
@@ -1483,22 +1459,22 @@ namespace Circuit.Elements
                 get { return "ic74166.pdf"; }
             }
             public override int NumPins { get { return 16; } }
-            /// <summary>
-            /// Parallel inputs A to H: pins 2-5, 10-12 and 14.
-            /// </summary>
-            private static readonly int[] _parallel = { 1, 2, 3, 4, 9, 10, 11, 13 };
-
             public override void SetupPins(Pin[] pins)
             {
-                foreach (var i in _parallel)
-                    pins[i].Input = true;
-                pins[0].Input = true; // ser (serial in)
-                pins[5].Input = true; // clock inhibit
-                pins[6].Input = true; // clock
-                pins[8].Input = true; // clr (active low)
-                pins[14].Input = true; // sh/ld (load when low)
+                pins[1].Input = pins[6].Input = true; // cp1/cp2 (gated single clock)
+                pins[4].Input = pins[5].Input = pins[11].Input = pins[12].Input = true; // po/pi/si/so (parallel out/in serial in/out)
+                pins[9].Input = true; // cpi
+                pins[10].Input = true; // cpii
+                pins[13].Input = true; // ce (inhibit clock when high)
+                pins[14].Input = true; // pe (active low)
+                pins[15].Input = true; // cl (clear active low)
+                pins[8].Input = true; // gnd
 
-                pins[12].Output = true; // qh
+                pins[7].Output = true; // qh
+                pins[0].Input = pins[2].Input = pins[3].Input = true; // parallel inputs
+                pins[15].Value = true; // cl high (non-clear state)
+                pins[14].Value = true; // high (for pe low which is inactive)
+                pins[13].Value = true; // high (ce high which is inhibit state - see 74166.png)
             }
 
             private bool _lastCp1;
@@ -1507,29 +1483,41 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                // The clock counts only while the inhibit is low (the two pins are ORed).
-                bool clock = pins[6].Value || pins[5].Value;
-                bool edge = clock && !_lastCp1;
+                bool pe = pins[14].Value;
+                bool cpi = pins[9].Value && !_lastCp1;
+                bool cpii = pins[10].Value && !_lastCp2;
+                bool ce = pins[13].Value;
+                bool cl = pins[15].Value;
 
-                if (!pins[8].Value)
+                if (!cl)
                     Array.Clear(_q, 0, 8);
-                else if (edge && !pins[14].Value)
+
+                // A high ce blocks the cpi edge only; cpii can still shift the register.
+                if (ce)
+                    cpi = false;
+
+                // Parallel load happens before the shift, so a load and a clock edge in the same
+                // step load the data and then shift it once.
+                if (pe == false)
                 {
-                    // A low SH/LD loads A..H into the stages on the clock edge.
                     for (int i = 0; i < 8; i++)
-                        _q[i] = pins[_parallel[i]].Value;
+                    {
+                        // Maps stage i to a pin: 0–6 go to pins 0–6 and 7 to pin 8.
+                        _q[i] = pins[i < 7 ? i : 8].Value;
+                    }
                 }
-                else if (edge)
+
+                if (cpi || cpii) // rising edge on cp1/cp2
                 {
                     Array.Copy(_q, 0, _q, 1, 7);
-                    _q[0] = pins[0].Value;
+                    _q[0] = pins[11].Value;
                 }
 
-                pins[12].Value = _q[7];
+                pins[7].Value = _q[7];
 
-                _lastCp1 = clock;
+                _lastCp1 = pins[9].Value;
+                _lastCp2 = pins[10].Value;
             }
-
         }
 
         private class IC74175 : IC
@@ -1542,12 +1530,13 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[3].Input = pins[4].Input = pins[11].Input = pins[12].Input = true; // d
-                pins[0].Input = true; // (not) mr
-                pins[8].Input = true; // cp
+                pins[1].Input = pins[5].Input = pins[9].Input = pins[13].Input = true; // d
+                pins[8].Input = true; // (not) mr
+                pins[7].Input = true; // gnd
+                pins[0].Input = true; // cp
 
-                pins[1].Output = pins[6].Output = pins[9].Output = pins[14].Output = true; // q
-                pins[2].Output = pins[5].Output = pins[10].Output = pins[13].Output = true; // (not) q
+                pins[2].Output = pins[4].Output = pins[10].Output = pins[12].Output = true; // q
+                pins[3].Output = pins[6].Output = pins[11].Output = pins[14].Output = true; // (not) q
             }
 
             private bool _lastCp;
@@ -1563,26 +1552,25 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                bool cp = pins[8].Value;
-                bool mr = pins[0].Value;
+                bool cp = pins[0].Value;
+                bool mr = pins[8].Value;
 
-                // A low reset clears the flip-flops at once and holds them clear.
+                // A low reset clears the flip-flops and holds them clear.
                 if (!mr)
                 {
-                    pins[1].Value = pins[6].Value = pins[9].Value = pins[14].Value = false;
-                    pins[2].Value = pins[5].Value = pins[10].Value = pins[13].Value = true;
+                    pins[2].Value = pins[4].Value = pins[10].Value = pins[12].Value = false;
+                    pins[3].Value = pins[6].Value = pins[11].Value = pins[14].Value = true;
                 }
                 else if (cp && !_lastCp)
                 {
-                    ExecuteDFlipFlop(3, 1, 2, pins);
-                    ExecuteDFlipFlop(4, 6, 5, pins);
-                    ExecuteDFlipFlop(11, 9, 10, pins);
-                    ExecuteDFlipFlop(12, 14, 13, pins);
+                    ExecuteDFlipFlop(1, 2, 3, pins);
+                    ExecuteDFlipFlop(5, 4, 6, pins);
+                    ExecuteDFlipFlop(9, 10, 11, pins);
+                    ExecuteDFlipFlop(13, 12, 14, pins);
                 }
 
                 _lastCp = cp;
             }
-
         }
 
         private class IC74283 : IC
@@ -1596,35 +1584,34 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[6].Input = true; // c0
-                pins[4].Input = true; // a1
-                pins[5].Input = true; // b1
-                pins[2].Input = true; // a2
-                pins[1].Input = true; // b2
-                pins[13].Input = true; // a3
-                pins[14].Input = true; // b3
-                pins[11].Input = true; // a4
-                pins[10].Input = true; // b4
+                pins[7].Input = true; // c0
+                pins[5].Input = true; // a0
+                pins[3].Input = true; // b0
+                pins[6].Input = true; // a1
+                pins[2].Input = true; // b1
+                pins[14].Input = true; // a2
+                pins[11].Input = true; // b2
+                pins[15].Input = true; // a3
+                pins[10].Input = true; // b3
 
-                pins[3].Output = true; // s1
-                pins[0].Output = true; // s2
+                pins[4].Output = true; // s0
+                pins[1].Output = true; // s1
+                pins[13].Output = true; // s2
                 pins[12].Output = true; // s3
-                pins[9].Output = true; // s4
-                pins[8].Output = true; // c4
+                pins[9].Output = true; // c4
             }
 
             public override void Execute(Pin[] pins)
             {
-                int a = (pins[4].Value ? 1 : 0) | (pins[2].Value ? 2 : 0) | (pins[13].Value ? 4 : 0) | (pins[11].Value ? 8 : 0);
-                int b = (pins[5].Value ? 1 : 0) | (pins[1].Value ? 2 : 0) | (pins[14].Value ? 4 : 0) | (pins[10].Value ? 8 : 0);
+                int a = (pins[5].Value ? 1 : 0) | (pins[6].Value ? 2 : 0) | (pins[14].Value ? 4 : 0) | (pins[15].Value ? 8 : 0);
+                int b = (pins[3].Value ? 1 : 0) | (pins[2].Value ? 2 : 0) | (pins[11].Value ? 4 : 0) | (pins[10].Value ? 8 : 0);
                 // The 5-bit sum. For example a = 15, b = 1 and carry 1 give 17: the sum pins show
                 // 1 and the carry is set because bit 4 (0x10) is set.
-                int c = a + b + (pins[6].Value ? 1 : 0);
+                int c = a + b + (pins[7].Value ? 1 : 0);
 
-                Write4BitBinary(c, 3, 0, 12, 9, pins);
-                pins[8].Value = (c & 0x10) != 0;
+                Write4BitBinary(c, 4, 1, 13, 12, pins);
+                pins[9].Value = (c & 0x10) != 0;
             }
-
         }
     }
 }

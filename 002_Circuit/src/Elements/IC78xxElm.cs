@@ -58,8 +58,6 @@ namespace Circuit.Elements
       LabelText = _ic.Name;
     }
 
-    public double OutputVoltage => _ic.Voltage;
-
     public override string DescriptionText => "voltage regulator";
     public override string WikipediaUrl => "Linear_regulator";
 

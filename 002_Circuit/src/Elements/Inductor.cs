@@ -28,8 +28,6 @@ namespace Circuit.Elements
 			_inductance = inductance;
 		}
 
-		public double Inductance => _inductance;
-
 		/// <summary>
 		/// The series resistance and the current it starts with.
 		/// </summary>

@@ -33,7 +33,7 @@ namespace Circuit.Elements
 			sizeY = 3;
 			pins = new Pin[] {
 				new Pin (0, SideW, "J") { Input = true },
-				new Pin (1, SideW, "") { Input = true, Clock = true },
+				new Pin (1, SideW, "CLK") { Input = true, Clock = true },
 				new Pin (2, SideW, "K") { Input = true },
 				new Pin (0, SideE, "Q") { Output = true },
 				new Pin (2, SideE, "Q") { Output = true, LineOver = true },

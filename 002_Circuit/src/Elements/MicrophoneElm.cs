@@ -63,8 +63,6 @@ namespace Circuit.Elements
 
     public override int getVoltageSourceCount() => 1;
 
-    public double LastSample => _lastSample;
-
     /// <summary>
     /// Starts a recorder the first time the circuit is stamped; when the app gives none, the
     /// microphone stays silent.

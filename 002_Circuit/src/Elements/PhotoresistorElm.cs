@@ -139,7 +139,7 @@ namespace Circuit.Elements
         public override void getInfo(string[] arr)
         {
             arr[0] = "photoresistor";
-            base.getInfo(arr);
+            getBasicInfo(arr);
             arr[3] = "light = " + CalcValue();
             arr[4] = "R = " + GetUnitText(Resistance, Strings.Ohms);
         }

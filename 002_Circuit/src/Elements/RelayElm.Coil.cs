@@ -49,6 +49,11 @@ namespace Circuit.Elements
 
     public override bool nonLinear() => true;
 
+    /// <summary>
+    /// The coil's posts are joined to each other, the switch posts to each other, but not the coil to the switches.
+    /// </summary>
+    public override bool getConnection(int n1, int n2) => (n1 < 2) == (n2 < 2);
+
     public override double? getCurrent() => _coilCurrent;
 
     public override CircuitPoint GetPost(int n) => n < 2 ? (n == 0 ? point1 : point2) : _postPoints[n - 2] ?? point1;

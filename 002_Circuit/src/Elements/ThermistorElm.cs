@@ -106,7 +106,7 @@ namespace Circuit.Elements
         public override void getInfo(string[] arr)
         {
             arr[0] = "Thermistor";
-            base.getInfo(arr);
+            getBasicInfo(arr);
             arr[3] = "R = " + GetUnitText(Resistance, Strings.Ohms);
             // Temperature is held in kelvin and shown in Celsius, using invariant digits.
             arr[4] = "Temperature = " + (_t - 273.15).ToString(CultureInfo.InvariantCulture) + " degrees C";
