@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Drawing;
 using System.Linq;
 using Circuit.Elements;
 
@@ -71,6 +72,15 @@ namespace Circuit {
             // Posts follow the elements' present end points.
             foreach (var ce in elmList) {
                 ce.UpdatePoints();
+            }
+
+            // The circuit's extent; the canvas grows to hold it with a margin.
+            var box = Rectangle.FromLTRB(elmList.Min(ce => Math.Min(ce.X, ce.X2)), elmList.Min(ce => Math.Min(ce.Y, ce.Y2)),
+                elmList.Max(ce => Math.Max(ce.X, ce.X2)), elmList.Max(ce => Math.Max(ce.Y, ce.Y2)));
+            CircuitBoundingBox = box;
+            if (box.Right + MarginSize > _canvasSize.Width || box.Bottom + MarginSize > _canvasSize.Height) {
+                SetCanvasSize(Math.Min(MaxCanvasSize, Math.Max(MinCanvasSize, Math.Max(box.Right + MarginSize, _canvasSize.Width))),
+                    Math.Min(MaxCanvasSize, Math.Max(MinCanvasSize, Math.Max(box.Bottom + MarginSize, _canvasSize.Height))));
             }
 
             // Node 0 is ground: the ground of a rail when there is one, otherwise post 0 of the

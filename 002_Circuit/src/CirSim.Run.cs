@@ -40,6 +40,8 @@ namespace Circuit {
             _simTimeStep = DefaultSimTimeStep;
             _wallTimeEpoch = DateTime.Now.Ticks;
             GridSize = 16;
+            // Ten inches square at 160 pixels an inch; analysis grows it to hold the circuit.
+            SetCanvasSize(1600, 1600);
         }
 
         public double Time => SimTime;

@@ -150,7 +150,11 @@ namespace Circuit {
             while (_undoStack.Count > 0) {
                 var dump = _undoStack.Pop();
                 if (dump != current) {
+                    int selected = elmList.IndexOf(mouseElm);
+                    var indexes = selectedElements.Select(e => elmList.IndexOf(e)).ToList();
                     ReadDump(dump, false);
+                    mouseElm = selected >= 0 && selected < elmList.Count ? elmList[selected] : null;
+                    selectedElements = indexes.Where(i => i >= 0 && i < elmList.Count).Select(i => elmList[i]).ToList();
                     _undoStack.Push(dump);
                     return;
                 }
@@ -232,6 +236,7 @@ namespace Circuit {
         /// </summary>
         public void MarkChanged() {
             needAnalyze();
+            setCircuitUndoMark();
             OnPropertyChanged("Circuit");
         }
 
