@@ -247,6 +247,7 @@ namespace Circuit.Tests
 				Assert.Equal (2200, r.getEditInfo (0).Value);
 				Assert.True (changed > 0);
 				Assert.True (RunUntil (() => Math.Abs (a.Current (r) - 10 / 3200.0) < 1e-6));
+				Assert.Equal (a.Circuit.DumpCircuit (), new CircuitRepo (a.App.Repo, a.App.File).CurrentRevisionDump);
 
 				input.Text = "lots";
 				input.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
