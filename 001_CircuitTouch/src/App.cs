@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using CircuitLib.Audio;
 
+using MonoTouch.AVFoundation;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 
@@ -30,10 +31,9 @@ namespace Circuit.Touch
 		UIView _statusBarOverlay;
 
 		/// <summary>
-		/// The players the circuit's speakers play through, and the microphones it records from.
+		/// The players the circuit's speakers play through.
 		/// </summary>
 		public readonly List<AudioPlayer> AudioPlayers = new List<AudioPlayer> ();
-		public readonly List<Microphone> Microphones = new List<Microphone> ();
 
 		/// <summary>
 		/// Opens the circuit the app was handed (a dump file, as iOS hands a document to an app), or a new one,
@@ -74,10 +74,7 @@ namespace Circuit.Touch
 			};
 			circuit.NewAudioRecorder = rate => {
 				EnableMicrophone ();
-				var m = new Microphone (rate);
-				lock (Microphones)
-					Microphones.Add (m);
-				return m;
+				return new MicrophoneRecorder (rate);
 			};
 			DefaultCircuit = circuit;
 
@@ -121,19 +118,20 @@ namespace Circuit.Touch
 	}
 
 	/// <summary>
-	/// The device's microphone: the samples it hears (supplied by the caller, -1..1) go to whoever records.
+	/// Records the device's microphone: what it hears goes to WriteSamples.
 	/// </summary>
-	public class Microphone : IAudioRecorder
+	public class MicrophoneRecorder : IAudioRecorder
 	{
-		public Microphone (int sampleRate)
+		public MicrophoneRecorder (int sampleRate)
 		{
 			SampleRate = sampleRate;
+			AVAudioInputNode.Microphone.Heard += Hear;
 		}
 
 		public int SampleRate { get; private set; }
 		public Action<float[]> WriteSamples { get; set; }
 
-		public void Hear (float[] samples)
+		void Hear (float[] samples)
 		{
 			var w = WriteSamples;
 			if (w != null)
@@ -142,7 +140,7 @@ namespace Circuit.Touch
 
 		public void Dispose ()
 		{
-			WriteSamples = null;
+			AVAudioInputNode.Microphone.Heard -= Hear;
 		}
 	}
 }

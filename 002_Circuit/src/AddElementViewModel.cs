@@ -28,11 +28,11 @@ namespace Circuit
             if (theme != null)
                 _circuit.Theme = theme;
 
-            AddElement(new WireElm(), LibraryCategory.Basic, "w");
-            AddElement(new ResistorElm(), LibraryCategory.Basic, "r");
-            AddElement(new SwitchElm(), LibraryCategory.Basic, "s");
-            AddElement(new Switch2Elm(), LibraryCategory.Basic, "S");
-            AddElement(new DcVoltageElm(), LibraryCategory.Basic, "v");
+            AddElement(new WireElm(), LibraryCategory.Basic);
+            AddElement(new ResistorElm(), LibraryCategory.Basic);
+            AddElement(new SwitchElm(), LibraryCategory.Basic);
+            AddElement(new Switch2Elm(), LibraryCategory.Basic);
+            AddElement(new DcVoltageElm(), LibraryCategory.Basic);
             AddElement(new RailElm(), LibraryCategory.Basic);
             AddElement(new ProbeElm(), LibraryCategory.Basic);
 
@@ -48,8 +48,8 @@ namespace Circuit
             if (supportsAccelerometer)
                 AddElement(new AccelerometerElm(), LibraryCategory.Analog);
 
-            AddElement(new DiodeElm(), LibraryCategory.Silicon, "d");
-            AddElement(new ZenerElm(), LibraryCategory.Silicon, "z");
+            AddElement(new DiodeElm(), LibraryCategory.Silicon);
+            AddElement(new ZenerElm(), LibraryCategory.Silicon);
             AddElement(new IC78xxElm(), LibraryCategory.Silicon);
 
             AddElement(new OrGateElm(), LibraryCategory.Digital);

@@ -84,11 +84,12 @@ namespace Circuit {
             }
 
             // Node 0 is ground: the ground of a rail when there is one, otherwise post 0 of the
-            // first voltage source, otherwise post 0 of the first element.
+            // first voltage source, otherwise post 0 of the first element that has posts.
             bool gotGround = elmList.Any(ce => Enumerable.Range(0, ce.getPostCount()).Any(ce.hasGroundConnection));
             var ground = new CircuitNode { X = int.MinValue, Y = int.MinValue };
+            var volt = elmList.FirstOrDefault(ce => ce is VoltageElm && ce.getPostCount() == 2) ?? elmList.FirstOrDefault(ce => ce.getPostCount() > 0);
+            gotGround |= volt == null;
             if (!gotGround) {
-                var volt = elmList.FirstOrDefault(ce => ce is VoltageElm && ce.getPostCount() == 2) ?? elmList[0];
                 var p = volt.GetPost(0);
                 ground.X = p.X;
                 ground.Y = p.Y;
@@ -175,7 +176,6 @@ namespace Circuit {
             foreach (var link in nodeList[0].links) {
                 link.elm.setNodeVoltage(link.num, 0);
             }
-            TheInstance = this;
             Analyzed?.Invoke(this, EventArgs.Empty);
         }
 

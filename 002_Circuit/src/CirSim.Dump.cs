@@ -48,11 +48,25 @@ namespace Circuit {
         }
 
         /// <summary>
+        /// The code of the element's type or of its nearest registered base (a DcVoltageElm dumps as a
+        /// VoltageElm), or -1 when there is none.
+        /// </summary>
+        static int CodeOf(CircuitElm ce) {
+            int code;
+            for (var t = ce.GetType(); t != null; t = t.BaseType) {
+                if (_dumpCodes.TryGetValue(t, out code)) {
+                    return code;
+                }
+            }
+            return -1;
+        }
+
+        /// <summary>
         /// The type code an element's dump line starts with: a letter, or a number for codes past 'z'.
         /// </summary>
         public static string DumpTypeOf(CircuitElm ce) {
-            int code;
-            if (!_dumpCodes.TryGetValue(ce.GetType(), out code)) {
+            int code = CodeOf(ce);
+            if (code < 0) {
                 throw new InvalidOperationException("no dump type for " + ce.GetType().Name);
             }
             return char.IsLetter((char)code) && code < 128 ? ((char)code).ToString() : code.ToString(CultureInfo.InvariantCulture);
@@ -134,7 +148,7 @@ namespace Circuit {
             lock (_listLock) {
                 sb.Append("$ ").Append(_simTimeStep.ToString("R", CultureInfo.InvariantCulture)).Append('\n');
                 // Elements of no registered type (the app's groups) are not part of the dump.
-                foreach (var ce in elmList.Where(e => _dumpCodes.ContainsKey(e.GetType()))) {
+                foreach (var ce in elmList.Where(e => CodeOf(e) >= 0)) {
                     sb.Append(ce.Dump()).Append('\n');
                 }
                 foreach (var scope in _scopeList) {

@@ -8,11 +8,6 @@ namespace Circuit {
     /// Stepping the circuit in time, and the element list.
     /// </summary>
     public partial class CirSim {
-        /// <summary>
-        /// The circuit that last ran an analysis; elements that talk to the hardware use it.
-        /// </summary>
-        public static CirSim TheInstance { get; private set; }
-
         public bool NeedsAudioRestart { get; set; }
 
         /// <summary>

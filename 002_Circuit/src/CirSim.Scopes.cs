@@ -9,8 +9,8 @@ namespace Circuit
         ScopeCollection _scopes;
 
         /// <summary>
-        /// The circuit's scopes as a list that raises ScopeListChanged when one is added or
-        /// removed, and joins each added scope to this circuit; Scopes hands it out.
+        /// The circuit's scopes as a list that joins each added scope to this circuit and raises
+        /// ScopeListChanged; Scopes hands it out.
         /// </summary>
         IList<Scope> ScopeCollectionOf(List<Scope> list) => _scopes ??= new ScopeCollection(this, list);
 
@@ -31,26 +31,9 @@ namespace Circuit
             protected override void InsertItem(int index, Scope item)
             {
                 item.Circuit = _circuit;
-                base.InsertItem(index, item);
-                _circuit.ScopeListChanged?.Invoke(_circuit, EventArgs.Empty);
-            }
-
-            protected override void SetItem(int index, Scope item)
-            {
-                item.Circuit = _circuit;
-                base.SetItem(index, item);
-                _circuit.ScopeListChanged?.Invoke(_circuit, EventArgs.Empty);
-            }
-
-            protected override void RemoveItem(int index)
-            {
-                base.RemoveItem(index);
-                _circuit.ScopeListChanged?.Invoke(_circuit, EventArgs.Empty);
-            }
-
-            protected override void ClearItems()
-            {
-                base.ClearItems();
+                // Under the list lock, so a step running on the updater's thread never sees the list change.
+                lock (_circuit._listLock)
+                    base.InsertItem(index, item);
                 _circuit.ScopeListChanged?.Invoke(_circuit, EventArgs.Empty);
             }
         }

@@ -9,7 +9,7 @@ namespace Circuit.Editors
 
     /// <summary>
     /// Hands an element's request for a dialog of its own (such as the equation editor) to
-    /// whatever shows dialogs; the app joins DialogRequested.
+    /// whatever shows dialogs, through DialogRequested.
     /// </summary>
     public class CircuitEditInfo
     {

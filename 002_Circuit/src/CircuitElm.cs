@@ -152,8 +152,6 @@ namespace Circuit {
 
         public virtual double getVoltageDelta() => volts[0] - volts[1];
 
-        public int PostCount => getPostCount();
-
         public virtual double? getCurrent() => current;
 
         public double Power => getVoltageDelta() * current;
@@ -379,20 +377,15 @@ namespace Circuit {
         public virtual bool UserInteractionEnabled { get; set; } = true;
 
         /// <summary>
-        /// The touches on the element since one began, until they end or are cancelled.
+        /// Touches on the element; only an element a touch operates (a switch) takes them.
         /// </summary>
-        public CanvasTouch[] CurrentTouches { get; private set; }
-
         public virtual void TouchesBegan(CanvasTouch[] touches) {
-            CurrentTouches = touches;
         }
 
         public virtual void TouchesEnded(CanvasTouch[] touches) {
-            CurrentTouches = null;
         }
 
         public virtual void TouchesCancelled(CanvasTouch[] touches) {
-            CurrentTouches = null;
         }
 
         #endregion
@@ -491,12 +484,7 @@ namespace Circuit {
         /// </summary>
         public static class WaveformType {
             public const int DC = 0;
-            public const int AC = 1;
             public const int Square = 2;
-            public const int Triangle = 3;
-            public const int Sawtooth = 4;
-            public const int Pulse = 5;
-            public const int Dependent = 6;
             public const int Noise = 7;
             public const int AM = 8;
         }

@@ -141,7 +141,6 @@ namespace Circuit
 		}
 
 		public string ValueText {
-			get { return IsIntegral ? IntegralValue.ToString(CultureInfo.InvariantCulture) : _value.ToString("G", CultureInfo.InvariantCulture); }
 			set {
 				// Text that is not a number leaves the value as it was.
 				if (TryParseUnitText(value, out double v))

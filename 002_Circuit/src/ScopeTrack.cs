@@ -23,14 +23,14 @@ namespace Circuit
             LabeledValues = new TrackValues { NowIndex = nowIndex };
         }
 
-        public CircuitElm Element { get; set; }
+        public CircuitElm Element { get; }
 
         /// <summary>
         /// The element's info line this track follows.
         /// </summary>
         public int Index { get; }
 
-        public ScopeTrackRetentionPolicy RetentionPolicy { get; set; }
+        public ScopeTrackRetentionPolicy RetentionPolicy { get; }
 
         public Color Color { get; }
 

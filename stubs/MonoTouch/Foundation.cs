@@ -14,18 +14,16 @@ namespace MonoTouch.Foundation
 	[AttributeUsage (AttributeTargets.Class)]
 	public class RegisterAttribute : Attribute
 	{
-		public RegisterAttribute () { }
 		public RegisterAttribute (string name) { Name = name; }
-		public string Name { get; set; }
+		public string Name { get; private set; }
 	}
 
 	/// <summary>Names a method to the host by its selector; bar items and menus call it through that name.</summary>
 	[AttributeUsage (AttributeTargets.Method | AttributeTargets.Property)]
 	public class ExportAttribute : Attribute
 	{
-		public ExportAttribute () { }
 		public ExportAttribute (string selector) { Selector = selector; }
-		public string Selector { get; set; }
+		public string Selector { get; private set; }
 	}
 
 	public class NSObject : IDisposable
@@ -372,9 +370,6 @@ namespace MonoTouch.Foundation
 		public string Value { get; private set; }
 		public override string ToString () { return Value; }
 		public static implicit operator string (NSString s) { return s == null ? null : s.Value; }
-		public static explicit operator NSString (string s) { return s == null ? null : new NSString (s); }
-		public override bool Equals (object obj) { return obj is NSString o && o.Value == Value; }
-		public override int GetHashCode () { return Value == null ? 0 : Value.GetHashCode (); }
 	}
 
 	public class NSUrl : NSObject

@@ -56,12 +56,10 @@ namespace MonoTouch.UIKit
 		}
 
 		public UINavigationController NavigationController { get; internal set; }
-		public UIViewController PresentedViewController { get; private set; }
 
-		/// <summary>Shows c over this controller: it appears at once and is kept as PresentedViewController.</summary>
+		/// <summary>Shows c over this controller: it appears at once.</summary>
 		public void PresentViewController (UIViewController c, bool animated, Action completion)
 		{
-			PresentedViewController = c;
 			c.View.Frame = UIScreen.MainScreen.Bounds;
 			c.ViewWillAppear (animated);
 			if (completion != null)
@@ -268,8 +266,8 @@ namespace MonoTouch.UIKit
 
 		public UIPopoverControllerDelegate Delegate { get; set; }
 
-		/// <summary>Raised when the user closes the popover (not by Dismiss).</summary>
-		public event EventHandler DidDismiss;
+		/// <summary>The user closing the popover raises it; the stand-in shows none, so it is never raised.</summary>
+		public event EventHandler DidDismiss { add { } remove { } }
 
 		/// <summary>The stand-in shows nothing, so there is nothing to take down.</summary>
 		public void Dismiss (bool animated)

@@ -23,7 +23,7 @@ namespace MonoTouch.UIKit
 	public enum UITextFieldViewMode { Never, UnlessEditing = 2 }
 	public enum UIBarButtonItemStyle { Plain }
 	public enum UIBarButtonSystemItem { Done = 0, Add = 4, FixedSpace = 6 }
-	public enum UIGestureRecognizerState { Possible, Began, Changed, Ended, Cancelled, Failed, Recognized = Ended }
+	public enum UIGestureRecognizerState { Possible, Began, Ended = 3, Cancelled, Failed, Recognized = Ended }
 
 	public class UILabel : UIView
 	{
@@ -64,7 +64,6 @@ namespace MonoTouch.UIKit
 	public class UIButton : UIControl
 	{
 		readonly Dictionary<UIControlState, string> _titles = new Dictionary<UIControlState, string> ();
-		readonly Dictionary<UIControlState, UIImage> _images = new Dictionary<UIControlState, UIImage> ();
 
 		public UIButton () { }
 		public UIButton (RectangleF frame) : base (frame) { }
@@ -85,9 +84,9 @@ namespace MonoTouch.UIKit
 			return _titles.TryGetValue (state, out t) ? t : null;
 		}
 
+		/// <summary>The stand-in shows nothing, so the image is not kept.</summary>
 		public void SetImage (UIImage image, UIControlState state)
 		{
-			_images [state] = image;
 		}
 	}
 
@@ -132,7 +131,6 @@ namespace MonoTouch.UIKit
 		public UIBarItem () { Enabled = true; }
 
 		public string Title { get; set; }
-		public UIImage Image { get; set; }
 		public bool Enabled { get; set; }
 	}
 
@@ -149,19 +147,16 @@ namespace MonoTouch.UIKit
 
 		public UIBarButtonItem (UIImage image, UIBarButtonItemStyle style, EventHandler handler)
 		{
-			Image = image;
 			Style = style;
 			Clicked += handler;
 		}
 
 		public UIBarButtonItem (UIBarButtonSystemItem systemItem)
 		{
-			SystemItem = systemItem;
 		}
 
 		public UIBarButtonItem (UIBarButtonSystemItem systemItem, EventHandler handler)
 		{
-			SystemItem = systemItem;
 			Clicked += handler;
 		}
 
@@ -170,7 +165,6 @@ namespace MonoTouch.UIKit
 			CustomView = customView;
 		}
 
-		public UIBarButtonSystemItem? SystemItem { get; private set; }
 		public UIBarButtonItemStyle Style { get; set; }
 		public float Width { get; set; }
 		public UIView CustomView { get; set; }
@@ -209,11 +203,9 @@ namespace MonoTouch.UIKit
 
 		public UIMenuItem[] MenuItems { get; set; }
 		public bool MenuVisible { get; set; }
-		public RectangleF TargetRect { get; private set; }
-
+		/// <summary>The stand-in shows no menu, so where it would point does not matter.</summary>
 		public void SetTargetRect (RectangleF rect, UIView view)
 		{
-			TargetRect = rect;
 		}
 	}
 
@@ -233,13 +225,6 @@ namespace MonoTouch.UIKit
 
 		public UIView View { get; private set; }
 		public UITouchPhase Phase { get; set; }
-
-		/// <summary>Moves the touch to location (in its view's coordinates); its phase becomes Moved.</summary>
-		public void MoveTo (PointF location)
-		{
-			_location = location;
-			Phase = UITouchPhase.Moved;
-		}
 
 		public PointF LocationInView (UIView view)
 		{

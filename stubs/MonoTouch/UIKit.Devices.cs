@@ -38,7 +38,6 @@ namespace MonoTouch.UIKit
 		}
 
 		public RectangleF Bounds { get; private set; }
-		public float Scale { get { return 1; } }
 		public UIScreenMode[] AvailableModes { get; private set; }
 		public UIScreenMode CurrentMode { get; set; }
 
@@ -130,11 +129,6 @@ namespace MonoTouch.UIKit
 		public static void BeginImageContext (SizeF size)
 		{
 			PushContext (new CGContext { Size = size });
-		}
-
-		public static void BeginImageContextWithOptions (SizeF size, bool opaque, float scale)
-		{
-			BeginImageContext (size);
 		}
 
 		/// <summary>An image of what was drawn so far in the current image context.</summary>

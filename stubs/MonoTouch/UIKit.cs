@@ -166,7 +166,7 @@ namespace MonoTouch.UIKit
 	[Flags]
 	public enum UIAccessibilityTrait : long { None = 0, Button = 1, StaticText = 64 }
 
-	public enum UIViewContentMode { ScaleToFill, Redraw = 3 }
+	public enum UIViewContentMode { Redraw = 3 }
 
 	public class UIView : UIResponder
 	{
@@ -446,16 +446,10 @@ namespace MonoTouch.UIKit
 
 	public class UIColor : NSObject
 	{
-		float _r, _g, _b, _a;
-
-		public void GetRGBA (out float red, out float green, out float blue, out float alpha)
-		{
-			red = _r; green = _g; blue = _b; alpha = _a;
-		}
-
+		/// <summary>The stand-in shows nothing, so a colour keeps no components.</summary>
 		public static UIColor FromRGBA (float r, float g, float b, float a)
 		{
-			return new UIColor { _r = r, _g = g, _b = b, _a = a };
+			return new UIColor ();
 		}
 
 		/// <summary>The library's colours (CrossGraphics.Color, 0-255 channels) are taken where the host wants a UIColor.</summary>

@@ -6,6 +6,7 @@ using System.Linq;
 using System.Reflection;
 using Circuit.Elements;
 using Circuit.Touch;
+using MonoTouch.AVFoundation;
 using MonoTouch.Foundation;
 using MonoTouch.UIKit;
 using Xunit;
@@ -216,12 +217,12 @@ namespace Circuit.Tests
 				UIAccelerometer.SharedAccelerometer.Report (0.25, 0, 0);
 				Assert.True (RunUntil (() => Math.Abs (accel.Volts [0] - 0.5) < 1e-6));
 
-				Assert.True (RunUntil (() => a.App.Microphones.Count == 1 && a.App.AudioPlayers.Count == 1));
+				Assert.True (RunUntil (() => a.App.AudioPlayers.Count == 1));
 				var played = a.App.AudioPlayers [0].Samples; // written by the updater thread: read by index
 				Func<bool> loud = () => Enumerable.Range (0, played.Count).Any (i => played [i] > 1e-4);
 				Assert.False (loud ());
-				a.App.Microphones [0].Hear (Enumerable.Repeat (0.5f, 100000).ToArray ());
-				Assert.True (RunUntil (loud));
+				var sound = Enumerable.Repeat (0.5f, 100000).ToArray ();
+				Assert.True (RunUntil (() => { AVAudioInputNode.Microphone.Hear (sound); return loud (); }));
 			}
 		}
 

@@ -74,7 +74,7 @@ namespace Circuit.Tests
             new object[] { "7442", 14, new[] { 1, 12 }, new[] { 2, 13 }, new[] { 14 } },
             new object[] { "7485", 16, new[] { 12, 8, 7 }, new[] { 2 }, new[] { 5, 13 } },
             new object[] { "74148", 16, new[] { 2, 3 }, new[] { 10, 13 }, new[] { 12, 14, 15 } },
-            new object[] { "74153", 16, new[] { 2, 12 }, new[] { 16 }, new[] { 8 } },
+            new object[] { "74153", 16, new[] { 2, 5, 12 }, new[] { 16 }, new[] { 8 } },
             new object[] { "74154", 24, new[] { 9, 12 }, new[] { 1, 8, 21 }, new[] { 18 } },
             new object[] { "74157", 16, new[] { 7, 10, 12 }, new[] { 5 }, new[] { 1, 4, 6 } },
             new object[] { "74175", 16, new int[0], new[] { 4, 7, 12, 15 }, new[] { 3, 5, 11, 13 } },

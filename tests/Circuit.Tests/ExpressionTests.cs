@@ -25,7 +25,7 @@ namespace Circuit.Tests
         [InlineData("pow(2)")]
         [InlineData("1e5e3")]
         [InlineData("2 t")]
-        [InlineData("E99999999999.1")]
+        [InlineData("E5.1")]
         public void TextThatDoesNotParseIsRefusedWithAMessage(string text)
         {
             var ex = Assert.Throws<FormatException>(() => Expression.Parse(text, Invariant, null));

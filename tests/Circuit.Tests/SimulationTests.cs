@@ -64,6 +64,16 @@ namespace Circuit.Tests
         }
 
         [Fact]
+        public void PaletteDcSourceDumpsAsVoltageLine()
+        {
+            // DcVoltageElm has no code of its own; it is written as the VoltageElm it is.
+            var sim = new CirSim();
+            sim.AddElement(new DcVoltageElm());
+            Assert.Equal("v 0 0 0 0 0 0 40 5 0 0 0.5", sim.elmList[0].Dump());
+            Assert.EndsWith("\nv 0 0 0 0 0 0 40 5 0 0 0.5\n", sim.DumpCircuit());
+        }
+
+        [Fact]
         public void ZenerFedFromTwelveVoltRailHoldsItsZenerVoltage()
         {
             // 12 V rail -> 1 kΩ -> zener cathode; the anode sits on a 0 V rail.
@@ -176,6 +186,15 @@ namespace Circuit.Tests
         {
             var sim = Run("v 100 300 100 100 0 0 40 10 0 0 0.5\nr 100 100 100 300 0 0\n");
             Assert.Equal("Singular matrix!", sim.stopMessage);
+        }
+
+        [Fact]
+        public void ElementWithoutPostsFirstLeavesGroundToTheNext()
+        {
+            // A chip of an unknown part number has no pins; with no source, ground goes to the resistor.
+            var sim = Run("I 100 100 116 100 0 9999\nr 100 200 100 300 0 1000\n");
+            Assert.Null(sim.stopMessage);
+            Assert.True(sim.SimTime > 0);
         }
 
         // A non-linear element that never settles.

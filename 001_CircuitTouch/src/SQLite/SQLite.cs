@@ -60,9 +60,9 @@ namespace SQLite
 	[AttributeUsage (AttributeTargets.Property)]
 	public class IndexedAttribute : Attribute
 	{
-		public string Name { get; set; }
-		public int Order { get; set; }
-		public virtual bool Unique { get; set; }
+		public string Name { set { } }
+		public int Order { set { } }
+		public virtual bool Unique { set { } }
 
 		public IndexedAttribute()
 		{
@@ -73,8 +73,6 @@ namespace SQLite
 		/// </summary>
 		public IndexedAttribute(string name, int order)
 		{
-			Name = name;
-			Order = order;
 		}
 	}
 
@@ -92,7 +90,7 @@ namespace SQLite
 	[AttributeUsage (AttributeTargets.Property)]
 	public class UniqueAttribute : IndexedAttribute
 	{
-		public override bool Unique { get { return true; } set {} }
+		public override bool Unique { set {} }
 	}
 
 	/// <summary>
@@ -161,25 +159,15 @@ namespace SQLite
 				}).ToList ();
 		}
 
-		static string SqlType (PropertyInfo p)
-		{
-			var t = p.PropertyType;
-			if (t == typeof (double) || t == typeof (float) || t == typeof (decimal))
-				return "real";
-			if (t == typeof (string))
-				return "varchar";
-			return "integer";
-		}
-
 		/// <summary>
-		/// Creates the table of T when missing, and its indexes: Indexed properties sharing a name form
-		/// one index, ordered by Order; an unnamed one is named after its table and column.
+		/// Creates the table of T when missing, and an index, named after its table and column, on each
+		/// Indexed property. Strings are text columns, the others integer ones.
 		/// </summary>
 		public int CreateTable<T> ()
 		{
 			var table = typeof (T).Name;
 			var cols = Columns (typeof (T)).Select (c => {
-				var s = "\"" + c.Name + "\" " + SqlType (c.Prop);
+				var s = "\"" + c.Name + "\" " + (c.Prop.PropertyType == typeof (string) ? "varchar" : "integer");
 				if (c.PK)
 					s += " primary key";
 				if (c.AutoInc)
@@ -187,14 +175,8 @@ namespace SQLite
 				return s;
 			});
 			var r = Execute ("create table if not exists \"" + table + "\" (" + string.Join (", ", cols) + ")");
-			var indexes = Columns (typeof (T))
-				.SelectMany (c => c.Prop.GetCustomAttributes<IndexedAttribute> ().Select (a => new { c.Name, a }))
-				.GroupBy (x => x.a.Name ?? table + "_" + x.Name);
-			foreach (var ix in indexes) {
-				var names = ix.OrderBy (x => x.a.Order).Select (x => "\"" + x.Name + "\"");
-				Execute ("create " + (ix.Any (x => x.a.Unique) ? "unique " : "") + "index if not exists \"" + ix.Key +
-					"\" on \"" + table + "\" (" + string.Join (", ", names) + ")");
-			}
+			foreach (var c in Columns (typeof (T)).Where (c => c.Prop.GetCustomAttribute<IndexedAttribute> () != null))
+				Execute ("create index if not exists \"" + table + "_" + c.Name + "\" on \"" + table + "\" (\"" + c.Name + "\")");
 			return r;
 		}
 

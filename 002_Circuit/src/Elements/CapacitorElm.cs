@@ -19,17 +19,9 @@ namespace Circuit.Elements
 			}
 		}
 
-		public double Capacitance => capacitance;
-
 		public override EditInfo getEditInfo (int n)
 		{
 			return n == 0 ? new EditInfo ("Capacitance (F)", capacitance) : null;
-		}
-
-		public override void setEditValue (int n, EditInfo ei)
-		{
-			if (n == 0 && ei.Value > 0)
-				capacitance = ei.Value;
 		}
 
 		/// <summary>

@@ -41,27 +41,22 @@ namespace Circuit.Elements
 		/// </summary>
 		double LimitStep (CirSim sim, double vnew, double vold)
 		{
+			if (vnew >= 0 || _zoffset == 0) {
+				return LimitExp (sim, vnew, vold);
+			}
+			// The breakdown side, limited the same way on the mirrored voltage.
+			return -(LimitExp (sim, -vnew - _zoffset, -vold - _zoffset) + _zoffset);
+		}
+
+		double LimitExp (CirSim sim, double vnew, double vold)
+		{
 			if (vnew > _vcrit && Math.Abs (vnew - vold) > 2 * vt) {
-				if (vold > 0) {
-					double arg = 1 + (vnew - vold) / vt;
-					vnew = arg > 0 ? vold + vt * Math.Log (arg) : _vcrit;
-				} else {
-					vnew = vt * Math.Log (vnew / vt);
-				}
 				sim.converged = false;
-			} else if (vnew < 0 && _zoffset != 0) {
-				// The breakdown side, limited the same way on the mirrored voltage.
-				double vn = -vnew - _zoffset, vo = -vold - _zoffset;
-				if (vn > _vcrit && Math.Abs (vn - vo) > 2 * vt) {
-					if (vo > 0) {
-						double arg = 1 + (vn - vo) / vt;
-						vn = arg > 0 ? vo + vt * Math.Log (arg) : _vcrit;
-					} else {
-						vn = vt * Math.Log (vn / vt);
-					}
-					sim.converged = false;
+				if (vold <= 0) {
+					return vt * Math.Log (vnew / vt);
 				}
-				vnew = -(vn + _zoffset);
+				double arg = 1 + (vnew - vold) / vt;
+				return arg > 0 ? vold + vt * Math.Log (arg) : _vcrit;
 			}
 			return vnew;
 		}

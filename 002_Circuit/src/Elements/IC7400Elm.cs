@@ -1222,15 +1222,13 @@ namespace Circuit.Elements
                 }
 
                 int x = (pins[s0].Value ? 1 : 0) + (pins[s1].Value ? 2 : 0);
-                // Only i0 is used, and the other three are reached as offsets from it, so they
-                // must lie on consecutive pins after i0.
-                pins[z].Value = pins[x + i0].Value;
+                pins[z].Value = pins[new[] { i0, i1, i2, i3 }[x]].Value;
             }
 
             public override void Execute(Pin[] pins)
             {
                 ExecuteMultiplexer4(1, 14, 0, 10, 11, 12, 13, 15, pins);
-                ExecuteMultiplexer4(1, 14, 8, 3, 4, 5, 6, 7, pins);
+                ExecuteMultiplexer4(1, 14, 8, 6, 5, 4, 3, 7, pins);
             }
         }
 

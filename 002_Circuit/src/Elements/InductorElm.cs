@@ -19,17 +19,9 @@ namespace Circuit.Elements
 			}
 		}
 
-		public double Inductance => inductance;
-
 		public override EditInfo getEditInfo (int n)
 		{
 			return n == 0 ? new EditInfo ("Inductance (H)", inductance) : null;
-		}
-
-		public override void setEditValue (int n, EditInfo ei)
-		{
-			if (n == 0 && ei.Value > 0)
-				inductance = ei.Value;
 		}
 
 		/// <summary>
