@@ -156,12 +156,7 @@ namespace CrossGraphics
 
 		public void FillPolygon (Color c, Polygon p)
 		{
-			FillPolygon (c, p.Points);
-		}
-
-		public void FillPolygon (Color c, PointF[] points)
-		{
-			Add ("FillPolygon", c, null, Flatten (points));
+			Add ("FillPolygon", c, null, Flatten (p.Points));
 		}
 
 		public void FillRect (double x, double y, double width, double height)

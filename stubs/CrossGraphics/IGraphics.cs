@@ -37,7 +37,6 @@ namespace CrossGraphics
 
 		void DrawPolygon (Color c, Polygon p);
 		void FillPolygon (Color c, Polygon p);
-		void FillPolygon (Color c, PointF[] points);
 		void FillRect (double x, double y, double width, double height);
 		void FillSquare (Color c, RectangleF r);
 		void DrawOval (double x, double y, double width, double height);

@@ -78,7 +78,6 @@ namespace MonoTouch.Foundation
 	public class NSRunLoop : NSObject
 	{
 		public static readonly NSRunLoop Main = new NSRunLoop ();
-		public static NSRunLoop Current { get { return Main; } }
 
 		readonly object _lock = new object ();
 		readonly Queue<Action> _posted = new Queue<Action> ();
@@ -234,13 +233,11 @@ namespace MonoTouch.Foundation
 
 	public class NSNotification : NSObject
 	{
-		public NSNotification (string name, NSObject obj)
+		public NSNotification (NSObject obj)
 		{
-			Name = name;
 			Object = obj;
 		}
 
-		public string Name { get; private set; }
 		public NSObject Object { get; private set; }
 	}
 
@@ -270,7 +267,7 @@ namespace MonoTouch.Foundation
 			List<Observer> os;
 			lock (_observers)
 				os = _observers.Where (o => o.Name == name).ToList ();
-			var n = new NSNotification (name, obj);
+			var n = new NSNotification (obj);
 			foreach (var o in os)
 				o.Handler (n);
 		}
@@ -287,10 +284,6 @@ namespace MonoTouch.Foundation
 
 		public NSObject AnyObject {
 			get { return _items.FirstOrDefault (); }
-		}
-
-		public int Count {
-			get { return _items.Length; }
 		}
 
 		public IEnumerator<NSObject> GetEnumerator ()
@@ -346,10 +339,6 @@ namespace MonoTouch.Foundation
 			return d;
 		}
 
-		public int Length {
-			get { return _bytes.Count; }
-		}
-
 		public byte[] ToArray ()
 		{
 			return _bytes.ToArray ();
@@ -368,7 +357,6 @@ namespace MonoTouch.Foundation
 	{
 		public NSString (string s) { Value = s; }
 		public string Value { get; private set; }
-		public override string ToString () { return Value; }
 		public static implicit operator string (NSString s) { return s == null ? null : s.Value; }
 	}
 

@@ -1,5 +1,5 @@
 // Plain stand-in for the iOS host's UIKit view controllers and tables (MonoTouch.UIKit): controllers own a view,
-// navigation controllers keep a stack, presenting keeps the presented controller; tables ask their data source
+// navigation controllers keep a stack, a presented controller appears at once; tables ask their data source
 // and delegate as the host would.
 using System;
 using System.Collections.Generic;
@@ -154,18 +154,12 @@ namespace MonoTouch.UIKit
 
 	public class UITableView : UIScrollView
 	{
-		public UITableView () : this (RectangleF.Empty, UITableViewStyle.Plain)
-		{
-		}
-
 		public UITableView (RectangleF frame, UITableViewStyle style) : base (frame)
 		{
-			Style = style;
 			RowHeight = 44;
 			AllowsSelection = true;
 		}
 
-		public UITableViewStyle Style { get; private set; }
 		public float RowHeight { get; set; }
 		public UITableViewDataSource DataSource { get; set; }
 		public new UITableViewDelegate Delegate {
@@ -263,8 +257,6 @@ namespace MonoTouch.UIKit
 		public UIPopoverController (UIViewController content)
 		{
 		}
-
-		public UIPopoverControllerDelegate Delegate { get; set; }
 
 		/// <summary>The user closing the popover raises it; the stand-in shows none, so it is never raised.</summary>
 		public event EventHandler DidDismiss { add { } remove { } }

@@ -41,7 +41,6 @@ namespace MonoTouch.UIKit
 	public class UIControl : UIView
 	{
 		public UIControl () { Enabled = true; }
-		public UIControl (RectangleF frame) : base (frame) { Enabled = true; }
 
 		public bool Enabled { get; set; }
 
@@ -64,9 +63,6 @@ namespace MonoTouch.UIKit
 	public class UIButton : UIControl
 	{
 		readonly Dictionary<UIControlState, string> _titles = new Dictionary<UIControlState, string> ();
-
-		public UIButton () { }
-		public UIButton (RectangleF frame) : base (frame) { }
 
 		public static UIButton FromType (UIButtonType type)
 		{
@@ -100,18 +96,11 @@ namespace MonoTouch.UIKit
 
 	public class UISlider : UIControl
 	{
-		public UISlider () { MaxValue = 1; }
-
 		public float Value { get; set; }
-		public float MinValue { get; set; }
-		public float MaxValue { get; set; }
 	}
 
 	public class UITextField : UIControl
 	{
-		public UITextField () { }
-		public UITextField (RectangleF frame) : base (frame) { }
-
 		public string Text { get; set; }
 		public UIColor TextColor { get; set; }
 		public UIFont Font { get; set; }
@@ -141,13 +130,11 @@ namespace MonoTouch.UIKit
 		public UIBarButtonItem (string title, UIBarButtonItemStyle style, EventHandler handler)
 		{
 			Title = title;
-			Style = style;
 			Clicked += handler;
 		}
 
 		public UIBarButtonItem (UIImage image, UIBarButtonItemStyle style, EventHandler handler)
 		{
-			Style = style;
 			Clicked += handler;
 		}
 
@@ -165,7 +152,6 @@ namespace MonoTouch.UIKit
 			CustomView = customView;
 		}
 
-		public UIBarButtonItemStyle Style { get; set; }
 		public float Width { get; set; }
 		public UIView CustomView { get; set; }
 		public UIColor TintColor { get; set; }
@@ -293,29 +279,14 @@ namespace MonoTouch.UIKit
 		}
 	}
 
-	/// <summary>Recognizes a touch that ends close to where it began, and then calls its action.</summary>
+	/// <summary>Recognizes a touch that ends (the stand-in's touches do not move), and then calls its action.</summary>
 	public class UITapGestureRecognizer : UIGestureRecognizer
 	{
-		PointF _start;
 		readonly Action<UITapGestureRecognizer> _action;
 
 		public UITapGestureRecognizer (Action<UITapGestureRecognizer> action)
 		{
 			_action = action;
-		}
-
-		public override void TouchesBegan (NSSet touches, UIEvent evt)
-		{
-			base.TouchesBegan (touches, evt);
-			_start = LocationInView (View);
-		}
-
-		public override void TouchesMoved (NSSet touches, UIEvent evt)
-		{
-			base.TouchesMoved (touches, evt);
-			var p = LocationInView (View);
-			if (Math.Abs (p.X - _start.X) > 10 || Math.Abs (p.Y - _start.Y) > 10)
-				State = UIGestureRecognizerState.Failed;
 		}
 
 		public override void TouchesEnded (NSSet touches, UIEvent evt)

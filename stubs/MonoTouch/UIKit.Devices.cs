@@ -135,7 +135,7 @@ namespace MonoTouch.UIKit
 		public static UIImage GetImageFromCurrentImageContext ()
 		{
 			var c = GetCurrentContext ();
-			return c == null ? null : new UIImage (c, c.Size);
+			return c == null ? null : new UIImage (c);
 		}
 
 		public static void EndImageContext ()

@@ -21,7 +21,6 @@ namespace MonoTouch.UIKit
 
 		internal readonly List<UIWindow> _windows = new List<UIWindow> ();
 
-		public UIApplicationDelegate Delegate { get; set; }
 		public bool IdleTimerDisabled { get; set; }
 
 		public UIWindow[] Windows {
@@ -50,7 +49,6 @@ namespace MonoTouch.UIKit
 				throw new InvalidOperationException ("No class registered as " + delegateClassName);
 			var app = SharedApplication;
 			var del = (UIApplicationDelegate)Activator.CreateInstance (type);
-			app.Delegate = del;
 			NSDictionary options = null;
 			if (args != null && args.Length > 0) {
 				options = new NSDictionary ();
@@ -135,8 +133,8 @@ namespace MonoTouch.UIKit
 			get { return IOSVersion.ToString ("0.0", System.Globalization.CultureInfo.InvariantCulture); }
 		}
 
-		/// <summary>The stand-in host is an iPad unless a test says otherwise.</summary>
-		public UIUserInterfaceIdiom UserInterfaceIdiom { get; set; } = UIUserInterfaceIdiom.Pad;
+		/// <summary>The stand-in host is an iPad.</summary>
+		public UIUserInterfaceIdiom UserInterfaceIdiom { get { return UIUserInterfaceIdiom.Pad; } }
 	}
 
 	public enum UIUserInterfaceIdiom { Phone, Pad }
@@ -216,15 +214,6 @@ namespace MonoTouch.UIKit
 
 		public UIView[] Subviews {
 			get { return _subviews.ToArray (); }
-		}
-
-		public UIWindow Window {
-			get {
-				var v = this;
-				while (v != null && !(v is UIWindow))
-					v = v.Superview;
-				return (UIWindow)v;
-			}
 		}
 
 		public virtual void AddSubview (UIView view)
@@ -398,7 +387,6 @@ namespace MonoTouch.UIKit
 		PointF _contentOffset;
 		float _zoomScale = 1;
 
-		public UIScrollView () { MinimumZoomScale = MaximumZoomScale = 1; }
 		public UIScrollView (RectangleF frame) : base (frame) { MinimumZoomScale = MaximumZoomScale = 1; }
 
 		public UIScrollViewDelegate Delegate { get; set; }
@@ -478,12 +466,10 @@ namespace MonoTouch.UIKit
 
 	public class UIFont : NSObject
 	{
-		public string Name { get; private set; }
-		public float PointSize { get; private set; }
-
+		/// <summary>The stand-in shows no text, so a font keeps neither name nor size.</summary>
 		public static UIFont FromName (string name, float size)
 		{
-			return new UIFont { Name = name, PointSize = size };
+			return new UIFont ();
 		}
 
 		public static UIFont SystemFontOfSize (float size)
@@ -495,20 +481,18 @@ namespace MonoTouch.UIKit
 	public class UIImage : NSObject
 	{
 		/// <summary>The image file, or null for an image drawn in an image context.</summary>
-		public string FileName { get; private set; }
-		public SizeF Size { get; private set; }
+		readonly string _file;
 		/// <summary>What was drawn to make the image, for an image from an image context.</summary>
-		public CGContext Drawing { get; private set; }
+		readonly CGContext _drawing;
 
-		internal UIImage (CGContext drawing, SizeF size)
+		internal UIImage (CGContext drawing)
 		{
-			Drawing = drawing;
-			Size = size;
+			_drawing = drawing;
 		}
 
 		UIImage (string file)
 		{
-			FileName = file;
+			_file = file;
 		}
 
 		/// <summary>The image in the file (relative names are looked up beside the program too), or null when there is none.</summary>
@@ -525,9 +509,9 @@ namespace MonoTouch.UIKit
 		/// <summary>The stand-in's encoding: the file's bytes, or a text listing of the drawing calls.</summary>
 		public NSData AsPNG ()
 		{
-			if (FileName != null)
-				return NSData.FromFile (FileName);
-			return NSData.FromArray (System.Text.Encoding.UTF8.GetBytes (Drawing.ToString ()));
+			if (_file != null)
+				return NSData.FromFile (_file);
+			return NSData.FromArray (System.Text.Encoding.UTF8.GetBytes (_drawing.ToString ()));
 		}
 	}
 }
