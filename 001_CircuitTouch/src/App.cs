@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using CircuitLib.Audio;
 
@@ -29,11 +28,6 @@ namespace Circuit.Touch
 		public CircuitFile File { get; private set; }
 
 		UIView _statusBarOverlay;
-
-		/// <summary>
-		/// The players the circuit's speakers play through.
-		/// </summary>
-		public readonly List<AudioPlayer> AudioPlayers = new List<AudioPlayer> ();
 
 		/// <summary>
 		/// Opens the circuit the app was handed (a dump file, as iOS hands a document to an app), or a new one,
@@ -66,12 +60,7 @@ namespace Circuit.Touch
 			Repo.Add (File);
 			circuit.Repository = new CircuitRepo (Repo, File);
 			circuit.GetCurrentAccel = GetCurrentAccel;
-			circuit.NewAudioPlayer = rate => {
-				var p = new AudioPlayer (rate);
-				lock (AudioPlayers)
-					AudioPlayers.Add (p);
-				return p;
-			};
+			circuit.NewAudioPlayer = rate => new AudioPlayer (rate);
 			circuit.NewAudioRecorder = rate => {
 				EnableMicrophone ();
 				return new MicrophoneRecorder (rate);

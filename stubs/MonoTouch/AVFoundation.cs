@@ -1,6 +1,8 @@
-// Plain stand-in for the iOS host's AVFoundation (MonoTouch.AVFoundation): the audio session, and the microphone
-// input, which hands the samples the caller supplies (what the device hears) to whoever listens.
+// Plain stand-in for the iOS host's AVFoundation (MonoTouch.AVFoundation): the audio session, the microphone
+// input, which hands the samples the caller supplies (what the device hears) to whoever listens, and the speaker,
+// which keeps the samples played so they can be read back.
 using System;
+using System.Collections.Generic;
 using MonoTouch.Foundation;
 
 namespace MonoTouch.AVFoundation
@@ -34,6 +36,25 @@ namespace MonoTouch.AVFoundation
 			var h = Heard;
 			if (h != null)
 				h (samples);
+		}
+	}
+
+	/// <summary>The device's speaker: it keeps every sample (-1..1) played on it.</summary>
+	public class AVAudioOutputNode : NSObject
+	{
+		public static readonly AVAudioOutputNode Speaker = new AVAudioOutputNode ();
+
+		readonly List<float> _played = new List<float> ();
+
+		public void Play (float sample)
+		{
+			lock (_played)
+				_played.Add (sample);
+		}
+
+		/// <summary>A copy of the samples played so far.</summary>
+		public float[] Played {
+			get { lock (_played) return _played.ToArray (); }
 		}
 	}
 }

@@ -217,9 +217,8 @@ namespace Circuit.Tests
 				UIAccelerometer.SharedAccelerometer.Report (0.25, 0, 0);
 				Assert.True (RunUntil (() => Math.Abs (accel.Volts [0] - 0.5) < 1e-6));
 
-				Assert.True (RunUntil (() => a.App.AudioPlayers.Count == 1));
-				var played = a.App.AudioPlayers [0].Samples; // written by the updater thread: read by index
-				Func<bool> loud = () => Enumerable.Range (0, played.Count).Any (i => played [i] > 1e-4);
+				int start = AVAudioOutputNode.Speaker.Played.Length;
+				Func<bool> loud = () => AVAudioOutputNode.Speaker.Played.Skip (start).Any (s => s > 1e-4);
 				Assert.False (loud ());
 				var sound = Enumerable.Repeat (0.5f, 100000).ToArray ();
 				Assert.True (RunUntil (() => { AVAudioInputNode.Microphone.Hear (sound); return loud (); }));

@@ -3,10 +3,12 @@ using System.Collections.Generic;
 using System.Linq;
 using Circuit.Elements;
 using CircuitLib.Audio;
+using MonoTouch.AVFoundation;
 using Xunit;
 
 namespace Circuit.Tests
 {
+    [Collection("Host")]
     public class ElementTests
     {
         // A rail of v volts whose post is at (x, y).
@@ -201,13 +203,15 @@ namespace Circuit.Tests
         public void SpeakerWritesItsCurrentToTheAudioPlayer()
         {
             AudioPlayer player = null;
+            int start = AVAudioOutputNode.Speaker.Played.Length;
             var sim = new CirSim { NewAudioPlayer = rate => player = new AudioPlayer(rate) };
             Run("k 100 100 200 100 0 8 1\nR 100 100 60 100 0 1 200 1 0 0 0.5\n" + Rail(200, 100, 0), sim, 0.02);
             Assert.NotNull(player);
             Assert.Equal(4096, player.SampleRate);
             // 1 V over 8 Ω: 0.125 A peaks, full scale at 1 A.
-            Assert.InRange(player.Samples.Max(), 0.1, 0.126);
-            Assert.InRange(player.Samples.Min(), -0.126, -0.1);
+            var played = AVAudioOutputNode.Speaker.Played.Skip(start).ToArray();
+            Assert.InRange(played.Max(), 0.1, 0.126);
+            Assert.InRange(played.Min(), -0.126, -0.1);
             Elm<SpeakerElm>(sim).delete();
             Assert.True(player.IsCleanedUp);
         }
