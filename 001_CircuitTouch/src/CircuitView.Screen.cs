@@ -230,7 +230,10 @@ namespace Circuit.Touch {
 				return;
 			Circuit.mouseElm = null;
 			Circuit.selectedElements.Remove (elm);
-			Circuit.elmList.Remove (elm);
+			Circuit.Edit (() => {
+				Circuit.elmList.Remove (elm);
+				elm.delete ();
+			});
 			MarkChanged ();
 		}
 

@@ -143,7 +143,7 @@ namespace Circuit.Touch
 			if (elm == null || State (elm.getEditInfo (src.ValueIndex)) == State (src))
 				return;
 			elm.Circuit.setCircuitUndoMark ();
-			elm.setEditValue (src.ValueIndex, src);
+			elm.Circuit.Edit (() => elm.setEditValue (src.ValueIndex, src));
 			elm.Circuit.MarkChanged ();
 		}
 

@@ -111,6 +111,15 @@ namespace Circuit {
             _queued.Enqueue(action);
         }
 
+        /// <summary>
+        /// Runs an edit from the main thread under the list lock, so it never lands in the middle of a step.
+        /// </summary>
+        public void Edit(Action action) {
+            lock (_listLock) {
+                action();
+            }
+        }
+
         void RunQueued() {
             Action action;
             while (_queued.TryDequeue(out action)) {
