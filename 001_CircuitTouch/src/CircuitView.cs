@@ -74,7 +74,7 @@ namespace Circuit.Touch {
             _multimeter.Circuit = circuit;
             circuit.ScopeListChanged += HandleScopeListChanged;
             circuit.circuitThemeChanged += Handle_circuitThemeChanged;
-            circuit.circuitCanvasSizeChanged += Handle_circuitCanvasSizeChanged;
+            circuit.circuitCanvasSizeChanged += () => BeginInvokeOnMainThread (Handle_circuitCanvasSizeChanged);
 
             SetZoomScales ();
 
