@@ -42,6 +42,10 @@ namespace Circuit.Touch
 			var url = options == null ? null : options [UIApplication.LaunchOptionsUrlKey] as NSUrl;
 			var newFile = url == null;
 			var circuit = new CirSim ();
+			// What reading the dump reports is shown once the main screen listens.
+			var dumpErrors = new System.Collections.Generic.List<Circuit.ErrorEventArgs> ();
+			EventHandler<Circuit.ErrorEventArgs> keepError = (sender, e) => dumpErrors.Add (e);
+			circuit.Error += keepError;
 			if (newFile) {
 				Name = "Untitled.txt";
 				BaseDir = Environment.GetFolderPath (Environment.SpecialFolder.MyDocuments);
@@ -50,6 +54,7 @@ namespace Circuit.Touch
 				BaseDir = Path.GetDirectoryName (Path.GetFullPath (url.Path));
 				circuit.ReadDump (System.IO.File.ReadAllText (url.Path), false);
 			}
+			circuit.Error -= keepError;
 			File = new CircuitFile {
 				Id = Guid.NewGuid ().ToString (),
 				Name = Path.GetFileNameWithoutExtension (Name),
@@ -59,6 +64,8 @@ namespace Circuit.Touch
 			};
 			Repo.Add (File);
 			circuit.Repository = new CircuitRepo (Repo, File);
+			// The circuit as opened is the first undo state; each change after it is saved as a revision.
+			circuit.setCircuitUndoMark ();
 			circuit.GetCurrentAccel = GetCurrentAccel;
 			circuit.NewAudioPlayer = rate => new AudioPlayer (rate);
 			circuit.NewAudioRecorder = rate => {
@@ -72,6 +79,8 @@ namespace Circuit.Touch
 			Window.RootViewController = new SimpleContentViewController (CircuitView) { Title = Name, Dock = CircuitView };
 			CircuitView.Initialize (circuit, newFile);
 			CircuitView.Start ();
+			foreach (var e in dumpErrors)
+				circuit.ReportError (e.Message, e.Element);
 			Window.MakeKeyAndVisible ();
 			return true;
 		}

@@ -100,7 +100,7 @@ namespace Circuit.Touch {
 			if (_joined != Circuit) {
 				_joined = Circuit;
 				_addView.Circuit = Circuit;
-				_addView.DropPoint = new PointF (Frame.Width / 2 / _canvas.ViewScale, Frame.Height / 2 / _canvas.ViewScale);
+				_addView.DropPoint = () => new PointF ((Bounds.X + Bounds.Width / 2) / ZoomScale, (Bounds.Y + Bounds.Height / 2) / ZoomScale);
 				// The circuit reports from its updater thread; the views change on the main thread.
 				Circuit.Analyzed += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitAnalyzed (sender, e));
 				Circuit.Error += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitError (sender, e));
@@ -134,6 +134,9 @@ namespace Circuit.Touch {
 				return;
 			if (_updater != null)
 				RedrawCircuit ();
+			foreach (var pad in _pads.ToList ())
+				if (pad.Frame.Height != pad.PreferredHeight)
+					OnPadSizeChanged (pad);
 			if (_redrawNeeded || RedrawContinuously) {
 				_redrawNeeded = false;
 				_canvas.RequestRepaint ();
@@ -156,7 +159,10 @@ namespace Circuit.Touch {
 		[Export ("Handle_AddButton")]
 		void Handle_AddButton ()
 		{
-			HandleAddElements (this, EventArgs.Empty);
+			if (_addViewHidden)
+				HandleAddElements (this, EventArgs.Empty);
+			else
+				HideAddView (true);
 		}
 
 		[Export ("Handle_wiring")]
@@ -275,6 +281,7 @@ namespace Circuit.Touch {
 		{
 			shouldShowMeter = false;
 			_multimeterPad.Hidden = true;
+			_multimeter.Stop ();
 			LayoutPads ();
 			SetToolbarColor ();
 		}

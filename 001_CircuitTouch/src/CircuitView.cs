@@ -388,6 +388,7 @@ namespace Circuit.Touch {
             // Fired straight away so pending removals happen before the layout pass.
             _removalTimer.Fire ();
             SetNeedsLayout ();
+            UpdateUI ();
         }
 
         void ZoomToCircuit (bool animated)
@@ -458,14 +459,13 @@ namespace Circuit.Touch {
                 // Null entries are removed first so the projections below never dereference null.
                 Circuit.selectedElements = Circuit.selectedElements.Where (m => m != null).ToList ();
                 var selectedColumns = Circuit.selectedElements.Select (m => m.Parent).Distinct ().ToList ();
-                // The destination is read before the null check below; a null mouse element here
-                // throws.
-                var destination = Circuit.mouseElm.Parent;
+                // With no mouse element there is no destination, and the check below groups nothing.
+                var destination = Circuit.mouseElm == null ? null : Circuit.mouseElm.Parent;
 
                 //
                 // Don't add the container to itself or a previous parent of the element
                 //
-                if (!Circuit.selectedElements.Exists (m => selectedColumns.Contains ((EditingMode.ElementsContainer)m)) && (Circuit.mouseElm != null && !selectedColumns.Contains (Circuit.mouseElm.Parent))) {
+                if (!Circuit.selectedElements.Exists (m => selectedColumns.Contains (m as EditingMode.ElementsContainer)) && (Circuit.mouseElm != null && !selectedColumns.Contains (Circuit.mouseElm.Parent))) {
                     // Queued on the circuit so grouping happens in step with its own updates, not
                     // during this touch handler.
                     Circuit.Queue (() => {
@@ -490,6 +490,15 @@ namespace Circuit.Touch {
             _meterButton = new SelectableButtonItem () { Title = "Meter", Target = this, Action = new MonoTouch.ObjCRuntime.Selector ("Handle_showMeter:"), TintColor = systemTint };
             _stopSwitchSwitch = new UISwitch () {
                 On = false,
+            };
+            // Flipping the switch on stops the circuit, off starts it, as the Stop item does.
+            _stopSwitchSwitch.ValueChanged += (sender, e) => {
+                if (_stopSwitchSwitch.On) {
+                    Stop ();
+                }
+                else {
+                    Start ();
+                }
             };
             _stopSwitch = new UIBarButtonItem ("Stop", UIBarButtonItemStyle.Plain, (sender, e) => {
                 // The switch state decides the action, so tapping the item reads the switch rather
@@ -519,6 +528,7 @@ namespace Circuit.Touch {
                 new UIBarButtonItem ("Done", UIBarButtonItemStyle.Plain, (sender, e) => {
                     SetInteractionMode (InteractionMode.None);
                     ClearElmSelection ();
+                    HideAddView (true);
                 }) { AccessibilityLabel = "Done" },
                 new UIBarButtonItem (UIBarButtonSystemItem.FixedSpace) { Width = 10 },
                 _addButton,
@@ -749,6 +759,9 @@ namespace Circuit.Touch {
 		{
 			_multimeterPad.DoneButtonVisible = true;
 			shouldShowMeter = true;
+			// One redraw timer runs while the pad shows.
+			_multimeter.Stop ();
+			_multimeter.Start ();
 			_multimeterPad.Hidden = false;
 			LayoutPads ();
 			SetNeedsDisplay ();
@@ -805,6 +818,7 @@ namespace Circuit.Touch {
 			if (_addViewHidden)
 				return;
 			_addViewHidden = true;
+			_addView.Hide ();
 			LayoutPads ();
 		}
 
@@ -845,9 +859,8 @@ namespace Circuit.Touch {
 		{
 			var w = _canvas.Frame.Width;
 			var hasScope = (_scopeViews.Count > 0 && !_scopeViews.Last ().Hidden && !_scopeViews.Last ().Scope.IsTransient);
-			// Pads are 200 points wide only when a non-transient scope is showing; otherwise they
-			// get zero width.
-			float scopeW = hasScope ? 200 : 0;
+			// Pads are 200 points wide.
+			float scopeW = 200;
 			float scopeH = hasScope ? (float)(_scopeViews.Last ().Scope.Height * ScopeView.MinHeight) : 0;
 			int topY = 0;
 
@@ -1226,8 +1239,9 @@ namespace Circuit.Touch {
 
                 Analytics.TappedMoreInfoForElement (element);
 
-                // One editor is reused; later selections only swap its element.
-                if (_elementEditor == null) {
+                // One editor is reused; later selections only swap its element, and an element
+                // given while no editor pad exists gets one.
+                if (_elementEditor == null || (element != null && _elementEditorPad == null)) {
                     CreateElementEditor (element);
                 } else {
                     _elementEditor.Element = element;

@@ -24,28 +24,48 @@ namespace Circuit.Touch
 		public AddElementViewModel ViewModel { get; private set; }
 
 		/// <summary>
-		/// Where an added element is put, in canvas units.
+		/// Where an added element is put, in canvas units, asked when it is added.
 		/// </summary>
-		public PointF DropPoint { get; set; }
+		public Func<PointF> DropPoint { get; set; }
 
+		readonly UITextField _search = new UITextField ();
+
+		/// <summary>
+		/// A button for each category and the search field above the parts they choose; the list follows the choice.
+		/// </summary>
 		public void Show ()
 		{
-			if (ViewModel == null)
+			if (ViewModel == null) {
 				ViewModel = new AddElementViewModel (Theme.Current);
+				ViewModel.PropertyChanged += (sender, e) => Show ();
+				_search.EditingDidEnd += (sender, e) => ViewModel.SearchText = _search.Text;
+			}
 			foreach (var v in Subviews)
 				v.RemoveFromSuperview ();
-			var y = 0f;
+			var w = Frame.Width / 4;
+			AddButton ("Basic", 0, 0, w, () => ViewModel.FilterBasic = true);
+			AddButton ("Analog", w, 0, w, () => ViewModel.FilterAnalog = true);
+			AddButton ("Silicon", 2 * w, 0, w, () => ViewModel.FilterSilicon = true);
+			AddButton ("Digital", 3 * w, 0, w, () => ViewModel.FilterDigital = true);
+			_search.Frame = new RectangleF (0, 44, Frame.Width, 44);
+			AddSubview (_search);
+			var y = 88f;
 			foreach (var le in ViewModel.Elements) {
-				var b = UIButton.FromType (UIButtonType.System);
-				b.SetTitle (le.Name, UIControlState.Normal);
-				b.Frame = new RectangleF (0, y, Frame.Width, 44);
 				var template = le.Element;
-				b.TouchUpInside += (sender, e) => Add (template);
-				AddSubview (b);
+				AddButton (le.Name, 0, y, Frame.Width, () => Add (template));
 				y += 44;
 			}
 			Frame = new RectangleF (Frame.X, Frame.Y, Frame.Width, y);
 			Hidden = false;
+		}
+
+		void AddButton (string title, float x, float y, float width, Action tapped)
+		{
+			var b = UIButton.FromType (UIButtonType.System);
+			b.SetTitle (title, UIControlState.Normal);
+			b.Frame = new RectangleF (x, y, width, 44);
+			b.TouchUpInside += (sender, e) => tapped ();
+			AddSubview (b);
 		}
 
 		/// <summary>
@@ -53,7 +73,8 @@ namespace Circuit.Touch
 		/// </summary>
 		void Add (CircuitElm template)
 		{
-			int x = (int)DropPoint.X, y = (int)DropPoint.Y;
+			var p = DropPoint ();
+			int x = Circuit.snapGrid ((int)p.X), y = Circuit.snapGrid ((int)p.Y);
 			template.X2 = x + template.X2 - template.X;
 			template.Y2 = y + template.Y2 - template.Y;
 			if (template.X2 == x && template.Y2 == y)

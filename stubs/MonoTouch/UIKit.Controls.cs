@@ -160,9 +160,11 @@ namespace MonoTouch.UIKit
 
 		public event EventHandler Clicked;
 
-		/// <summary>What a tap on the item does: raises Clicked, and sends Action to Target (the method exported under that selector).</summary>
+		/// <summary>What a tap on the item does: raises Clicked, and sends Action to Target (the method exported under that selector); a disabled item does nothing.</summary>
 		public void Tap ()
 		{
+			if (!Enabled)
+				return;
 			var c = Clicked;
 			if (c != null)
 				c (this, EventArgs.Empty);

@@ -173,6 +173,100 @@ namespace Circuit.Tests
 			}
 		}
 
+		static void Press (UIButton b) => b.SendActionForControlEvents (UIControlEvent.TouchUpInside);
+
+		UIButton AddButton (Launched a) => ((ElementEditorView)a.View.RightItems.First (i => i.CustomView is ElementEditorView).CustomView).AddButton;
+
+		[Fact]
+		public void PadsShowLaidOutAndInfoOpensAnEditorAfterInfoWithNothingSelected ()
+		{
+			using (var a = new Launched ()) {
+				a.Info ();
+				Press (AddButton (a));
+				var r = a.Elm<ResistorElm> ();
+				a.Tap (r);
+				Press (AddButton (a));
+				a.Tap (r);
+				a.Info ();
+				Assert.Equal ("Resistance (ohms)", a.Editor.Sections [0].Cells [0].Value.Text);
+				a.Item ("Meter").Tap ();
+				Run (0.3);
+				Assert.Empty (a.Circuit.Scopes);
+				foreach (var pad in a.View.Pads.Where (p => !p.Hidden)) {
+					Assert.Equal (200, pad.Frame.Width);
+					Assert.True (pad.Content.Frame.Height > 0);
+					Assert.Equal (pad.PreferredHeight, pad.Frame.Height);
+				}
+				Assert.Equal (2, a.View.Pads.Count (p => !p.Hidden));
+			}
+		}
+
+		[Fact]
+		public void FirstChangeAfterOpeningIsSavedAndUndone ()
+		{
+			using (var a = new Launched ()) {
+				var opened = a.Circuit.DumpCircuit ();
+				a.Tap (a.Elm<SwitchElm> ());
+				Assert.NotEqual (opened, a.Circuit.DumpCircuit ());
+				Assert.Equal (a.Circuit.DumpCircuit (), new CircuitRepo (a.App.Repo, a.App.File).CurrentRevisionDump);
+				a.View.ToolbarItems [7].Tap ();
+				Assert.Equal (opened, a.Circuit.DumpCircuit ());
+			}
+		}
+
+		[Fact]
+		public void StopSwitchStopsAndStartsTheCircuit ()
+		{
+			using (var a = new Launched ()) {
+				var sw = (UISwitch)a.View.RightItems [1].CustomView;
+				sw.On = true;
+				sw.SendActionForControlEvents (UIControlEvent.ValueChanged);
+				Run (0.2);
+				var t = a.Circuit.SimTime;
+				Run (0.3);
+				Assert.Equal (t, a.Circuit.SimTime);
+				sw.On = false;
+				sw.SendActionForControlEvents (UIControlEvent.ValueChanged);
+				Assert.True (RunUntil (() => a.Circuit.SimTime > t));
+			}
+		}
+
+		[Fact]
+		public void PaletteOffersEachCategoryAndSearchDropsInViewAndCloses ()
+		{
+			using (var a = new Launched ()) {
+				a.Item ("Add").Tap ();
+				var palette = a.View.Subviews.OfType<AddElementView> ().Single ();
+				Func<string, UIButton> button = t => palette.Subviews.OfType<UIButton> ().First (b => b.Title (UIControlState.Normal) == t);
+				Press (button ("Digital"));
+				Press (button ("Silicon"));
+				Press (button ("Analog"));
+				var search = palette.Subviews.OfType<UITextField> ().Single ();
+				search.Text = "relay";
+				search.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
+				Assert.Equal (new [] { "Basic", "Analog", "Silicon", "Digital", "relay" }, palette.Subviews.OfType<UIButton> ().Select (b => b.Title (UIControlState.Normal)));
+				Press (button ("relay"));
+				var relay = a.Elm<RelayElm> ();
+				var b = a.View.Bounds;
+				var shown = new RectangleF (b.X / a.View.ZoomScale, b.Y / a.View.ZoomScale, b.Width / a.View.ZoomScale, b.Height / a.View.ZoomScale);
+				Assert.True (shown.Contains (relay.X, relay.Y));
+				a.Item ("Add").Tap ();
+				Assert.True (palette.Hidden);
+				a.Item ("Add").Tap ();
+				a.Item ("Done").Tap ();
+				Assert.True (palette.Hidden);
+			}
+		}
+
+		[Fact]
+		public void BadDumpLineOpensWithAMessageNamingIt ()
+		{
+			using (var a = new Launched ("r 100 100 x 100 0 1000\n")) {
+				Assert.Equal (4, a.Circuit.elmList.Count);
+				Assert.Contains (All (a.View).OfType<UILabel> (), l => l.Text != null && l.Text.StartsWith ("Error: Bad dump line \"r 100 100 x 100 0 1000\""));
+			}
+		}
+
 		[Fact]
 		public void TapOnSwitchTogglesItAndTheSimulationFollows ()
 		{
@@ -261,6 +355,7 @@ namespace Circuit.Tests
 				Assert.Equal (1000, r.getEditInfo (0).Value);
 
 				buttons [1].SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				Assert.True (RunUntil (() => a.View.ToolbarItems [7].Enabled));
 				a.View.ToolbarItems [7].Tap ();
 				Assert.Equal (1000, a.Elm<ResistorElm> ().getEditInfo (0).Value);
 			}
