@@ -113,8 +113,8 @@ namespace Circuit.Touch {
 		
 		void HandleSwitchValueChanged (object sender, EventArgs e)
 		{
-			// Stores the index of the current choice; if none matches, the stored index stays as
-			// it was.
+			// A two-way choice takes index 1 when the switch is on and 0 when off; a checkbox
+			// takes the switch's state.
 			var i = 0;
 			foreach (var e1 in Value.Choices)	{
 				if (i == (_switch.On ? 1 : 0)) {
@@ -530,10 +530,10 @@ namespace Circuit.Touch {
 		{
 			var d = ((DialogDoubleValue)Value).ScalarValue;
 			// Steps by a decade and snaps to a power of ten: 4700 gives order 3, then 10000 or
-			// 1000. The value must be positive, since the log of zero or less is not finite.
-			double order = Math.Floor (Math.Log10 (d));
+			// 1000. The sign is kept apart, as the slider keeps it: -4700 gives -10000 or -1000.
+			double order = Math.Floor (Math.Log10 (Math.Abs (d)));
 			order += amount;
-			d = Math.Pow (10, order);
+			d = Math.CopySign (Math.Pow (10, order), d);
 			Value.Value = d;
 			DisplayValue (true, true);
 			Value.Action ();
@@ -617,6 +617,7 @@ namespace Circuit.Touch {
 			var valueD = (DialogDoubleValue)Value;
 			valueD.ScalarValue = _sliderValuePositive ? f : -f;
 			DisplayValue (true, false);
+			Value.Action ();
 		}
 
 		public override void LayoutSubviews (float width)

@@ -290,6 +290,62 @@ namespace Circuit.Tests
 			}
 		}
 
+		// A -5 V source across 1.8 kOhm, and a 7812A regulator.
+		const string More = "v 500 300 600 100 0 0 40 -5 0 0 0.5\nr 600 100 600 300 0 1800\nw 600 300 500 300 0\nV 700 200 716 200 0 7812A\n";
+
+		[Fact]
+		public void EquationRowSetsTheExpressionOfADependentSource ()
+		{
+			using (var a = new Launched (More)) {
+				var v = a.Elm<VoltageElm> (1);
+				var r = a.Elm<ResistorElm> (2);
+				Row (a, v);
+				var dialog = a.Editor;
+				var cells = dialog.Sections.SelectMany (s => s.Cells).ToList ();
+				var input = cells.OfType<DialogText> ().Single ().Subviews.OfType<UITextField> ().Single ();
+				input.Text = "3.6";
+				input.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
+				dialog.TableView.Delegate.RowSelected (dialog.TableView, IndexOf (dialog, cells.OfType<DialogChoice> ().Single ()));
+				var list = (UITableViewController)dialog.NavigationController.TopViewController;
+				list.TableView.Delegate.RowSelected (list.TableView, NSIndexPath.FromRowSection (6, 0));
+				Assert.True (RunUntil (() => Math.Abs (Math.Abs (a.Current (r)) - 0.002) < 1e-9));
+				Assert.False (a.Circuit.HasError);
+
+				input.Text = "sin(t";
+				input.SendActionForControlEvents (UIControlEvent.EditingDidEnd);
+				Assert.True (RunUntil (() => a.Circuit.HasError));
+				Run (0.2);
+				Assert.Equal (0.002, Math.Abs (a.Current (r)), 9);
+			}
+		}
+
+		[Fact]
+		public void SliderSetsTheValueAndDecadeButtonsKeepTheSign ()
+		{
+			using (var a = new Launched (More)) {
+				var r = a.Elm<ResistorElm> ();
+				var slider = Row (a, r).Subviews.OfType<UISlider> ().Single ();
+				slider.Value = 1;
+				slider.SendActionForControlEvents (UIControlEvent.ValueChanged);
+				Assert.Equal (1e6, r.getEditInfo (0).Value);
+				Assert.True (RunUntil (() => Math.Abs (a.Current (r) - 10 / 1001000.0) < 1e-9));
+
+				var v = a.Elm<VoltageElm> (1);
+				Row (a, v).Subviews.OfType<UIButton> ().Last ().SendActionForControlEvents (UIControlEvent.TouchUpInside);
+				Assert.Equal (-10, v.getEditInfo (0).Value);
+				Assert.True (RunUntil (() => Math.Abs (Math.Abs (a.Current (a.Elm<ResistorElm> (2))) - 10 / 1800.0) < 1e-9));
+				Assert.False (a.Circuit.IsStopped);
+			}
+		}
+
+		[Fact]
+		public void RegulatorEditorShowsThePartItUses ()
+		{
+			using (var a = new Launched (More)) {
+				Assert.Equal (7812, ((DialogValue)Row (a, a.Elm<IC78xxElm> ())).Value.Value);
+			}
+		}
+
 		static NSIndexPath IndexOf (Dialog d, DialogElement e)
 		{
 			for (var s = 0; s < d.Sections.Count; s++)

@@ -99,7 +99,7 @@ namespace Circuit.Elements
       arr[3] = "Iout = " + Utils.getCurrentText(pins[2].Current);
     }
 
-    public override EditInfo getEditInfo(int n) => n == 0 ? new EditInfo("Part Number (78xx)", double.Parse(_name.TrimEnd('a'), System.Globalization.CultureInfo.InvariantCulture)) : null;
+    public override EditInfo getEditInfo(int n) => n == 0 ? new EditInfo("Part Number (78xx)", 7800 + _ic.Voltage) : null;
 
     /// <summary>
     /// 0: the part number, 7805 to 7824; a number not in the table is ignored.

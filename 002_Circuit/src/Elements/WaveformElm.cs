@@ -126,7 +126,6 @@ namespace Circuit.Elements
                         }
                         catch (System.FormatException ex)
                         {
-                            _customExpression = null;
                             circuitBase.ReportError(ex.Message, this);
                         }
                     }
@@ -322,7 +321,8 @@ namespace Circuit.Elements
         }
 
         /// <summary>
-        /// Only field 4 is handled: it opens the equation dialog with the element's current dump.
+        /// Field 4 takes the text as the expression, parsed again at the next step, and opens the
+        /// equation dialog with the element's current dump.
         /// </summary>
         public override void setEditValue(int n, EditInfo ei)
         {
@@ -344,7 +344,11 @@ namespace Circuit.Elements
             if (n == 6)
                 dutyCycle = ei.Value;
             if (n == 4)
+            {
+                _customExpressionText = ei.textf.Text;
+                _customExpressionParsed = false;
                 CircuitEditInfo.Instance.StartDialog(EditDialogType.Equations, this, Dump());
+            }
         }
     }
 }
