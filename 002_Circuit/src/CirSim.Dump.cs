@@ -124,9 +124,7 @@ namespace Circuit {
                         elm.allocNodes();
                         elm.UpdatePoints();
                         elmList.Add(elm);
-                    } catch (FormatException ex) {
-                        ReportError("Bad dump line \"" + line + "\": " + ex.Message, null);
-                    } catch (OverflowException ex) {
+                    } catch (Exception ex) when (ex is FormatException || ex is OverflowException || ex is ArgumentOutOfRangeException) {
                         ReportError("Bad dump line \"" + line + "\": " + ex.Message, null);
                     }
                 }

@@ -185,6 +185,16 @@ namespace Circuit.Tests
 		}
 
 		[Fact]
+		public void DumpWithUnknownLineAndScopeOfMissingElementOpensAndRuns ()
+		{
+			using (var a = new Launched ("? 1 2 3 4 0\no 1 0.1 1 -1 1 1 4 0\n")) {
+				Assert.True (a.Circuit.HasError);
+				Assert.Equal (4, a.Circuit.elmList.Count);
+				Assert.True (RunUntil (() => Math.Abs (a.Current (a.Elm<ResistorElm> ())) > 0.004));
+			}
+		}
+
+		[Fact]
 		public void CircuitErrorShowsMessageThatATapHides ()
 		{
 			using (var a = new Launched ()) {

@@ -104,6 +104,27 @@ namespace Circuit.Tests
         }
 
         [Fact]
+        public void Counter74163CountsAndLoadsOntoQAToQD()
+        {
+            string Pin(int pin, double v) { var (x, y) = DipPost(pin, 16); return Rail(x, y, v); }
+            // mr, e, ep and a high; pe (pin 8) high, then low to load; the clock on pin 2.
+            var sim = Run("I 100 100 116 100 0 74163\n" + Pin(1, 5) + Pin(3, 5) + Pin(10, 5) + Pin(7, 5) + Pin(8, 5) + Pin(2, 0));
+            var chip = Elm<IC7400Elm>(sim);
+            var rails = sim.Elms.OfType<RailElm>().ToList();
+            int Q() => Enumerable.Range(0, 4).Sum(i => chip.Volts[11 + i] > 2 ? 1 << i : 0);
+            var counts = new List<int> { Q() };
+            for (int i = 0; i != 3; i++) {
+                Edit(sim, rails[5], 0, 5);
+                counts.Add(Q());
+                Edit(sim, rails[5], 0, 0);
+            }
+            Assert.Equal(new[] { 0, 1, 2, 3 }, counts);
+            Edit(sim, rails[4], 0, 0);
+            Edit(sim, rails[5], 0, 5);
+            Assert.Equal(1, Q());
+        }
+
+        [Fact]
         public void JKFlipFlopTogglesAndDecoderLightsTheDigit()
         {
             // J, K high; the clock goes high, low, high, low: Q toggles on rising edges.
@@ -156,6 +177,21 @@ namespace Circuit.Tests
             // Near free-running speed (508 rad/s) and current.
             Assert.InRange(motor.AngularVelocity, 400, 560);
             Assert.InRange(motor.getCurrent().Value, 0.1, 0.5);
+        }
+
+        [Fact]
+        public void EnergisedRelayAndRunningMotorKeepTheirCurrentWhenAResistorIsEdited()
+        {
+            var sim = Run("y 100 100 200 100 0 1 0.05 1000000 5 100 200\n" + Rail(100, 68, 5) + "r 132 68 132 20 0 1000\n" + Rail(132, 20, 0) +
+                Rail(200, 100, 0) + Rail(100, 100, 5) + "m 300 100 400 100 0 12 4850 0.251 3.84 2.64 0.01 1.52E-06\n" + Rail(300, 100, 12) + Rail(400, 100, 0), until: 0.05);
+            var motor = Elm<DCMotorElm>(sim);
+            double before = motor.getCurrent().Value;
+            // In real time the edit runs a step or so, far less than the coil or the winding take.
+            sim.KeepInRealTime = true;
+            Edit(sim, Elm<ResistorElm>(sim), 0, 2000);
+            Assert.True(Elm<RelayElm>(sim).IsEnergized);
+            Assert.Equal("I = 2.5 mA", Info(Elm<ResistorElm>(sim))[1].Replace("-", ""));
+            Assert.InRange(motor.getCurrent().Value / before, 0.9, 1.1);
         }
 
         [Fact]

@@ -220,11 +220,14 @@ namespace Circuit.Tests
         public void UnknownDumpLineIsReportedAndSkipped()
         {
             var sim = new CirSim();
-            string message = null;
-            sim.Error += (s, e) => message = e.Message;
-            sim.ReadDump("? 1 2 3 4 0\n" + Divider, false);
-            Assert.Contains("?", message);
+            var messages = new System.Collections.Generic.List<string>();
+            sim.Error += (s, e) => messages.Add(e.Message);
+            // The scope line names element 4, of which there is none.
+            sim.ReadDump("? 1 2 3 4 0\n" + Divider + "o 1 0.1 1 -1 1 1 4 0\n", false);
+            Assert.Contains("?", messages[0]);
+            Assert.StartsWith("Bad dump line \"o 1", messages[1]);
             Assert.Equal(4, sim.elmList.Count);
+            Assert.Empty(sim.Scopes);
         }
 
         [Fact]

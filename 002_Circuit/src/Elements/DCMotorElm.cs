@@ -123,10 +123,11 @@ namespace Circuit.Elements
 
     public override void stamp()
     {
-      // A new inductor on every stamp; R lives in the inductor, while the back emf is stamped as a
-      // voltage source in doStep.
+      // A new inductor on every stamp, starting from the winding's current; R lives in the inductor,
+      // while the back emf is stamped as a voltage source in doStep.
+      var last = _ind?.Current[0] ?? 0;
       _ind = new Inductor(sim, this, _inductance);
-      _ind.Setup(_resistance, 0); // internal resistance is contained in back emf
+      _ind.Setup(_resistance, last); // internal resistance is contained in back emf
       _ind.Stamp(nodes[0], nodes[2]);
       sim.stampVoltageSource(nodes[1], nodes[2], voltSource);
     }
@@ -146,7 +147,7 @@ namespace Circuit.Elements
 
     public override void startIteration()
     {
-      _ind.StartIteration(volts[0] - volts[2]);
+      _ind.StartIteration();
     }
 
     public override void UpdatePoints()

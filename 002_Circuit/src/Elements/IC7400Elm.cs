@@ -1382,7 +1382,7 @@ namespace Circuit.Elements
                 }
 
                 _lastCp = pins[1].Value;
-                Write4BitBinary(_count, 14, 13, 12, 11, pins);
+                Write4BitBinary(_count, 11, 12, 13, 14, pins);
 
                 // Terminal count is high when the count is 15 and both count enables are high.
                 pins[15].Value = _count == 15 && ep && e;
@@ -1459,14 +1459,14 @@ namespace Circuit.Elements
             public override int NumPins { get { return 16; } }
             public override void SetupPins(Pin[] pins)
             {
-                pins[1].Input = pins[6].Input = true; // cp1/cp2 (gated single clock)
-                pins[4].Input = pins[5].Input = pins[11].Input = pins[12].Input = true; // po/pi/si/so (parallel out/in serial in/out)
+                pins[1].Input = pins[6].Input = true; // parallel inputs
+                pins[4].Input = pins[5].Input = pins[11].Input = pins[12].Input = true; // parallel inputs (4, 5), si (serial in, 11), unused (12)
                 pins[9].Input = true; // cpi
                 pins[10].Input = true; // cpii
                 pins[13].Input = true; // ce (inhibit clock when high)
                 pins[14].Input = true; // pe (active low)
                 pins[15].Input = true; // cl (clear active low)
-                pins[8].Input = true; // gnd
+                pins[8].Input = true; // parallel input of stage 7
 
                 pins[7].Output = true; // qh
                 pins[0].Input = pins[2].Input = pins[3].Input = true; // parallel inputs
@@ -1505,7 +1505,7 @@ namespace Circuit.Elements
                     }
                 }
 
-                if (cpi || cpii) // rising edge on cp1/cp2
+                if (cpi || cpii) // rising edge on cpi/cpii
                 {
                     Array.Copy(_q, 0, _q, 1, 7);
                     _q[0] = pins[11].Value;

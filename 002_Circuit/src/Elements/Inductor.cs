@@ -55,12 +55,11 @@ namespace Circuit.Elements
 		}
 
 		/// <summary>
-		/// At the start of a time step: the current of the step before, from the voltage it ended with
-		/// (voltdiff), goes to the current source.
+		/// At the start of a time step: the current the step before ended with (or the one Setup gave)
+		/// goes to the current source.
 		/// </summary>
-		public void StartIteration(double voltdiff)
+		public void StartIteration()
 		{
-			Current[0] = CurrentFor(voltdiff);
 			_curSourceValue = _compResistance == 0 ? 0 : Current[0] * (_inductance / _sim.timeStep) / _compResistance;
 		}
 

@@ -3,7 +3,7 @@ using CrossGraphics;
 namespace Circuit.Elements
 {
 	/// <summary>
-	/// Base of XorGateElm, which inherits this empty UpdatePoints unchanged.
+	/// Base of XorGateElm, which inherits this OR outline (UpdatePoints) unchanged.
 	/// </summary>
 	public class OrGateElm : GateElm
 	{

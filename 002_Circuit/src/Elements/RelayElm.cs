@@ -78,7 +78,7 @@ namespace Circuit.Elements
     {
       // _coilInductance is held in millihenries and scaled to henries here: 200 becomes 0.2.
       _ind = new Inductor(sim, this, _coilInductance*1e-3);
-      _ind.Setup(_coilResistance, 0);
+      _ind.Setup(_coilResistance, _coilCurrent);
 
       _ind.Stamp(nodes[0], nodes[1]);
 
@@ -100,7 +100,7 @@ namespace Circuit.Elements
 
     public override void startIteration()
     {
-      _ind.StartIteration(volts[0] - volts[1]);
+      _ind.StartIteration();
       _coilCurrent = _ind.Current[0];
       // Energized once the coil carries the current it takes at OnVoltageP of its nominal voltage.
       _energized = Math.Abs(_coilCurrent) >= _onCurrent;

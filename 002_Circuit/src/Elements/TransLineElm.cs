@@ -5,8 +5,8 @@ using CrossGraphics;
 namespace Circuit.Elements
 {
     /// <summary>
-    /// Transmission line element. Only its state fields are shown here: two voltage histories, a
-    /// pointer into them, and two voltage sources.
+    /// Transmission line element: two voltage histories, a pointer into them, and two voltage
+    /// sources, one at each end.
     /// </summary>
     public class TransLineElm : CircuitElm
     {
