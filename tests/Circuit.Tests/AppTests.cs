@@ -259,15 +259,6 @@ namespace Circuit.Tests
 		}
 
 		[Fact]
-		public void BadDumpLineOpensWithAMessageNamingIt ()
-		{
-			using (var a = new Launched ("r 100 100 x 100 0 1000\n")) {
-				Assert.Equal (4, a.Circuit.elmList.Count);
-				Assert.Contains (All (a.View).OfType<UILabel> (), l => l.Text != null && l.Text.StartsWith ("Error: Bad dump line \"r 100 100 x 100 0 1000\""));
-			}
-		}
-
-		[Fact]
 		public void TapOnSwitchTogglesItAndTheSimulationFollows ()
 		{
 			using (var a = new Launched ()) {
@@ -282,7 +273,7 @@ namespace Circuit.Tests
 		public void DumpWithUnknownLineAndScopeOfMissingElementOpensAndRuns ()
 		{
 			using (var a = new Launched ("? 1 2 3 4 0\no 1 0.1 1 -1 1 1 4 0\n")) {
-				Assert.True (a.Circuit.HasError);
+				Assert.True (RunUntil (() => All (a.View).OfType<UILabel> ().Any (l => l.Text != null && l.Text.StartsWith ("Error: Bad dump line \"o 1 "))));
 				Assert.Equal (4, a.Circuit.elmList.Count);
 				Assert.True (RunUntil (() => Math.Abs (a.Current (a.Elm<ResistorElm> ())) > 0.004));
 			}
