@@ -49,6 +49,7 @@ namespace Circuit.Touch {
 			_visibleMessageViews = new List<MessageView> ();
 			_editMode = new EditingMode ();
 			_editMode.SelectedElementChanged += elm => {
+				SetScopeAutoElements ();
 				SetNeedsDisplay ();
 				UpdateUI ();
 			};
@@ -81,7 +82,8 @@ namespace Circuit.Touch {
 
 			_editRecognizer = new EditGestureRecognizer ();
 			AddGestureRecognizer (_editRecognizer);
-			AddGestureRecognizer (new UITapGestureRecognizer (HandleTap));
+			// Only a tap on the canvas is the canvas's; one on a pad or a palette is theirs.
+			AddGestureRecognizer (new UITapGestureRecognizer (HandleTap) { ShouldReceiveTouch = (g, t) => t.View == this || t.View == _canvas });
 
 			// Scope views of removed scopes go at the latest with the next tick.
 			_removalTimer = NSTimer.CreateRepeatingScheduledTimer (1.0, EnsureViewsForScopes);

@@ -726,7 +726,7 @@ namespace Circuit.Touch {
 
                 // A scope not in use follows the element under the mouse and is cleared when there
                 // is none.
-                if (!scope.Scope.Available) {
+                if (scope.Scope.Available) {
                     var elm = Circuit.getMouseElm ();
                     if (elm != null) {
                         scope.Scope.setElm (elm);
@@ -751,6 +751,7 @@ namespace Circuit.Touch {
 				sv.Pad.DoneButtonVisible = true;
 				_canvas.AddScopeView (sv);
 			}
+			SetScopeAutoElements ();
 			LayoutPads ();
 			SetNeedsDisplay ();
 		}
@@ -772,11 +773,11 @@ namespace Circuit.Touch {
 			//
 			// Add a scope
 			//
-			Scope scope = null;
-			// The first scope marked available is reused; a new one is made only when none is
-			// free.
+			Scope scope = Circuit.Scopes.FirstOrDefault (s => s.isSelected (elm, index));
+			// Else the first scope marked available is reused; a new one is made only when none
+			// is free.
 			foreach (var s in Circuit.Scopes) {
-				if (s.Available) {
+				if (scope == null && s.Available) {
 					scope = s;
 					break;
 				}

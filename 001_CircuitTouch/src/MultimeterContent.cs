@@ -56,7 +56,8 @@ namespace Circuit.Touch
 					// Each touch toggles the value under its start point once, when the touch
 					// begins.
 					var res = _mm.HandleTouchPoint (a.StartPoint);
-					ToggleScopeValue (res.Element, res.Id);
+					if (res.Element != null)
+						ToggleScopeValue (res.Element, res.Id);
 				}
 			}
 		}

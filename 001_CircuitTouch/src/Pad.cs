@@ -137,8 +137,11 @@ namespace Circuit.Touch
 			BackgroundColor = UIColor.Clear;
 			UserInteractionEnabled = false;
 			var controls = new PadContent ();
-			_timeZoom = new UISlider { Value = 0.5f, Frame = new RectangleF (8, 8, 184, 30) };
+			_timeZoom = new UISlider { Value = scope.Height - 1, Frame = new RectangleF (8, 8, 184, 30) };
+			// The slider sets the scope's height from one to two minimum heights; the view and its trace follow.
 			_timeZoom.ValueChanged += (sender, e) => {
+				Scope.Height = 1 + _timeZoom.Value;
+				Frame = new RectangleF (Frame.Location, new SizeF (Frame.Width, MinHeight * Scope.Height));
 				var h = VerticalScaleChanged;
 				if (h != null)
 					h (this, EventArgs.Empty);

@@ -18,6 +18,8 @@ namespace Circuit
             public static readonly TextField Duration = new TextField("Display Duration");
             public static readonly TextField Min = new TextField("Manual Range: Min");
             public static readonly TextField Max = new TextField("Manual Range: Max");
+            // The checkboxes have no text field; their ValueIndex is their place in EditValues.
+            public const int DurationBox = 1, RangeBox = 4;
         }
 
         private int _maxIndex = CircuitElm.InfoCount;

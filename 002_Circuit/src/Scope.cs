@@ -181,7 +181,7 @@ namespace Circuit
                     IsClassic = false, textf = EditField.Duration
                 };
                 yield return ei;
-                ei = new EditInfo(null, EditInfo.None, double.NaN, double.NaN) {IsChecked = AutoDecideDuration};
+                ei = new EditInfo(null, EditInfo.None, double.NaN, double.NaN) {IsChecked = AutoDecideDuration, ValueIndex = EditField.DurationBox};
                 yield return ei;
 
                 ei = new EditInfo("Manual Range: Min", ManualValueMin, double.NaN, double.NaN) {textf = EditField.Min};
@@ -199,7 +199,7 @@ namespace Circuit
 
                 yield return new EditInfo(null, EditInfo.None, double.NaN, double.NaN)
                 {
-                    IsChecked = AutoDecideValueRange
+                    IsChecked = AutoDecideValueRange, ValueIndex = EditField.RangeBox
                 };
             }
         }
@@ -209,8 +209,11 @@ namespace Circuit
             // A null text field means a checkbox was toggled rather than a value typed.
             if (ei.textf == null)
             {
-                // toggling autorange button
-                AutoDecideDuration = ei.CheckboxChecked;
+                // toggling the autorange or the auto duration button
+                if (ei.ValueIndex == EditField.RangeBox)
+                    AutoDecideValueRange = ei.CheckboxChecked;
+                else
+                    AutoDecideDuration = ei.CheckboxChecked;
             }
             else
             {

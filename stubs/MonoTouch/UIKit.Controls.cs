@@ -245,6 +245,8 @@ namespace MonoTouch.UIKit
 		}
 	}
 
+	public delegate bool UITouchEventArgs (UIGestureRecognizer recognizer, UITouch touch);
+
 	public class UIGestureRecognizer : NSObject
 	{
 		UITouch[] _touches = new UITouch[0];
@@ -253,6 +255,8 @@ namespace MonoTouch.UIKit
 
 		public UIView View { get; internal set; }
 		public bool Enabled { get; set; }
+		/// <summary>Asked whether the recognizer takes a touch; null takes every touch.</summary>
+		public UITouchEventArgs ShouldReceiveTouch { get; set; }
 
 		public virtual UIGestureRecognizerState State { get; set; }
 

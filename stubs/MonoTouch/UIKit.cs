@@ -65,7 +65,7 @@ namespace MonoTouch.UIKit
 
 		/// <summary>
 		/// Delivers the touches of an event as the host does: for each phase, to the recognizers of the touched views
-		/// and their superviews, then to the touched views' Touches* methods.
+		/// and their superviews that take them (ShouldReceiveTouch), then to the touched views' Touches* methods.
 		/// </summary>
 		public void SendEvent (UIEvent evt)
 		{
@@ -74,7 +74,7 @@ namespace MonoTouch.UIKit
 				var view = g.Key.View;
 				var rs = new List<UIGestureRecognizer> ();
 				for (var v = view; v != null; v = v.Superview)
-					rs.AddRange (v.GestureRecognizers.Where (r => r.Enabled));
+					rs.AddRange (v.GestureRecognizers.Where (r => r.Enabled && (r.ShouldReceiveTouch == null || g.All (t => r.ShouldReceiveTouch (r, t)))));
 				foreach (var r in rs)
 					Deliver (g.Key.Phase, set, evt, r.TouchesBegan, r.TouchesMoved, r.TouchesEnded, r.TouchesCancelled);
 				Deliver (g.Key.Phase, set, evt, view.TouchesBegan, view.TouchesMoved, view.TouchesEnded, view.TouchesCancelled);

@@ -258,6 +258,53 @@ namespace Circuit.Tests
 			}
 		}
 
+		static CrossGraphics.CGGraphics.DrawOp Trace (UIView v) => v.LastDrawing == null ? null : v.LastDrawing.Calls
+			.Where (c => c.Name == "Polyline").Select (c => (CrossGraphics.CGGraphics.DrawOp)c.Args [0]).LastOrDefault ();
+
+		static void Touch (UIView view, float y)
+		{
+			var touch = new UITouch (view, new PointF (50, y));
+			UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+			touch.Phase = UITouchPhase.Ended;
+			UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+		}
+
+		[Fact]
+		public void ScopeFollowsTheSelectionMeterLinesToggleTheirTrackAndTheSliderScalesIt ()
+		{
+			using (var a = new Launched ()) {
+				var r = a.Elm<ResistorElm> ();
+				a.Tap (r);
+				a.Item ("Scope").Tap ();
+				var scope = a.Circuit.Scopes.Single ();
+				var sv = a.Canvas.Subviews.OfType<ScopeView> ().Single ();
+				Assert.True (RunUntil (() => Trace (sv) != null && Trace (sv).Color == scope.Tracks.Single ().Color));
+				var y = Trace (sv).Coords [1];
+				var slider = sv.Pad.Content.Subviews.OfType<UISlider> ().Single ();
+				slider.Value = 1;
+				slider.SendActionForControlEvents (UIControlEvent.ValueChanged);
+				Assert.True (RunUntil (() => Trace (sv) != null && Trace (sv).Coords [1] > y + 40));
+				Assert.Same (r, scope.Tracks.Single ().Element);
+				var v = a.Elm<VoltageElm> ();
+				a.Tap (v);
+				Assert.Same (v, scope.Tracks.Single ().Element);
+
+				a.Item ("Meter").Tap ();
+				Assert.True (RunUntil (() => a.View.Multimeter.Frame.Height > 60));
+				Touch (a.View.Multimeter, 2); // above the first line
+				Assert.Same (v, scope.Tracks.Single ().Element);
+				Touch (a.View.Multimeter, 50); // the voltage across it
+				a.Item ("Done").Tap ();
+				a.Circuit.MarkChanged ();
+				Run (0.3);
+				var kept = a.Circuit.Scopes.SelectMany (s => s.Tracks).Single (t => t.Element == v);
+				Assert.Equal (2, kept.Index);
+				Touch (a.View.Multimeter, 50);
+				Assert.DoesNotContain (a.Circuit.Scopes.SelectMany (s => s.Tracks), t => t.Element == v);
+
+			}
+		}
+
 		[Fact]
 		public void TapOnSwitchTogglesItAndTheSimulationFollows ()
 		{

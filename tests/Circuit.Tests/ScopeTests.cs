@@ -90,6 +90,36 @@ namespace Circuit.Tests
         }
 
         [Fact]
+        public void UntickedRangeBoxLetsMinAndMaxRescaleTheTraceAndKeepsDurationAutomatic()
+        {
+            var sim = Read(Divider);
+            var scope = new Scope();
+            sim.Scopes.Add(scope);
+            scope.setElm(sim.elmList[2], 1);
+            sim.RunCircuitIfNeeded();
+            float TraceY()
+            {
+                var g = new CGGraphics();
+                scope.Draw(g);
+                return g.OperationsOfKind("Polyline").Single().Coords[1];
+            }
+            var auto = TraceY();
+            var range = scope.EditValues.Last();
+            range.IsChecked = false;
+            scope.SetEditValue(range);
+            var max = scope.EditValues.First(e => e.Name == "Manual Range: Max");
+            max.Value = 0.02;
+            scope.SetEditValue(max);
+            var min = scope.EditValues.First(e => e.Name == "Manual Range: Min");
+            min.Value = 0;
+            scope.SetEditValue(min);
+            Assert.Equal(scope.GraphArea.Top + scope.GraphArea.Height * 0.75f, TraceY(), 3);
+            Assert.NotEqual(auto, TraceY());
+            Assert.True(scope.EditValues.ElementAt(1).IsChecked);
+            Assert.False(scope.EditValues.Last().IsChecked);
+        }
+
+        [Fact]
         public void EditValuesSetDurationAndRangeAndMinAtMaxMovesMax()
         {
             var sim = Read(Divider);
