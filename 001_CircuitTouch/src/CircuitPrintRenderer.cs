@@ -17,12 +17,19 @@ namespace Circuit.Touch
 		}
 
 		/// <summary>
+		/// The circuit fits one page.
+		/// </summary>
+		public override int NumberOfPages {
+			get { return 1; }
+		}
+
+		/// <summary>
 		/// UIKit calls this once per page. contentRect is the printable area for that page.
 		/// </summary>
 		public override void DrawContentForPage (int index, RectangleF contentRect)
 		{
 			// The circuit is scaled to fit the page and drawn at its top left.
-			var area = _options.CropToCircuit ? (RectangleF)_circuit.CircuitBoundingBox : new RectangleF (PointF.Empty, _circuit.CanvasSizeInPixels);
+			var area = ExportDrawing.Area (_circuit, _options, null);
 			var scale = System.Math.Min (contentRect.Width / area.Width, contentRect.Height / area.Height);
 			var c = UIGraphics.GetCurrentContext ();
 			c.SaveState ();

@@ -991,6 +991,12 @@ namespace Circuit.Touch {
 					_elementEditorNav = null;
 					RemovePad (_elementEditorPad);
 					_elementEditorPad = null;
+				} else {
+					// The tools view takes the editor's place.
+					_elementEditor = null;
+					RemovePad (_elementEditorPad);
+					_toolsNav = new UINavigationController (new ExportTools (Circuit).Dialog);
+					AddPad (_elementEditorPad = new Pad ("Tools", _toolsNav) { DoneButtonVisible = false });
 				}
 				LayoutPads ();
 				SetNeedsDisplay ();
@@ -1189,6 +1195,7 @@ namespace Circuit.Touch {
 			// form.
 			if (element != null) {
 
+				RemovePad (_elementEditorPad);
 				_elementEditor.Element = element;
 
 				if (ios7) {

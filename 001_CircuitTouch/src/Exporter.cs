@@ -44,19 +44,6 @@ namespace Circuit.Touch
 		{
 			return UnitsToPixelsScale * scale;
 		}
-
-		/// <summary>
-		/// The part of the canvas drawn: the element alone, the circuit when cropping, else the whole canvas.
-		/// </summary>
-		protected RectangleF Area (CircuitElm only)
-		{
-			if (only != null)
-				return RectangleF.Inflate (only.BoundingBox, 8, 8);
-			if (Options.CropToCircuit)
-				return RectangleF.Inflate (Circuit.CircuitBoundingBox, 8, 8);
-			var s = Circuit.CanvasSizeInPixels;
-			return new RectangleF (0, 0, s.Width, s.Height);
-		}
 	}
 
 	public class PdfExporter : Exporter
@@ -73,7 +60,7 @@ namespace Circuit.Touch
 		/// </summary>
 		public override ExportedData Export ()
 		{
-			var area = Area (null);
+			var area = ExportDrawing.Area (Circuit, Options, null);
 			var scale = PixelScale (1);
 			var data = new NSMutableData ();
 			UIGraphics.BeginPDFContext (data, new RectangleF (0, 0, area.Width * scale, area.Height * scale), DocumentInfo);
@@ -101,7 +88,7 @@ namespace Circuit.Touch
 
 		public override ExportedData Export ()
 		{
-			var area = Area (SpecificElement);
+			var area = ExportDrawing.Area (Circuit, Options, SpecificElement);
 			var scale = PixelScale (_scale);
 			UIGraphics.BeginImageContext (new SizeF (area.Width * scale, area.Height * scale));
 			ExportDrawing.Draw (Circuit, Options, UIGraphics.GetCurrentContext (), area, scale, SpecificElement);

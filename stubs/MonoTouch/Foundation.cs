@@ -345,6 +345,10 @@ namespace MonoTouch.Foundation
 		}
 	}
 
+	public class NSError : NSObject
+	{
+	}
+
 	public class NSMutableData : NSData
 	{
 		public void AppendBytes (byte[] bytes)

@@ -57,9 +57,12 @@ namespace MonoTouch.UIKit
 
 		public UINavigationController NavigationController { get; internal set; }
 
+		public UIViewController PresentedViewController { get; private set; }
+
 		/// <summary>Shows c over this controller: it appears at once.</summary>
 		public void PresentViewController (UIViewController c, bool animated, Action completion)
 		{
+			PresentedViewController = c;
 			c.View.Frame = UIScreen.MainScreen.Bounds;
 			c.ViewWillAppear (animated);
 			if (completion != null)
@@ -187,15 +190,17 @@ namespace MonoTouch.UIKit
 			return DataSource == null ? 0 : DataSource.RowsInSection (this, section);
 		}
 
-		/// <summary>Asks the data source and delegate again; ContentSize becomes the rows' heights plus header and footer.</summary>
+		/// <summary>Asks the data source and delegate again, for each row's cell and height; ContentSize becomes the rows' heights plus header and footer.</summary>
 		public void ReloadData ()
 		{
 			float h = 0;
 			var ns = NumberOfSections ();
 			for (var s = 0; s < ns; s++) {
 				var nr = NumberOfRowsInSection (s);
-				for (var r = 0; r < nr; r++)
+				for (var r = 0; r < nr; r++) {
+					DataSource.GetCell (this, NSIndexPath.FromRowSection (r, s));
 					h += Delegate != null ? Delegate.GetHeightForRow (this, NSIndexPath.FromRowSection (r, s)) : RowHeight;
+				}
 			}
 			if (TableFooterView != null)
 				h += TableFooterView.Frame.Height;

@@ -1,6 +1,8 @@
 // Plain stand-in for the iOS host's screens, accelerometer, graphics contexts and printing (MonoTouch.UIKit).
 // A test connects a second screen with UIScreen.Connect and removes it with Disconnect; it reports an acceleration
-// with UIAccelerometer.SharedAccelerometer.Report; what is drawn is recorded by CGContext.
+// with UIAccelerometer.SharedAccelerometer.Report; what is drawn is recorded by CGContext. The print controller
+// (UIPrintInteractionController) prints at once on a stand-in printer of US Letter pages with half-inch margins: each
+// page of its renderer is drawn into a recording CGContext, kept in Pages.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -169,12 +171,44 @@ namespace MonoTouch.UIKit
 
 	public class UIPrintPageRenderer : NSObject
 	{
+		/// <summary>None without print formatters; a renderer that draws its own pages says how many.</summary>
+		public virtual int NumberOfPages { get { return 0; } }
+
+		public RectangleF PrintableRect { get; internal set; }
+
 		public virtual void DrawContentForPage (int index, RectangleF contentRect) { }
 
 		/// <summary>What the host does for each page when printing: draws its content into the current context.</summary>
 		public virtual void DrawPage (int index, RectangleF printableRect)
 		{
 			DrawContentForPage (index, printableRect);
+		}
+	}
+
+	public delegate void UIPrintInteractionCompletionHandler (UIPrintInteractionController printInteractionController, bool completed, NSError error);
+
+	public class UIPrintInteractionController : NSObject
+	{
+		public static UIPrintInteractionController SharedPrintController { get; } = new UIPrintInteractionController ();
+
+		public UIPrintPageRenderer PrintPageRenderer { get; set; }
+
+		/// <summary>The pages of the last print, each the record of what was drawn on it.</summary>
+		public readonly List<CGContext> Pages = new List<CGContext> ();
+
+		/// <summary>Prints at once: each page of the renderer is drawn on a new page, inside its printable area.</summary>
+		public bool Present (bool animated, UIPrintInteractionCompletionHandler completion)
+		{
+			var paper = new RectangleF (0, 0, 612, 792);
+			PrintPageRenderer.PrintableRect = RectangleF.Inflate (paper, -36, -36);
+			Pages.Clear ();
+			for (var i = 0; i < PrintPageRenderer.NumberOfPages; i++) {
+				UIGraphics.BeginImageContext (paper.Size);
+				Pages.Add (UIGraphics.GetCurrentContext ());
+				PrintPageRenderer.DrawPage (i, PrintPageRenderer.PrintableRect);
+				UIGraphics.EndImageContext ();
+			}
+			return true;
 		}
 	}
 }

@@ -506,12 +506,12 @@ namespace MonoTouch.UIKit
 			return System.IO.File.Exists (p) ? new UIImage (p) : null;
 		}
 
-		/// <summary>The stand-in's encoding: the file's bytes, or a text listing of the drawing calls.</summary>
+		/// <summary>The stand-in's encoding: the file's bytes, or a text listing of the image's size and the drawing calls.</summary>
 		public NSData AsPNG ()
 		{
 			if (_file != null)
 				return NSData.FromFile (_file);
-			return NSData.FromArray (System.Text.Encoding.UTF8.GetBytes (_drawing.ToString ()));
+			return NSData.FromArray (System.Text.Encoding.UTF8.GetBytes ("Size " + _drawing.Size + "\n" + _drawing));
 		}
 	}
 }

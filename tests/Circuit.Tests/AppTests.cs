@@ -7,7 +7,9 @@ using System.Reflection;
 using Circuit.Elements;
 using Circuit.Touch;
 using MonoTouch.AVFoundation;
+using MonoTouch.CoreGraphics;
 using MonoTouch.Foundation;
+using MonoTouch.MessageUI;
 using MonoTouch.UIKit;
 using Xunit;
 
@@ -70,10 +72,7 @@ namespace Circuit.Tests
 			public void Tap (CircuitElm elm)
 			{
 				var s = Canvas.ViewScale;
-				var touch = new UITouch (Canvas, new PointF ((elm.X + elm.X2) / 2f * s, (elm.Y + elm.Y2) / 2f * s));
-				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
-				touch.Phase = UITouchPhase.Ended;
-				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+				Touch (Canvas, new PointF ((elm.X + elm.X2) / 2f * s, (elm.Y + elm.Y2) / 2f * s));
 			}
 
 			public UIBarButtonItem Item (string title) => View.ToolbarItems.Concat (View.RightItems).First (i => i.Title == title);
@@ -450,7 +449,7 @@ namespace Circuit.Tests
 			return null;
 		}
 
-		static string Drawn (ExportedData d) => System.Text.Encoding.UTF8.GetString (((NSData)d.Value).ToArray ());
+		static string Drawn (NSData d) => System.Text.Encoding.UTF8.GetString (d.ToArray ());
 
 		/// <summary>True when the drawing holds every shape the element draws.</summary>
 		static bool DrawsAll (string drawing, CircuitElm elm)
@@ -460,39 +459,106 @@ namespace Circuit.Tests
 			return g.Operations.All (o => drawing.Contains (o.Kind + " " + string.Join (" ", o.Coords.Select (c => c.ToString (System.Globalization.CultureInfo.InvariantCulture)))));
 		}
 
-		[Fact]
-		public void ExportsPrintAndMailDrawTheCircuit ()
+		/// <summary>The box, in page units, of each shape a listing draws, through the SaveState, RestoreState, ScaleCTM and TranslateCTM before it.</summary>
+		static IEnumerable<RectangleF> Shapes (string listing)
 		{
-			var sim = new CirSim ();
-			sim.ReadDump (Dump, false);
-			var pdf = new PdfExporter (sim, new ExportOptions ()).Export ();
-			Assert.Equal (("application/pdf", "pdf"), (pdf.MimeType, pdf.Extension));
-			Assert.All (sim.elmList, e => Assert.True (DrawsAll (Drawn (pdf), e)));
-			var png = new PngExporter (sim, new ExportOptions ()) { Scale = 2 }.Export ();
-			Assert.Equal (("image/png", "png"), (png.MimeType, png.Extension));
-			Assert.Contains ("ScaleCTM 4.6876 4.6876", Drawn (png));
-			Assert.All (sim.elmList, e => Assert.True (DrawsAll (Drawn (png), e)));
+			var saved = new Stack<float[]> ();
+			var t = new [] { 1f, 0f, 0f }; // scale, x, y
+			foreach (var w in listing.Split ('\n').Select (l => l.Split (' '))) {
+				var n = w.Skip (w [0].EndsWith ("CTM") ? 1 : 2).TakeWhile (v => float.TryParse (v, System.Globalization.CultureInfo.InvariantCulture, out _))
+					.Select (v => float.Parse (v, System.Globalization.CultureInfo.InvariantCulture)).ToArray ();
+				if (w [0] == "SaveState")
+					saved.Push (t);
+				else if (w [0] == "RestoreState")
+					t = saved.Pop ();
+				else if (w [0] == "ScaleCTM")
+					t = new [] { t [0] * n [0], t [1], t [2] };
+				else if (w [0] == "TranslateCTM")
+					t = new [] { t [0], t [1] + t [0] * n [0], t [2] + t [0] * n [1] };
+				else if (n.Length >= 2) {
+					var p = w [0] == "FillRect" || w [0].EndsWith ("Oval") ? new [] { n [0], n [1], n [0] + n [2], n [1] + n [3] } : n;
+					var xs = p.Where ((v, i) => i % 2 == 0).Select (x => t [1] + t [0] * x).ToList ();
+					var ys = p.Where ((v, i) => i % 2 == 1).Select (y => t [2] + t [0] * y).ToList ();
+					yield return RectangleF.FromLTRB (xs.Min (), ys.Min (), xs.Max (), ys.Max ());
+				}
+			}
+		}
 
-			var cropped = Drawn (new PngExporter (sim, new ExportOptions { CropToCircuit = true }).Export ());
-			Assert.DoesNotContain ("TranslateCTM -0 -0", cropped);
-			Assert.Contains ("TranslateCTM -0 -0", Drawn (png));
+		static void Touch (UIView view, PointF at)
+		{
+			var touch = new UITouch (view, at);
+			UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+			touch.Phase = UITouchPhase.Ended;
+			UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+		}
 
-			var r = sim.elmList.OfType<ResistorElm> ().First ();
-			var alone = Drawn (new PngExporter (sim, new ExportOptions (), r).Export ());
-			Assert.True (DrawsAll (alone, r));
-			Assert.False (DrawsAll (alone, sim.elmList.OfType<VoltageElm> ().First ()));
-			Assert.DoesNotContain ("TranslateCTM -0 -0", alone);
+		static void Flip (DialogElement row)
+		{
+			var on = row.Subviews.OfType<UISwitch> ().Single ();
+			on.On = !on.On;
+			on.SendActionForControlEvents (UIControlEvent.ValueChanged);
+		}
 
-			UIGraphics.BeginImageContext (new SizeF (612, 792));
-			new CircuitPrintRenderer (sim, new ExportOptions ()).DrawPage (0, new RectangleF (36, 36, 540, 720));
-			var page = UIGraphics.GetCurrentContext ().ToString ();
-			UIGraphics.EndImageContext ();
-			Assert.Contains ("TranslateCTM 36 36", page);
-			Assert.All (sim.elmList, e => Assert.True (DrawsAll (page, e)));
+		/// <summary>The Tools item opens the tools view; the rows are the options, then Mail and Print.</summary>
+		static IList<DialogElement> ToolRows (Launched a)
+		{
+			a.View.RightItems [4].Tap ();
+			return a.Editor.Sections [0].Cells;
+		}
 
-			var mail = new MonoTouch.MessageUI.MFMailComposeViewController ();
-			App.AddPartsListToMail (mail, sim);
-			Assert.Equal (3, mail.Attachments.Count ());
+		static MFMailComposeViewController Mailed (DialogElement mail)
+		{
+			Touch (mail, new PointF (1, 1));
+			return (MFMailComposeViewController)UIApplication.SharedApplication.Windows.First (w => w.RootViewController != null).RootViewController.PresentedViewController;
+		}
+
+		static IEnumerable<CGContext> Printed (DialogElement print)
+		{
+			Touch (print, new PointF (1, 1));
+			return UIPrintInteractionController.SharedPrintController.Pages;
+		}
+
+		static RectangleF PrintedArea => UIPrintInteractionController.SharedPrintController.PrintPageRenderer.PrintableRect;
+
+		[Fact]
+		public void ToolsItemTogglesToolsViewThatMailsTheExportWithItsPartsAndPrints ()
+		{
+			using (var a = new Launched ()) {
+				var rows = ToolRows (a);
+				foreach (var mime in new [] { "application/pdf", "image/png" }) {
+					var mail = Mailed (rows [4]).Attachments;
+					Assert.Equal (mime, mail [0].MimeType);
+					Assert.All (a.Circuit.elmList, e => Assert.True (DrawsAll (Drawn (mail [0].Data), e)));
+					Assert.Equal (a.Circuit.elmList.Select (e => e.GetType ()).Distinct ().Count (), mail.Skip (1).Count ());
+					Flip (rows [0]);
+				}
+				var page = Assert.Single (Printed (rows [5])).ToString ();
+				Assert.All (a.Circuit.elmList, e => Assert.True (DrawsAll (page, e)));
+				Assert.All (Shapes (page), s => Assert.True (PrintedArea.Contains (s)));
+				a.View.RightItems [4].Tap ();
+				Assert.Null (a.Editor);
+			}
+		}
+
+		[Fact]
+		public void CropKeepsEveryShapeInTheExportedAreaAndPageAndBlackAndWhiteDrawsNoOtherColour ()
+		{
+			using (var a = new Launched ()) {
+				var rows = ToolRows (a);
+				Flip (rows [1]);
+				Flip (rows [2]);
+				var mail = Mailed (rows [4]).Attachments.Select (m => Drawn (m.Data)).ToList ();
+				var pages = Printed (rows [5]).Select (p => p.ToString ()).ToList ();
+				foreach (var drawn in mail) {
+					var size = System.Text.RegularExpressions.Regex.Match (drawn, @"\{Width=([\d.]+), Height=([\d.]+)\}").Groups;
+					var area = new RectangleF (0, 0, float.Parse (size [1].Value), float.Parse (size [2].Value));
+					Assert.All (Shapes (drawn), s => Assert.True (area.Contains (s)));
+				}
+				Assert.All (pages.SelectMany (Shapes), s => Assert.True (PrintedArea.Contains (s)));
+				var colours = System.Text.RegularExpressions.Regex.Matches (mail [0] + string.Concat (pages), @"R = \d+, G = \d+, B = \d+");
+				Assert.All (colours, c => Assert.Contains (c.Value, new [] { "R = 0, G = 0, B = 0", "R = 255, G = 255, B = 255" }));
+				Assert.NotEmpty (colours);
+			}
 		}
 
 		[Fact]
