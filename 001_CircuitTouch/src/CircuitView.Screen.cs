@@ -52,6 +52,9 @@ namespace Circuit.Touch {
 				SetNeedsDisplay ();
 				UpdateUI ();
 			};
+			_editMode.ShowContainer += HandleModeShowContainer;
+			_editMode.ContainerMoved += HandleModeContainerMoved;
+			_editMode.HideContainer += HandleModeHideContainer;
 
 			_container = new UIView (Bounds);
 			AddSubview (_container);
@@ -151,9 +154,18 @@ namespace Circuit.Touch {
 		{
 			if (Circuit == null || _inter != InteractionMode.None)
 				return;
+			var p = CanvasLocation (r);
+			_editMode.Tap (p.X, p.Y);
+		}
+
+		/// <summary>
+		/// Where the recognizer's touches are, in canvas units.
+		/// </summary>
+		PointF CanvasLocation (UIGestureRecognizer r)
+		{
 			var p = r.LocationInView (_canvas);
 			var s = _canvas.ViewScale;
-			_editMode.Tap (p.X / s, p.Y / s);
+			return new PointF (p.X / s, p.Y / s);
 		}
 
 		[Export ("Handle_AddButton")]

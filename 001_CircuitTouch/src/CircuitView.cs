@@ -1411,6 +1411,7 @@ namespace Circuit.Touch {
 
 		void SetEditingMode ()
 		{
+			_editMode.InteractionMode = _inter;
 			// With screen locking enabled, starting analysis leaves every interaction mode; the
 			// mode change runs later on the main thread.
 			if (Settings.LockScreenWhenAnalyzing && Circuit.analyzing) {
@@ -1422,11 +1423,13 @@ namespace Circuit.Touch {
 
 		void HandleModeHideContainer (EditingMode.ElementsContainer obj)
 		{
+			_elmsContainer.RemoveFromSuperview ();
 			_elmsContainer = null;
 		}
 
 		void HandleModeContainerMoved (EditingMode.ElementsContainer obj)
 		{
+			_elmsContainer.HandleMoved (_canvas);
 			SetNeedsDisplay ();
 		}
 
@@ -1509,6 +1512,7 @@ namespace Circuit.Touch {
             public override void TouchesBegan (NSSet touches, UIEvent evt)
             {
                 base.TouchesBegan (touches, evt);
+                CircuitView._editMode.TouchBegan (CircuitView.CanvasLocation (this));
             }
             public override void TouchesMoved (NSSet touches, UIEvent evt)
             {
@@ -1517,11 +1521,13 @@ namespace Circuit.Touch {
                 base.TouchesMoved (touches, evt);
                 inSelect = true;
                 State = UIGestureRecognizerState.Began;
+                CircuitView._editMode.TouchMoved (CircuitView.CanvasLocation (this));
             }
             public override void TouchesEnded (NSSet touches, UIEvent evt)
             {
                 base.TouchesEnded (touches, evt);
                 State = UIGestureRecognizerState.Failed;
+                CircuitView._editMode.TouchEnded (CircuitView.CanvasLocation (this));
             }
             public override void TouchesCancelled (NSSet touches, UIEvent evt)
             {

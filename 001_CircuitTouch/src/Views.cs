@@ -228,14 +228,83 @@ namespace Circuit.Touch
 
 	/// <summary>
 	/// What a touch on the canvas does to the circuit: a tap selects the element under it, and an element that takes
-	/// touches (a switch) gets the touch.
+	/// touches (a switch) gets the touch; a drag draws a wire in Wire mode, and otherwise moves the selected elements
+	/// when it starts on one of them.
 	/// </summary>
 	public class EditingMode
 	{
 		public CirSim Circuit { get; set; }
 		public object Canvas { get; set; }
+		public InteractionMode InteractionMode { get; set; }
 
 		public event Action<CircuitElm> SelectedElementChanged;
+
+		/// <summary>
+		/// Raised as the selected elements start to move, move, and stand at their new place.
+		/// </summary>
+		public event Action<ElementsContainer> ShowContainer, ContainerMoved, HideContainer;
+
+		PointF _start;
+		ElementsContainer _moving;
+		Size _offset;
+
+		/// <summary>
+		/// A finger down at p, in canvas units.
+		/// </summary>
+		public void TouchBegan (PointF p)
+		{
+			_start = p;
+		}
+
+		/// <summary>
+		/// Outside Wire mode, a finger moved from a selected element takes the selected elements with it, by whole
+		/// grid steps.
+		/// </summary>
+		public void TouchMoved (PointF p)
+		{
+			if (InteractionMode == InteractionMode.Wire)
+				return;
+			if (_moving == null) {
+				if (!Circuit.Selection.Any (e => e.BoundingBox.Contains ((int)_start.X, (int)_start.Y)))
+					return;
+				_moving = new ElementsContainer (Circuit.Selection) { Position = _start };
+				ShowContainer?.Invoke (_moving);
+			}
+			_offset = new Size (Circuit.snapGrid ((int)(p.X - _start.X)), Circuit.snapGrid ((int)(p.Y - _start.Y)));
+			_moving.Position = p;
+			_moving.MoveBy (_offset);
+			ContainerMoved?.Invoke (_moving);
+		}
+
+		/// <summary>
+		/// The finger lifted at p: moved elements stand at their new place; in Wire mode a wire joins the grid points
+		/// nearest to where the finger went down and lifted.
+		/// </summary>
+		public void TouchEnded (PointF p)
+		{
+			if (_moving != null) {
+				HideContainer?.Invoke (_moving);
+				_moving = null;
+				Circuit.Edit (() => {
+					foreach (var e in Circuit.Selection) {
+						e.X += _offset.Width;
+						e.Y += _offset.Height;
+						e.X2 += _offset.Width;
+						e.Y2 += _offset.Height;
+						e.UpdatePoints ();
+					}
+				});
+				Circuit.MarkChanged ();
+			} else if (InteractionMode == InteractionMode.Wire) {
+				int x = Circuit.snapGrid ((int)_start.X), y = Circuit.snapGrid ((int)_start.Y);
+				int x2 = Circuit.snapGrid ((int)p.X), y2 = Circuit.snapGrid ((int)p.Y);
+				if (x == x2 && y == y2)
+					return;
+				Circuit.AddElement (new Elements.WireElm (Circuit, x, y, x2, y2, 0, null));
+				Circuit.CleanupWiring ();
+				Circuit.MarkChanged ();
+			}
+		}
 
 		/// <summary>
 		/// A tap at x, y in canvas units.
@@ -268,11 +337,35 @@ namespace Circuit.Touch
 		/// <summary>
 		/// A group of elements moved as one; it lists the lines its members cover.
 		/// </summary>
-		public abstract class ElementsContainer : CircuitElm, IEnumerable<Member>
+		public class ElementsContainer : CircuitElm, IEnumerable<Member>
 		{
 			public PointF Position { get; set; }
 
 			protected readonly List<Member> Members = new List<Member> ();
+
+			public ElementsContainer (IEnumerable<CircuitElm> elms)
+			{
+				foreach (var e in elms) {
+					var p = new Line { P1 = new PointF (e.X, e.Y), P2 = new PointF (e.X2, e.Y2) };
+					Members.Add (new Member { p = p, p2 = p });
+				}
+			}
+
+			/// <summary>
+			/// Where each member moves to: its line moved by d.
+			/// </summary>
+			public void MoveBy (Size d)
+			{
+				foreach (var m in Members)
+					m.p2 = new Line { P1 = m.p.P1 + d, P2 = m.p.P2 + d };
+			}
+
+			/// <summary>
+			/// It never joins the circuit: the screen draws it (CircuitView's ElmsContainer).
+			/// </summary>
+			protected override void draw (CrossGraphics.IGraphics g)
+			{
+			}
 
 			public IEnumerator<Member> GetEnumerator ()
 			{

@@ -1,6 +1,6 @@
 // Plain stand-in for the iOS host's UIKit controls (MonoTouch.UIKit): labels, buttons, switches, sliders, text fields,
 // bar items and menus, touches and gesture recognizers. A test operates a control with SendActionForControlEvents
-// (after setting On/Value/Text), and a bar item with Tap().
+// (after setting On/Value/Text), a bar item with Tap(), and moves a touch with MoveTo.
 using System;
 using System.Collections.Generic;
 using System.Drawing;
@@ -214,6 +214,13 @@ namespace MonoTouch.UIKit
 		public UIView View { get; private set; }
 		public UITouchPhase Phase { get; set; }
 
+		/// <summary>The finger moved to location (in the view's coordinates): the host reports the touch in the Moved phase.</summary>
+		public void MoveTo (PointF location)
+		{
+			_location = location;
+			Phase = UITouchPhase.Moved;
+		}
+
 		public PointF LocationInView (UIView view)
 		{
 			return view == null || view == View ? _location : View.ConvertPointToView (_location, view);
@@ -281,14 +288,30 @@ namespace MonoTouch.UIKit
 		}
 	}
 
-	/// <summary>Recognizes a touch that ends (the stand-in's touches do not move), and then calls its action.</summary>
+	/// <summary>Recognizes a touch that ends near where it began, and then calls its action; as on iOS, a touch that moves
+	/// more than 10 points away is no tap and the recognizer fails.</summary>
 	public class UITapGestureRecognizer : UIGestureRecognizer
 	{
 		readonly Action<UITapGestureRecognizer> _action;
+		PointF _began;
 
 		public UITapGestureRecognizer (Action<UITapGestureRecognizer> action)
 		{
 			_action = action;
+		}
+
+		public override void TouchesBegan (NSSet touches, UIEvent evt)
+		{
+			base.TouchesBegan (touches, evt);
+			_began = LocationInView (View);
+		}
+
+		public override void TouchesMoved (NSSet touches, UIEvent evt)
+		{
+			base.TouchesMoved (touches, evt);
+			var p = LocationInView (View);
+			if ((p.X - _began.X) * (p.X - _began.X) + (p.Y - _began.Y) * (p.Y - _began.Y) > 100)
+				State = UIGestureRecognizerState.Failed;
 		}
 
 		public override void TouchesEnded (NSSet touches, UIEvent evt)

@@ -65,7 +65,8 @@ namespace MonoTouch.UIKit
 
 		/// <summary>
 		/// Delivers the touches of an event as the host does: for each phase, to the recognizers of the touched views
-		/// and their superviews, then to the touched views' Touches* methods.
+		/// and their superviews, then to the touched views' Touches* methods; once the touches end, the recognizers
+		/// that are done are reset.
 		/// </summary>
 		public void SendEvent (UIEvent evt)
 		{
@@ -79,7 +80,8 @@ namespace MonoTouch.UIKit
 					Deliver (g.Key.Phase, set, evt, r.TouchesBegan, r.TouchesMoved, r.TouchesEnded, r.TouchesCancelled);
 				Deliver (g.Key.Phase, set, evt, view.TouchesBegan, view.TouchesMoved, view.TouchesEnded, view.TouchesCancelled);
 				foreach (var r in rs)
-					r.ResetIfDone ();
+					if (g.Key.Phase >= UITouchPhase.Ended)
+						r.ResetIfDone ();
 			}
 		}
 

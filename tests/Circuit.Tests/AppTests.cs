@@ -76,6 +76,19 @@ namespace Circuit.Tests
 				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
 			}
 
+			/// <summary>A finger down at (x, y) moved to (x2, y2), in canvas units, then lifted after during, as the host sends it.</summary>
+			public void Drag (float x, float y, float x2, float y2, Action during = null)
+			{
+				var s = Canvas.ViewScale;
+				var touch = new UITouch (Canvas, new PointF (x * s, y * s));
+				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+				touch.MoveTo (new PointF (x2 * s, y2 * s));
+				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+				during?.Invoke ();
+				touch.Phase = UITouchPhase.Ended;
+				UIApplication.SharedApplication.SendEvent (new UIEvent (touch));
+			}
+
 			public UIBarButtonItem Item (string title) => View.ToolbarItems.Concat (View.RightItems).First (i => i.Title == title);
 
 			public void Info () => ((ElementEditorView)View.RightItems.First (i => i.CustomView is ElementEditorView).CustomView)
@@ -275,6 +288,49 @@ namespace Circuit.Tests
 				Assert.True (RunUntil (() => Math.Abs (a.Current (r)) > 0.004));
 				a.Tap (a.Elm<SwitchElm> ());
 				Assert.True (RunUntil (() => Math.Abs (a.Current (r)) < 1e-6));
+			}
+		}
+
+		// A 10 V source with a 1 kOhm resistor at one post, their other posts free.
+		const string Open = "v 400 288 400 96 0 0 40 10 0 0 0.5\nr 400 96 592 96 0 1000\n";
+
+		[Fact]
+		public void WireDragJoinsPostsAndIsSplitOverThePostsItCrosses ()
+		{
+			using (var a = new Launched (Open)) {
+				var r = a.Elm<ResistorElm> (2);
+				a.Tap (r);
+				a.Item ("Wire").Tap ();
+				a.Drag (592, 96, 400, 288);
+				Assert.Equal ((592, 96, 400, 288), a.Circuit.elmList.OfType<WireElm> ().Select (w => (w.X, w.Y, w.X2, w.Y2)).Single ());
+				Assert.True (RunUntil (() => Math.Abs (Math.Abs (a.Current (r)) - 0.01) < 1e-6));
+
+				a.Drag (592, 48, 592, 144);
+				Assert.Equal (new [] { (592, 48, 592, 96), (592, 96, 592, 144) }, a.Circuit.elmList.OfType<WireElm> ().Skip (1).Select (w => (w.X, w.Y, w.X2, w.Y2)));
+			}
+		}
+
+		[Fact]
+		public void DragMovesTheSelectionByGridStepsShowingItAndUndoPutsItBack ()
+		{
+			// A resistor 3 grid steps right of the wire ends from the source it would close a loop with.
+			using (var a = new Launched ("v 400 288 400 96 0 0 40 10 0 0 0.5\nw 400 96 592 96 0\nw 400 288 592 288 0\nr 640 96 640 288 0 1000\n")) {
+				var r = a.Elm<ResistorElm> (2);
+				a.Tap (r);
+				var before = a.Canvas.Subviews;
+				UIView shown = null;
+				a.Drag (640, 192, 592, 192, () => {
+					shown = a.Canvas.Subviews.Except (before).Single ();
+					Run (0.2);
+					Assert.NotNull (shown.LastDrawing);
+				});
+				Assert.Null (shown.Superview);
+				Assert.Equal ((592, 96, 592, 288), (r.X, r.Y, r.X2, r.Y2));
+				Assert.True (RunUntil (() => Math.Abs (Math.Abs (a.Current (r)) - 0.01) < 1e-6));
+
+				Assert.True (RunUntil (() => a.View.ToolbarItems [7].Enabled));
+				a.View.ToolbarItems [7].Tap ();
+				Assert.Equal (640, a.Elm<ResistorElm> (2).X);
 			}
 		}
 
