@@ -53,6 +53,9 @@ namespace Circuit.Touch {
 				SetNeedsDisplay ();
 				UpdateUI ();
 			};
+			_editMode.ShowContainer += HandleModeShowContainer;
+			_editMode.ContainerMoved += HandleModeContainerMoved;
+			_editMode.HideContainer += HandleModeHideContainer;
 
 			_container = new UIView (Bounds);
 			AddSubview (_container);
@@ -80,10 +83,10 @@ namespace Circuit.Touch {
 			};
 			_addViewHelpMessage.Done += () => HideMessageView (_addViewHelpMessage);
 
-			_editRecognizer = new EditGestureRecognizer ();
+			// Only a touch on the canvas is the canvas's; one on a pad or a palette is theirs.
+			_editRecognizer = new EditGestureRecognizer { ShouldReceiveTouch = OnCanvas };
 			AddGestureRecognizer (_editRecognizer);
-			// Only a tap on the canvas is the canvas's; one on a pad or a palette is theirs.
-			AddGestureRecognizer (new UITapGestureRecognizer (HandleTap) { ShouldReceiveTouch = (g, t) => t.View == this || t.View == _canvas });
+			AddGestureRecognizer (new UITapGestureRecognizer (HandleTap) { ShouldReceiveTouch = OnCanvas });
 
 			// Scope views of removed scopes go at the latest with the next tick.
 			_removalTimer = NSTimer.CreateRepeatingScheduledTimer (1.0, EnsureViewsForScopes);
@@ -153,9 +156,23 @@ namespace Circuit.Touch {
 		{
 			if (Circuit == null || _inter != InteractionMode.None)
 				return;
+			var p = CanvasLocation (r);
+			_editMode.Tap (p.X, p.Y);
+		}
+
+		bool OnCanvas (UIGestureRecognizer recognizer, UITouch touch)
+		{
+			return touch.View == this || touch.View == _canvas;
+		}
+
+		/// <summary>
+		/// Where the recognizer's touches are, in canvas units.
+		/// </summary>
+		PointF CanvasLocation (UIGestureRecognizer r)
+		{
 			var p = r.LocationInView (_canvas);
 			var s = _canvas.ViewScale;
-			_editMode.Tap (p.X / s, p.Y / s);
+			return new PointF (p.X / s, p.Y / s);
 		}
 
 		[Export ("Handle_AddButton")]
