@@ -110,6 +110,7 @@ namespace Circuit.Touch {
 				Circuit.Analyzed += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitAnalyzed (sender, e));
 				Circuit.Error += (sender, e) => BeginInvokeOnMainThread (() => HandleCircuitError (sender, e));
 				Circuit.ElementEditRequested += elm => BeginInvokeOnMainThread (() => ShowElementEditor (elm));
+				Circuit.Repainted += SetNeedsDisplay;
 				SetupExternalScreens ();
 			}
 			if (_updater == null)

@@ -90,15 +90,16 @@ namespace Circuit.Touch
 		public object ActionObject { get; private set; }
 	}
 
-	public class DialogViewValue : EditInfo
+	/// <summary>
+	/// A row showing View; the app itself makes none.
+	/// </summary>
+	public abstract class DialogViewValue : EditInfo
 	{
-		public DialogViewValue (string name, UIView view)
-			: base (name)
+		protected DialogViewValue () : base (null)
 		{
-			View = view;
 		}
 
-		public UIView View { get; private set; }
+		public UIView View { get; protected set; }
 	}
 
 	public static class MultimeterEdit

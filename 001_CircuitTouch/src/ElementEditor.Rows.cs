@@ -11,10 +11,6 @@ namespace Circuit.Touch
 		Dialog _dlg;
 		Action<CircuitElm, int> _toggleScopeValue;
 
-		public Dialog Dialog {
-			get { return _dlg; }
-		}
-
 		public IEditable Circuit {
 			get { return this; }
 		}

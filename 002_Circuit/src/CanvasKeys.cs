@@ -6,6 +6,5 @@ namespace Circuit
     [System.Flags]
     public enum CanvasKeys
     {
-        None = 0,
     }
 }

@@ -54,8 +54,6 @@ namespace Circuit {
             }
         }
 
-        public bool IsStopped => _isPaused;
-
         void analyzeCircuit() {
             _needsAnalysis = false;
             stopMessage = null;

@@ -12,13 +12,10 @@ namespace Circuit
         public int selectedSubcircuitNum => Subcircuits.selectedSubcircuitNum;
 
         /// <summary>
-        /// Whether element info offers links to web pages (a palette's template circuit does).
+        /// A palette's template circuit asks for links to web pages; no element here offers one, so nothing changes.
         /// </summary>
-        public bool WebpageLinks { get; private set; }
-
         public void setWebpageLinks(bool on)
         {
-            WebpageLinks = on;
         }
 
         /// <summary>

@@ -292,7 +292,7 @@ namespace Circuit
         /// </summary>
         public void StartIteration(CirSim circuit)
         {
-            var t = Time = circuit.SimTime;
+            var t = circuit.Time;
             _numRecords++;
             _times.Add(t);
             if (_cleanoutPending)

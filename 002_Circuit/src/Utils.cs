@@ -32,9 +32,5 @@ namespace Circuit {
         public static string getCurrentText(double i) => getUnitText(i, "A");
 
         public static string getVoltageText(double v) => getUnitText(v, "V");
-
-        public static void ReportException(Exception ex) {
-            Console.Error.WriteLine(ex);
-        }
     }
 }

@@ -135,13 +135,11 @@ namespace Circuit.Tests
 				// Stop stops the circuit, the next tap starts it again.
 				var stop = a.Item ("Stop");
 				stop.Tap ();
-				Assert.True (a.Circuit.IsStopped);
 				Run (0.2); // a frame already running ends
 				var t = a.Circuit.SimTime;
 				Run (0.3);
 				Assert.Equal (t, a.Circuit.SimTime);
 				stop.Tap ();
-				Assert.False (a.Circuit.IsStopped);
 				Assert.True (RunUntil (() => a.Circuit.SimTime > t));
 
 				// A touch selects; the info button opens its editor pad.
@@ -313,7 +311,6 @@ namespace Circuit.Tests
 				Assert.Equal (2, kept.Index);
 				Touch (a.View.Multimeter, 50);
 				Assert.DoesNotContain (a.Circuit.Scopes.SelectMany (s => s.Tracks), t => t.Element == v);
-
 			}
 		}
 
@@ -532,7 +529,7 @@ namespace Circuit.Tests
 				Row (a, v).Subviews.OfType<UIButton> ().Last ().SendActionForControlEvents (UIControlEvent.TouchUpInside);
 				Assert.Equal (-10, v.getEditInfo (0).Value);
 				Assert.True (RunUntil (() => Math.Abs (Math.Abs (a.Current (a.Elm<ResistorElm> (2))) - 10 / 1800.0) < 1e-9));
-				Assert.False (a.Circuit.IsStopped);
+				Assert.Null (a.Circuit.stopMessage);
 			}
 		}
 

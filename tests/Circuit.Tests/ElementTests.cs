@@ -166,7 +166,7 @@ namespace Circuit.Tests
             var relay = "y 100 100 200 100 0 1 0.05 1000000 5 100 200\n" + Rail(100, 68, 5) +
                 "r 132 68 132 20 0 1000\n" + Rail(132, 20, 0) + Rail(200, 100, 0);
             var sim = Run(relay + Rail(100, 100, 0));
-            Assert.False(Elm<RelayElm>(sim).IsEnergized);
+            Assert.Equal("not energized", Info(Elm<RelayElm>(sim))[3]);
             Assert.True(Math.Abs(Elm<ResistorElm>(sim).getCurrent().Value) < 1e-4);
             sim = Run(relay + Rail(100, 100, 5), until: 0.05);
             Assert.Equal("energized", Info(Elm<RelayElm>(sim))[3]);
@@ -174,8 +174,9 @@ namespace Circuit.Tests
 
             sim = Run("m 100 100 200 100 0 12 4850 0.251 3.84 2.64 0.01 1.52E-06\n" + Rail(100, 100, 12) + Rail(200, 100, 0), until: 2);
             var motor = Elm<DCMotorElm>(sim);
-            // Near free-running speed (508 rad/s) and current.
-            Assert.InRange(motor.AngularVelocity, 400, 560);
+            // Near free-running speed (508 rad/s, 4850 rpm) and current.
+            Assert.True(EditInfo.TryParseUnitText(Info(motor)[3].Substring("speed = ".Length), out var rpm));
+            Assert.InRange(rpm, 3820, 5350);
             Assert.InRange(motor.getCurrent().Value, 0.1, 0.5);
         }
 
@@ -189,7 +190,7 @@ namespace Circuit.Tests
             // In real time the edit runs a step or so, far less than the coil or the winding take.
             sim.KeepInRealTime = true;
             Edit(sim, Elm<ResistorElm>(sim), 0, 2000);
-            Assert.True(Elm<RelayElm>(sim).IsEnergized);
+            Assert.Equal("energized", Info(Elm<RelayElm>(sim))[3]);
             Assert.Equal("I = 2.5 mA", Info(Elm<ResistorElm>(sim))[1].Replace("-", ""));
             Assert.InRange(motor.getCurrent().Value / before, 0.9, 1.1);
         }
@@ -243,7 +244,6 @@ namespace Circuit.Tests
             var sim = new CirSim { NewAudioPlayer = rate => player = new AudioPlayer(rate) };
             Run("k 100 100 200 100 0 8 1\nR 100 100 60 100 0 1 200 1 0 0 0.5\n" + Rail(200, 100, 0), sim, 0.02);
             Assert.NotNull(player);
-            Assert.Equal(4096, player.SampleRate);
             // 1 V over 8 Ω: 0.125 A peaks, full scale at 1 A.
             var played = AVAudioOutputNode.Speaker.Played.Skip(start).ToArray();
             Assert.InRange(played.Max(), 0.1, 0.126);

@@ -48,7 +48,7 @@ namespace Circuit.Tests
 
             var currentLabel = g.OperationsOfKind("Text").First(o => o.Text == "I");
             var touch = new CanvasTouch(1, null, new PointF(currentLabel.Coords[0] + 1, currentLabel.Coords[1] + 1), 0);
-            meter.TouchesBegan(new[] { touch }, CanvasKeys.None);
+            meter.TouchesBegan(new[] { touch }, default);
 
             var track = Assert.Single(Assert.Single(sim.Scopes).Tracks);
             Assert.Same(resistor, track.Element);

@@ -165,7 +165,6 @@ namespace Circuit.Tests
             Assert.NotNull(sim.stopMessage);
             Assert.Equal(sim.stopMessage, error.Message);
             Assert.True(sim.HasError);
-            Assert.True(sim.IsStopped);
             double t = sim.SimTime;
             sim.RunCircuitIfNeeded();
             Assert.Equal(t, sim.SimTime);

@@ -8,12 +8,12 @@ namespace CircuitLib.Audio
 	/// </summary>
 	public class AudioPlayer
 	{
+		/// <summary>
+		/// The device plays at its own rate, so the element's is not kept.
+		/// </summary>
 		public AudioPlayer(int sampleRate)
 		{
-			SampleRate = sampleRate;
 		}
-
-		public int SampleRate { get; private set; }
 
 		/// <summary>
 		/// True once CleanUp has run; samples written after it are dropped.

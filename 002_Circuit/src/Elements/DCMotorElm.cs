@@ -68,8 +68,6 @@ namespace Circuit.Elements
 
     public override double? getCurrent() => _ind == null ? 0 : _ind.Current[0];
 
-    public double AngularVelocity => _angularVel;
-
     public override string DescriptionText => "dc motor: motor driven by rotating magnetic field";
 
     public override string WikipediaUrl => "Brush_%28electric%29#DC_motors";

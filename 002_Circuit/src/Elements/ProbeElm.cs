@@ -34,7 +34,6 @@ namespace Circuit.Elements
 			center = InterpPoint (point1, point2, 0.5);
 		}
 
-		CircuitPoint center;
 		CrossGraphics.Font _font = null;
 
 		protected override void draw (IGraphics g)

@@ -43,8 +43,6 @@ namespace Circuit.Elements
       yield return _coilInductance;
     }
 
-    public bool IsEnergized => _energized;
-
     public override int getPostCount() => 3 + (1 + (IsDT ? 1 : 0)) * NumSwitches;
 
     public override bool nonLinear() => true;

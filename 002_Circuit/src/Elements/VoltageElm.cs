@@ -13,9 +13,6 @@ namespace Circuit.Elements
 		/// </summary>
 		public const int SeVoltageCircleRadius = circleSize;
 
-		double maxVoltage;
-		double omega;
-
 		public VoltageElm ()
 		{
 		}
@@ -41,10 +38,6 @@ namespace Circuit.Elements
 		public override void reset ()
 		{
 			base.reset ();
-			// These are set after base.reset, so they are the values that remain.
-			maxVoltage = 1;
-			// Angular frequency: 50 Hz gives about 314.16 rad/s.
-			omega = 2 * Math.PI * frequency;
 		}
 
 		public override void stamp ()
