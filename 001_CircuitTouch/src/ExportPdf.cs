@@ -27,7 +27,10 @@ namespace Circuit.Touch
 				return new RectangleF (0, 0, s.Width, s.Height);
 			}
 			var g = new ExportGraphics (null, false);
-			foreach (var elm in only != null ? new [] { only } : circuit.elmList.ToArray ())
+			var elms = only != null ? new [] { only } : null;
+			if (elms == null)
+				circuit.Edit (() => elms = circuit.elmList.ToArray ());
+			foreach (var elm in elms)
 				elm.Draw (g);
 			return RectangleF.Inflate (g.Bounds, 8, 8);
 		}
