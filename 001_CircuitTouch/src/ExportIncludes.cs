@@ -13,7 +13,7 @@ namespace Circuit.Touch
 	}
 
 	/// <summary>
-	/// Images of the kinds of parts in a circuit, written to temporary files for a mail.
+	/// JPEG images of the kinds of parts in a circuit, written to temporary files for a mail.
 	/// </summary>
 	public class ElementPartsListDump
 	{
@@ -23,9 +23,9 @@ namespace Circuit.Touch
 			Directory.CreateDirectory (dir);
 			var files = new List<FileInfo> ();
 			foreach (var kind in circuit.elmList.GroupBy (e => e.GetType ())) {
-				var data = new PngExporter (circuit, new ExportOptions (), kind.First ()).Export ();
-				var path = Path.Combine (dir, kind.Key.Name + "." + data.Extension);
-				File.WriteAllBytes (path, ((MonoTouch.Foundation.NSData)data.Value).ToArray ());
+				var data = new PngExporter (circuit, new ExportOptions (), kind.First ()).Image ().AsJPEG ();
+				var path = Path.Combine (dir, kind.Key.Name + ".jpg");
+				File.WriteAllBytes (path, data.ToArray ());
 				files.Add (new FileInfo (path));
 			}
 			return files;

@@ -41,12 +41,14 @@ namespace Circuit.Touch
 		}
 
 		/// <summary>
-		/// Presents a mail holding the circuit exported in the chosen format and the images of its parts.
+		/// Presents a mail holding the circuit exported in the chosen format and the images of its parts;
+		/// the mail is dismissed when it finishes.
 		/// </summary>
 		void Mail ()
 		{
 			var data = (_options.FileFormat == "PNG" ? (Exporter)new PngExporter (_circuit, _options) : new PdfExporter (_circuit, _options)).Export ();
 			var mail = new MFMailComposeViewController ();
+			mail.Finished += (sender, e) => e.Controller.DismissViewController (true, null);
 			mail.AddAttachmentData ((NSData)data.Value, data.MimeType, App.Inst.File.Name + "." + data.Extension);
 			App.AddPartsListToMail (mail, _circuit);
 			App.Inst.PresentModalViewController (mail);

@@ -88,13 +88,21 @@ namespace Circuit.Touch
 
 		public override ExportedData Export ()
 		{
+			return new ExportedData (Image ().AsPNG (), "image/png", "png");
+		}
+
+		/// <summary>
+		/// The drawn area as an image, for an encoding of the caller's choice.
+		/// </summary>
+		public UIImage Image ()
+		{
 			var area = ExportDrawing.Area (Circuit, Options, SpecificElement);
 			var scale = PixelScale (_scale);
 			UIGraphics.BeginImageContext (new SizeF (area.Width * scale, area.Height * scale));
 			ExportDrawing.Draw (Circuit, Options, UIGraphics.GetCurrentContext (), area, scale, SpecificElement);
 			var image = UIGraphics.GetImageFromCurrentImageContext ();
 			UIGraphics.EndImageContext ();
-			return new ExportedData (image.AsPNG (), "image/png", "png");
+			return image;
 		}
 
 		/// <summary>

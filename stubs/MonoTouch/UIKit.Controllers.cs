@@ -59,10 +59,13 @@ namespace MonoTouch.UIKit
 
 		public UIViewController PresentedViewController { get; private set; }
 
+		UIViewController _presenting;
+
 		/// <summary>Shows c over this controller: it appears at once.</summary>
 		public void PresentViewController (UIViewController c, bool animated, Action completion)
 		{
 			PresentedViewController = c;
+			c._presenting = this;
 			c.View.Frame = UIScreen.MainScreen.Bounds;
 			c.ViewWillAppear (animated);
 			if (completion != null)
@@ -72,6 +75,20 @@ namespace MonoTouch.UIKit
 		public void PresentModalViewController (UIViewController c, bool animated)
 		{
 			PresentViewController (c, animated, null);
+		}
+
+		/// <summary>Takes away the controller this one presents or, when it presents none, this one from its presenter.</summary>
+		public void DismissViewController (bool animated, Action completion)
+		{
+			if (PresentedViewController == null && _presenting != null) {
+				_presenting.DismissViewController (animated, completion);
+				return;
+			}
+			if (PresentedViewController != null)
+				PresentedViewController._presenting = null;
+			PresentedViewController = null;
+			if (completion != null)
+				completion ();
 		}
 	}
 

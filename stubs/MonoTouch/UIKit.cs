@@ -38,12 +38,17 @@ namespace MonoTouch.UIKit
 
 		/// <summary>
 		/// Creates the delegate class registered under delegateClassName, calls its FinishedLaunching (a first
-		/// argument is handed over as the document to open, under LaunchOptionsUrlKey), then runs the main loop on
+		/// argument is handed over as the document to open, under LaunchOptionsUrlKey; when there is no such file,
+		/// the host says so and ends with status 1 before the delegate is made), then runs the main loop on
 		/// this thread: for ever, or for the seconds in the environment variable CIRCUIT_RUN_SECONDS, after which
 		/// the delegate's WillTerminate is called and Main returns.
 		/// </summary>
 		public static void Main (string[] args, string principalClassName, string delegateClassName)
 		{
+			if (args != null && args.Length > 0 && !System.IO.File.Exists (args [0])) {
+				Console.Error.WriteLine ("No such file: " + args [0]);
+				Environment.Exit (1);
+			}
 			var type = Registrar.FindClass (delegateClassName, typeof (UIApplicationDelegate));
 			if (type == null)
 				throw new InvalidOperationException ("No class registered as " + delegateClassName);
@@ -514,6 +519,12 @@ namespace MonoTouch.UIKit
 			if (_file != null)
 				return NSData.FromFile (_file);
 			return NSData.FromArray (System.Text.Encoding.UTF8.GetBytes ("Size " + _drawing.Size + "\n" + _drawing));
+		}
+
+		/// <summary>The stand-in's encoding, the same as AsPNG's.</summary>
+		public NSData AsJPEG ()
+		{
+			return AsPNG ();
 		}
 	}
 }

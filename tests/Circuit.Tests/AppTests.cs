@@ -607,10 +607,12 @@ namespace Circuit.Tests
 			return a.Editor.Sections [0].Cells;
 		}
 
+		static UIViewController Presented => UIApplication.SharedApplication.Windows.First (w => w.RootViewController != null).RootViewController.PresentedViewController;
+
 		static MFMailComposeViewController Mailed (DialogElement mail)
 		{
 			Touch (mail, new PointF (1, 1));
-			return (MFMailComposeViewController)UIApplication.SharedApplication.Windows.First (w => w.RootViewController != null).RootViewController.PresentedViewController;
+			return (MFMailComposeViewController)Presented;
 		}
 
 		static IEnumerable<CGContext> Printed (DialogElement print)
@@ -626,11 +628,23 @@ namespace Circuit.Tests
 		{
 			using (var a = new Launched ()) {
 				var rows = ToolRows (a);
-				foreach (var mime in new [] { "application/pdf", "image/png" }) {
-					var mail = Mailed (rows [4]).Attachments;
+				MFMailComposeViewController last = null;
+				foreach (var (mime, ending) in new [] { ("application/pdf", MFMailComposeResult.Sent), ("image/png", MFMailComposeResult.Cancelled) }) {
+					var sheet = Mailed (rows [4]);
+					Assert.NotSame (last, sheet);
+					var mail = sheet.Attachments;
 					Assert.Equal (mime, mail [0].MimeType);
 					Assert.All (a.Circuit.elmList, e => Assert.True (DrawsAll (Drawn (mail [0].Data), e)));
-					Assert.Equal (a.Circuit.elmList.Select (e => e.GetType ()).Distinct ().Count (), mail.Skip (1).Count ());
+					var kinds = a.Circuit.elmList.GroupBy (e => e.GetType ()).ToList ();
+					Assert.Equal (kinds.Count, mail.Skip (1).Count ());
+					Assert.All (kinds, k => {
+						var part = Assert.Single (mail, m => m.FileName == k.Key.Name + ".jpg");
+						Assert.Equal ("image/jpeg", part.MimeType);
+						Assert.True (DrawsAll (Drawn (part.Data), k.First ()));
+					});
+					sheet.Finish (ending);
+					Assert.Null (Presented);
+					last = sheet;
 					Flip (rows [0]);
 				}
 				var page = Assert.Single (Printed (rows [5])).ToString ();
