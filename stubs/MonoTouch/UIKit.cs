@@ -45,20 +45,20 @@ namespace MonoTouch.UIKit
 		/// </summary>
 		public static void Main (string[] args, string principalClassName, string delegateClassName)
 		{
-			if (args != null && args.Length > 0 && !System.IO.File.Exists (args [0])) {
-				Console.Error.WriteLine ("No such file: " + args [0]);
-				Environment.Exit (1);
+			NSDictionary options = null;
+			if (args != null && args.Length > 0) {
+				if (!System.IO.File.Exists (args [0])) {
+					Console.Error.WriteLine ("No such file: " + args [0]);
+					Environment.Exit (1);
+				}
+				options = new NSDictionary ();
+				options [LaunchOptionsUrlKey] = NSUrl.FromFilename (args [0]);
 			}
 			var type = Registrar.FindClass (delegateClassName, typeof (UIApplicationDelegate));
 			if (type == null)
 				throw new InvalidOperationException ("No class registered as " + delegateClassName);
 			var app = SharedApplication;
 			var del = (UIApplicationDelegate)Activator.CreateInstance (type);
-			NSDictionary options = null;
-			if (args != null && args.Length > 0) {
-				options = new NSDictionary ();
-				options [LaunchOptionsUrlKey] = NSUrl.FromFilename (args [0]);
-			}
 			var until = DateTime.MaxValue;
 			double secs;
 			if (double.TryParse (Environment.GetEnvironmentVariable ("CIRCUIT_RUN_SECONDS"), System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out secs))
