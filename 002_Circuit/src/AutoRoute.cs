@@ -72,7 +72,7 @@ namespace Circuit
                     }
                 }
 
-                for (var i = 1; i < Path.Nodes.Count - 1; i++)
+                for (var i = 1; i < Path.Nodes.Count; i++)
                 {
                     len += Path.Nodes[i - 1].Point.Distance(Path.Nodes[i].Point);
                 }

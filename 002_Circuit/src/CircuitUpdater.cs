@@ -42,6 +42,7 @@ namespace Circuit
                 _sleepEvent = new AutoResetEvent(false);
 
                 _shouldRun = true;
+                _shouldStop = false;
                 _thread.Priority = ThreadPriority.Highest;
                 _thread.Start();
             }

@@ -54,11 +54,12 @@ namespace Circuit
             // dur0 is the time covered by the recorded samples; a nowIndex of -1 takes
             // displayDuration instead.
             var dur0 = nowIndex == -1 ? displayDuration : _nowTime - times[(nowIndex - NumRecordedSamples) & (TrackValues.Capacity - 1)];
-            // Enough history: both counts are sample offsets from nowIndex, looked up by time.
+            // Enough history: the offset is the window start's sample offset from nowIndex, and the
+            // display count the samples from there to the window end, looked up by time.
             if (dur0 >= displayDuration)
             {
                 NumOffsetSamples = TimeToIndex(nowIndex, offsetTime - displayDuration) - nowIndex;
-                NumDisplaySamples = TimeToIndex(nowIndex, offsetTime) - nowIndex;
+                NumDisplaySamples = TimeToIndex(nowIndex, offsetTime) - nowIndex - NumOffsetSamples;
             }
             else
             {

@@ -34,7 +34,7 @@ namespace Circuit
             _pixelsPerValue = _height / (_maxValue - _minValue);
             _top = frame.Top;
 
-            _majorSkip = FindValueSkip(_height);
+            _majorSkip = FindValueSkip(_maxValue - _minValue);
             _minLine = _majorSkip;
         }
 

@@ -230,7 +230,7 @@ namespace Circuit.Tests
         }
 
         [Fact]
-        public void UpdaterRunsPausesAndStops()
+        public void UpdaterRunsPausesStopsAndRunsAgain()
         {
             var sim = new CirSim();
             sim.ReadDump(Divider, false);
@@ -248,6 +248,9 @@ namespace Circuit.Tests
             double stopped = sim.SimTime;
             Thread.Sleep(200);
             Assert.Equal(stopped, sim.SimTime);
+            updater.Run();
+            Assert.True(SpinWait.SpinUntil(() => sim.SimTime > stopped, 5000));
+            updater.Stop();
         }
     }
 }

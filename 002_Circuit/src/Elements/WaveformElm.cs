@@ -257,10 +257,9 @@ namespace Circuit.Elements
 
         public override void stamp()
         {
-            // DC stamps a voltage source without a value; other waveforms stamp the current
-            // GetVoltage value.
+            // DC stamps its fixed voltage; other waveforms stamp the current GetVoltage value.
             if (waveform == WF_DC)
-                Circuit.StampVoltageSource(Node1, Node2, VoltSource);
+                Circuit.StampVoltageSource(Node1, Node2, VoltSource, maxValue + bias);
             else
                 Circuit.StampVoltageSource(Node1, Node2, VoltSource, GetVoltage());
         }
