@@ -253,10 +253,12 @@ namespace Circuit.Touch {
             }
         }
 
+        NSObject _screenConnectObserver, _screenDisconnectObserver;
+
         void ListenForScreenChanges ()
         {
-            NSNotificationCenter.DefaultCenter.AddObserver (UIScreen.DidConnectNotification, ScreenDidConnect);
-            NSNotificationCenter.DefaultCenter.AddObserver (UIScreen.DidDisconnectNotification, ScreenDidDisconnect);
+            _screenConnectObserver = NSNotificationCenter.DefaultCenter.AddObserver (UIScreen.DidConnectNotification, ScreenDidConnect);
+            _screenDisconnectObserver = NSNotificationCenter.DefaultCenter.AddObserver (UIScreen.DidDisconnectNotification, ScreenDidDisconnect);
         }
 
         /// <summary>
@@ -970,6 +972,8 @@ namespace Circuit.Touch {
 		public void OnClosed ()
 		{
 			UIApplication.SharedApplication.IdleTimerDisabled = false;
+			NSNotificationCenter.DefaultCenter.RemoveObserver (_screenConnectObserver);
+			NSNotificationCenter.DefaultCenter.RemoveObserver (_screenDisconnectObserver);
 		}
 
 		void HandleToolsMenu (object sender, EventArgs e)
@@ -1298,6 +1302,8 @@ namespace Circuit.Touch {
 
 			_overlay = OverlayState.None;
 			SetToolbarColor ();
+			RemovePad (_elementEditorPad);
+			_elementEditorPad = null;
 			_elementEditor = null;
 			_toolsNav = null;
 			_elementEditorNav = null;
@@ -1337,7 +1343,7 @@ namespace Circuit.Touch {
 
 		public void PresentPopover (string reason, UIViewController ed, UIBarButtonItem item)
 		{
-            PresentViewController (ed);
+            PresentViewController (ed, reason);
 		}
 
 		void PresentPopover (string reason, UIViewController ed, RectangleF rect, UIPopoverArrowDirection dir)
@@ -1347,20 +1353,20 @@ namespace Circuit.Touch {
 
 		void PresentPopover (string reason, UIViewController ed, UIView view, RectangleF rect, UIPopoverArrowDirection dir)
 		{
-            PresentViewController (ed);
+            PresentViewController (ed, reason);
 		}
 
         /// <summary>
         /// Every popover request is shown modally inside a navigation controller; any open popover
         /// is dismissed first.
         /// </summary>
-        void PresentViewController(UIViewController ed)
+        void PresentViewController(UIViewController ed, string reason)
         {
             _curModalUI = ed.View;
             var nav = new UINavigationController(ed);
             DismissPopovers (false);
             App.Inst.PresentModalViewController (nav);
-            Analytics.SawPopover (_popoverReason);
+            Analytics.SawPopover (reason);
         }
 
 		void SetupPopover (UIViewController ed)
@@ -1423,7 +1429,8 @@ namespace Circuit.Touch {
 			// With screen locking enabled, starting analysis leaves every interaction mode; the
 			// mode change runs later on the main thread.
 			if (Settings.LockScreenWhenAnalyzing && Circuit.analyzing) {
-				BeginInvokeOnMainThread (() => SetInteractionMode (InteractionMode.None));
+				if (_inter != InteractionMode.None)
+					BeginInvokeOnMainThread (() => SetInteractionMode (InteractionMode.None));
 				if (_toolsNav != null)
 					_toolsNav.PopToRootViewController (false);
 			}
@@ -1972,7 +1979,6 @@ namespace Circuit.Touch {
             _gettingAccel = true;
 
             var accel = UIAccelerometer.SharedAccelerometer;
-            accel.Delegate = new UIAccelerometerDelegate ();
             accel.UpdateInterval = 0.1;
             accel.Acceleration += HandleUIAccelerometerSharedAccelerometerAcceleration;
         }

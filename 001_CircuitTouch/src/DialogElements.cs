@@ -230,7 +230,7 @@ namespace Circuit.Touch {
                 IsAdding = !IsAdding;
                 TableView.SetEditing (IsAdding, true);
                 if (IsAdding) {
-                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Done, (a, b) => { IsAdding = false; TableView.SetEditing (false, true); });
+                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Done, (a, b) => HandleAdd ());
                 }
                 else {
                     NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Add, (a, b) => HandleAdd ());
@@ -324,9 +324,9 @@ namespace Circuit.Touch {
 					_val.Frame = new RectangleF (125, 8, width - 44 - (30 + 125), 32);
 				}
 
-                // Short lists show the value inline and sync the index from the chosen text.
+                AddSubview (_val);
+                // Short lists sync the index from the chosen text.
                 if (Value.Choices.Length <= 10) {
-                    AddSubview (_val);
                     for (var j = 0; j < Value.Choices.Length; j++) {
                         if (Value.Choices [j] == Value.Choice.SelectedItem) {
                             Value.ChoiceIndex = j;
@@ -347,9 +347,7 @@ namespace Circuit.Touch {
 
         void UpdateValue ()
         {
-            if (Value.Choices.Length > 10) {
-                _val.Text = SelectedItemText;
-            }
+            _val.Text = SelectedItemText;
         }
 
         protected virtual bool CanAdd

@@ -261,6 +261,12 @@ namespace MonoTouch.Foundation
 			return o;
 		}
 
+		public void RemoveObserver (NSObject observer)
+		{
+			lock (_observers)
+				_observers.Remove (observer as Observer);
+		}
+
 		/// <summary>Calls the observers of the name at once, on the caller's thread.</summary>
 		public void PostNotificationName (string name, NSObject obj)
 		{

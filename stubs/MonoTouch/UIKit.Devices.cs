@@ -90,13 +90,23 @@ namespace MonoTouch.UIKit
 		public UIAccelerometerDelegate Delegate { get; set; }
 		public double UpdateInterval { get; set; }
 
-		public event EventHandler<UIAccelerometerEventArgs> Acceleration;
+		EventHandler<UIAccelerometerEventArgs> _acceleration;
+
+		/// <summary>As on the host, the event cannot be had once an own delegate is set.</summary>
+		public event EventHandler<UIAccelerometerEventArgs> Acceleration {
+			add {
+				if (Delegate != null)
+					throw new InvalidOperationException ("Acceleration events would replace the delegate " + Delegate.GetType ());
+				_acceleration += value;
+			}
+			remove { _acceleration -= value; }
+		}
 
 		/// <summary>The device reports a reading (in g): raises Acceleration with it.</summary>
 		public void Report (double x, double y, double z)
 		{
 			var a = new UIAcceleration { X = x, Y = y, Z = z };
-			var h = Acceleration;
+			var h = _acceleration;
 			if (h != null)
 				h (this, new UIAccelerometerEventArgs (a));
 		}

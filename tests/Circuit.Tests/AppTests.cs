@@ -398,7 +398,9 @@ namespace Circuit.Tests
 			// A microphone driving a speaker, grounded by 0 V rails.
 			var devices = "A 400 100 464 100 0 2\nM 500 100 600 100 0 2\nk 500 100 500 200 0 8 1\n" +
 				"R 500 200 492 160 0 0 40 0 0 0 0.5\nR 600 100 592 60 0 0 40 0 0 0 0.5\n";
+			CirSim closed;
 			using (var a = new Launched (devices)) {
+				closed = a.Circuit;
 				var screen = UIScreen.Connect (new SizeF (1024, 768));
 				Run (0.3);
 				var mirror = UIApplication.SharedApplication.Windows.Where (w => w.Screen == screen)
@@ -417,6 +419,12 @@ namespace Circuit.Tests
 				var sound = Enumerable.Repeat (0.5f, 100000).ToArray ();
 				Assert.True (RunUntil (() => { AVAudioInputNode.Microphone.Hear (sound); return loud (); }));
 			}
+			// A closed circuit's view no longer mirrors onto a screen connected later.
+			var later = UIScreen.Connect (new SizeF (1024, 768));
+			Run (0.3);
+			Assert.DoesNotContain (UIApplication.SharedApplication.Windows.Where (w => w.Screen == later)
+				.SelectMany (w => w.Subviews.OfType<CircuitViewCanvas> ()), c => c.Circuit == closed);
+			later.Disconnect ();
 		}
 
 		static DialogElement Row (Launched a, CircuitElm elm)
@@ -482,6 +490,7 @@ namespace Circuit.Tests
 				var list = (UITableViewController)dialog.NavigationController.TopViewController;
 				list.TableView.Delegate.RowSelected (list.TableView, NSIndexPath.FromRowSection (1, 0));
 				Assert.Equal (1, v.getEditInfo (choice.Value.ValueIndex).ChoiceIndex);
+				Assert.Contains (choice.Subviews.OfType<UILabel> (), l => l.Text == "AC");
 			}
 		}
 

@@ -20,6 +20,7 @@ namespace SQLite
 		public SQLiteConnectionString (string databasePath, bool storeDateTimeAsTicks)
 		{
 			ConnectionString = databasePath;
+			DatabasePath = databasePath;
 			StoreDateTimeAsTicks = storeDateTimeAsTicks;
 		}
 	}
