@@ -73,22 +73,22 @@ namespace Circuit {
         /// <summary>
         /// The far corner of the sensor's body grown to take in the line from (x1, y1) to (x2, y2).
         /// </summary>
-        protected CircuitPoint GetPointToMeterial(int w, int h, int x1, int x2, int y1, int y2) {
+        protected CircuitPoint GetSensorFarCorner(int w, int h, int x1, int x2, int y1, int y2) {
             int left = Rectangle == null ? 0 : Rectangle.X, top = Rectangle == null ? 0 : Rectangle.Y;
             return new CircuitPoint(Math.Max(left + w, Math.Max(x1, x2)), Math.Max(top + h, Math.Max(y1, y2)));
         }
 
         /// <summary>
-        /// What a sensor senses (light level, temperature in kelvin), set by the edit field CheckLengthOfEachPoint takes.
+        /// What a sensor senses (light level, temperature in kelvin), set from the edit field by SetSensorInput.
         /// </summary>
         protected double _sensorInput;
 
-        protected double CalcValue() => _sensorInput;
+        protected double GetSensorInput() => _sensorInput;
 
         /// <summary>
         /// Takes the sensor's input from the edit and lays the element out again for it.
         /// </summary>
-        protected void CheckLengthOfEachPoint(EditInfo ei) {
+        protected void SetSensorInput(EditInfo ei) {
             _sensorInput = ei.Value;
             UpdatePoints();
         }

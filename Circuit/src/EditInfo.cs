@@ -211,10 +211,6 @@ namespace Circuit
 			set { if (Choice != null) Choice.SelectedIndex = value; }
 		}
 
-		public int ChoiceIndexA {
-			set { ChoiceIndex = value; }
-		}
-
 		public bool CanAdd => Choice != null && Choice.CanAdd;
 
 		/// <summary>

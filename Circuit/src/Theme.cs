@@ -10,7 +10,7 @@ namespace Circuit
         public string Name;
         public Color Background;
         public Color ElementEditSelection;
-        public Color TooledbarSelectedButtonTint;
+        public Color ToolbarSelectedButtonTint;
 
         /// <summary>
         /// The theme the app draws its own controls with.
@@ -25,7 +25,7 @@ namespace Circuit
             Name = "Light",
             Background = new Color(1.0f, 1.0f, 1.0f),
             ElementEditSelection = new Color(0.0f, 0.5f, 1.0f, 0.25f),
-            TooledbarSelectedButtonTint = new Color(0.0f, 0.48f, 1.0f),
+            ToolbarSelectedButtonTint = new Color(0.0f, 0.48f, 1.0f),
         };
 
         public static readonly Theme Dark = new Theme
@@ -33,7 +33,7 @@ namespace Circuit
             Name = "Dark",
             Background = new Color(0.0f, 0.0f, 0.0f),
             ElementEditSelection = new Color(1.0f, 0.8f, 0.0f, 0.25f),
-            TooledbarSelectedButtonTint = new Color(1.0f, 0.8f, 0.0f),
+            ToolbarSelectedButtonTint = new Color(1.0f, 0.8f, 0.0f),
         };
 
         public static readonly Theme[] All = { Light, Dark };

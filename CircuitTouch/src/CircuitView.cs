@@ -447,7 +447,7 @@ namespace Circuit.Touch {
 
         void CreateToolbar ()
         {
-            var systemTint = Theme.Current.TooledbarSelectedButtonTint;
+            var systemTint = Theme.Current.ToolbarSelectedButtonTint;
 
             var eev = new ElementEditorView (
                           UIButton.FromType (UIButtonType.InfoLight),
@@ -926,7 +926,7 @@ namespace Circuit.Touch {
             var mult = _multimeterPad;
 
             foreach (var spv in _scopeViews) {
-                spv.SetTimeZoneVisibility (spv.Pad == tbv || spv.Pad == elmEditor || (mult.Hidden && spv.Pad == mult));
+                spv.SetTimeZoomVisibility (spv.Pad == tbv || spv.Pad == elmEditor || (mult.Hidden && spv.Pad == mult));
             }
 
             _container.Frame = Bounds;
@@ -1721,7 +1721,7 @@ namespace Circuit.Touch {
 	{
 		public readonly static SizeF TheCanvasSizeInInches;
 
-		CircuitFile ce;
+		CircuitFile _file;
 
 		public CircuitCanvas (RectangleF frame, Circuit.CirSim circuit)
             : base (frame)
@@ -1739,7 +1739,7 @@ namespace Circuit.Touch {
 
 		public CircuitFile File {
 			set {
-				ce = value;
+				_file = value;
 				Repaint ();
 			}
 		}
@@ -1764,9 +1764,9 @@ namespace Circuit.Touch {
         protected abstract void DrawCanvas(IGraphics g, RectangleF dirtyRect);
 
 		[Export ("drawLayer:inContext:")]
-		public void DrawLayer (CALayer layer, CGContext _curContext)
+		public void DrawLayer (CALayer layer, CGContext context)
 		{
-			MakeGraphics (_curContext);
+			MakeGraphics (context);
 			DrawCanvas (_curGraphics, Bounds);
 		}
 
@@ -2050,17 +2050,17 @@ namespace Circuit.Touch {
             System.Threading.Tasks.Task.Run (() => a ());
         }
 
-        event Action cm;
+        event Action _memoryWarning;
 
         public event Action MemoryWarning {
-            add { cm += value; }
-            remove { cm -= value; }
+            add { _memoryWarning += value; }
+            remove { _memoryWarning -= value; }
         }
 
         public void ReceiveMemoryWarning ()
         {
             // A local copy avoids a race with handlers being removed during the call.
-            var di = cm;
+            var di = _memoryWarning;
             if (di != null)
                 di ();
         }

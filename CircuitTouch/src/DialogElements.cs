@@ -118,7 +118,7 @@ namespace Circuit.Touch {
 			var i = 0;
 			foreach (var e1 in Value.Choices)	{
 				if (i == (_switch.On ? 1 : 0)) {
-					Value.ChoiceIndexA = i;
+					Value.ChoiceIndex = i;
 					break;
 				}
 				i++;

@@ -22,7 +22,7 @@ namespace Circuit.Touch
 					MultimeterEdit.Commit (row.Value);
 		}
 
-		void HandleDlgFrameChanged ()
+		void HandleDlgContentSizeChanged ()
 		{
 			OnContentSizeChanged ();
 		}

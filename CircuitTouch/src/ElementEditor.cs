@@ -21,7 +21,7 @@ namespace Circuit.Touch
             _dlg = new Dialog (this) {
                 Style = UITableViewStyle.Grouped,
             };
-            _dlg.ContentSizeChanged += HandleDlgFrameChanged;
+            _dlg.ContentSizeChanged += HandleDlgContentSizeChanged;
 
             _dlgNav = new UINavigationController (_dlg) {
                 NavigationBarHidden = true,

@@ -155,7 +155,7 @@ namespace Circuit.Touch
 
 		public event EventHandler VerticalScaleChanged;
 
-		public void SetTimeZoneVisibility (bool visible)
+		public void SetTimeZoomVisibility (bool visible)
 		{
 			_timeZoom.Hidden = !visible;
 		}

@@ -42,9 +42,9 @@ namespace Circuit.Touch
 			GC.SuppressFinalize (this);
 		}
 
-		protected virtual void Dispose(bool diposing)
+		protected virtual void Dispose(bool disposing)
 		{
-			if (diposing) {
+			if (disposing) {
 				lock (_lock) {
 					_db.Dispose ();
 				}

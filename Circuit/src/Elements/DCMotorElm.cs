@@ -8,7 +8,7 @@ namespace Circuit.Elements
 
     // These properties are safe to adjust durring simulation, they just
     // change the model parameters
-    double _nomivalVoltage = 12;
+    double _nominalVoltage = 12;
     double _freeRunningRPM = 4850;
     double _freeRunningCurrent = 0.251; //Amps
     double _stallTorqueOzIn = 3.84; //Ounce-inch
@@ -37,7 +37,7 @@ namespace Circuit.Elements
 
     public DCMotorElm(CirSim sim, int xa, int ya, int xb, int yb, int f, StringTokenizer st) : base(sim, xa, ya, xb, yb, f)
     {
-      _nomivalVoltage = st.nextTokenDouble();
+      _nominalVoltage = st.nextTokenDouble();
       _freeRunningRPM = st.nextTokenDouble();
       _freeRunningCurrent = st.nextTokenDouble();
       _stallTorqueOzIn = st.nextTokenDouble();
@@ -49,7 +49,7 @@ namespace Circuit.Elements
 
     protected override System.Collections.Generic.IEnumerable<object> DumpValues()
     {
-      yield return _nomivalVoltage;
+      yield return _nominalVoltage;
       yield return _freeRunningRPM;
       yield return _freeRunningCurrent;
       yield return _stallTorqueOzIn;
@@ -86,9 +86,9 @@ namespace Circuit.Elements
       // kphi * freeRunningVel - freeRunningCurrent * R = volts
       // kphi * stallTorque / kphi - freeRunningCurrent * R kpi = volts
       // R(stallCurrent - freeRuningCurrent) = volts
-      _resistance = (_nomivalVoltage) / (_stallCurrent - _freeRunningCurrent);
+      _resistance = (_nominalVoltage) / (_stallCurrent - _freeRunningCurrent);
       // kphi * freeRunningVel - freeRunningCurrent * R = volts
-      _kphi = (_nomivalVoltage - _freeRunningCurrent * _resistance) / _freeRunningVel;
+      _kphi = (_nominalVoltage - _freeRunningCurrent * _resistance) / _freeRunningVel;
 
       // At free-running speed all the torque of the free-running current goes to friction:
       // kphi * freeRunningCurrent = DRAG * freeRunningVel
@@ -200,7 +200,7 @@ namespace Circuit.Elements
 
     public override EditInfo getEditInfo(int n)
     {
-      double[] values = { _nomivalVoltage, _freeRunningRPM, _freeRunningCurrent, _stallTorqueOzIn, _stallCurrent, _inductance, _inertia };
+      double[] values = { _nominalVoltage, _freeRunningRPM, _freeRunningCurrent, _stallTorqueOzIn, _stallCurrent, _inductance, _inertia };
       return n < values.Length ? new EditInfo(_editNames[n], values[n]) : null;
     }
 
@@ -214,7 +214,7 @@ namespace Circuit.Elements
         return;
       switch (n)
       {
-        case 0: _nomivalVoltage = ei.Value; break;
+        case 0: _nominalVoltage = ei.Value; break;
         case 1: _freeRunningRPM = ei.Value; break;
         case 2: _freeRunningCurrent = ei.Value; break;
         case 3: _stallTorqueOzIn = ei.Value; break;

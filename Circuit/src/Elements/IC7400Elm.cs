@@ -514,7 +514,7 @@ namespace Circuit.Elements
             /// A logic-high input switches the output low only above VTP (1.7 V). A logic-low input
             /// switches it high only below VTM (0.9 V).
             /// </summary>
-            private static void ExecuteScmittInverter(int a, int y, Pin[] pins)
+            private static void ExecuteSchmittInverter(int a, int y, Pin[] pins)
             {
                 if (pins[a].Value)
                 {
@@ -534,12 +534,12 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                ExecuteScmittInverter(12, 13, pins);
-                ExecuteScmittInverter(10, 11, pins);
-                ExecuteScmittInverter(8, 9, pins);
-                ExecuteScmittInverter(4, 5, pins);
-                ExecuteScmittInverter(2, 3, pins);
-                ExecuteScmittInverter(0, 1, pins);
+                ExecuteSchmittInverter(12, 13, pins);
+                ExecuteSchmittInverter(10, 11, pins);
+                ExecuteSchmittInverter(8, 9, pins);
+                ExecuteSchmittInverter(4, 5, pins);
+                ExecuteSchmittInverter(2, 3, pins);
+                ExecuteSchmittInverter(0, 1, pins);
             }
         }
 

@@ -45,7 +45,7 @@ namespace Circuit.Elements
         /// </summary>
         private static readonly Graph Vals;
         double _light;
-        const double MinLight = 0.1;
+        const double MinLightChange = 0.1;
         private CircuitPoint[] _arrow0;
         private CircuitPoint[] _arrow1;
         private CircuitPoint _center;
@@ -97,7 +97,7 @@ namespace Circuit.Elements
         /// </summary>
         public override void stamp()
         {
-            _light = CalcValue();
+            _light = GetSensorInput();
             SetResistance();
             base.stamp();
         }
@@ -118,10 +118,10 @@ namespace Circuit.Elements
 
         protected override void draw(IGraphics g)
         {
-            var p = CalcValue();
+            var p = GetSensorInput();
             // The resistance and its text are recalculated only when the light level moves by at
             // least 0.1, so smaller changes leave the old resistance in place.
-            if (Math.Abs(_light - p) >= MinLight)
+            if (Math.Abs(_light - p) >= MinLightChange)
             {
                 _light = p;
                 SetResistance();
@@ -140,17 +140,17 @@ namespace Circuit.Elements
         {
             arr[0] = "photoresistor";
             getBasicInfo(arr);
-            arr[3] = "light = " + CalcValue();
+            arr[3] = "light = " + GetSensorInput();
             arr[4] = "R = " + GetUnitText(Resistance, Strings.Ohms);
         }
 
         public override EditInfo getEditInfo(int n)
         {
-            return n == 1 ? new EditInfo("Light Level (lux)", CalcValue()) : base.getEditInfo(n);
+            return n == 1 ? new EditInfo("Light Level (lux)", GetSensorInput()) : base.getEditInfo(n);
         }
 
         /// <summary>
-        /// Field 0 sets the resistance and field 1 the light level (through the point-length check).
+        /// Field 0 sets the resistance and field 1 the light level (through SetSensorInput).
         /// </summary>
         public override void setEditValue(int n, EditInfo ei)
         {
@@ -160,7 +160,7 @@ namespace Circuit.Elements
             }
             if (n == 1)
             {
-                CheckLengthOfEachPoint(ei);
+                SetSensorInput(ei);
             }
         }
 

@@ -93,11 +93,11 @@ namespace Circuit.Elements
 		public override void stamp ()
 		{
 			// Stored conductance: 1000 ohms gives 0.001 S between the two nodes.
-			ng = 1 / r;
+			conductance = 1 / r;
 			// Both nodes go through stampNonLinear before the conductance is added between them.
 			nodeMatrix.stampNonLinear (nodes [0]);
 			nodeMatrix.stampNonLinear (nodes [1]);
-			nodeMatrix.stampConductance (nodes [0], nodes [1], ng);
+			nodeMatrix.stampConductance (nodes [0], nodes [1], conductance);
 		}
 
 		public override void getInfo (string[] arr)
@@ -109,7 +109,7 @@ namespace Circuit.Elements
 			arr [4] = "P = " + Utils.getUnitText (Power, "W");
 		}
 
-		double ng;
+		double conductance;
 
 		public override EditInfo getEditInfo (int n)
 		{

@@ -62,7 +62,7 @@ namespace Circuit.Elements
         public override void UpdatePoints()
         {
             base.UpdatePoints();
-            double temperature = CalcValue();
+            double temperature = GetSensorInput();
             // The model is recalculated only when the temperature changes by at least 0.01, and
             // this check runs during point layout.
             if (Math.Abs(_t - temperature) >= 0.01)
@@ -87,7 +87,7 @@ namespace Circuit.Elements
 
             double rectOffset = -(Dy / Dn / 2) - 2;
             Rectangle = InterpPointRect(Point2, rectOffset, -right - 10);
-            Rectangle.S = GetPointToMeterial(Rectangle.W, Rectangle.H, lineStart.X, lineEnd.X, lineStart.Y, lineEnd.Y);
+            Rectangle.S = GetSensorFarCorner(Rectangle.W, Rectangle.H, lineStart.X, lineEnd.X, lineStart.Y, lineEnd.Y);
 
             _linePoints = InterpPoints(lineStart, lineEnd, 1.4, 10);
         }
@@ -114,13 +114,13 @@ namespace Circuit.Elements
 
         public override EditInfo getEditInfo(int n)
         {
-            return n == 1 ? new EditInfo("Temperature (K)", CalcValue()) : base.getEditInfo(n);
+            return n == 1 ? new EditInfo("Temperature (K)", GetSensorInput()) : base.getEditInfo(n);
         }
 
         public override void setEditValue(int n, EditInfo ei)
         {
             if (n == 0) Resistance = ei.Value;
-            if (n == 1) CheckLengthOfEachPoint(ei);
+            if (n == 1) SetSensorInput(ei);
         }
     }
 }
