@@ -124,9 +124,9 @@ namespace Circuit
                 }
             }
 
-            foreach (var i in avoidList)
+            foreach (var elm in avoidList)
             {
-                boxList.Add(i.BoundingBox);
+                boxList.Add(elm.BoundingBox);
             }
 
             _avoidBoxes = boxList.ToArray();

@@ -48,27 +48,27 @@ namespace Circuit
             get
             {
                 double len = 0.0;
-                var n = Path.First;
-                var m = Path.Last;
+                var first = Path.First;
+                var last = Path.Last;
 
-                var n1 = n.Point;
-                var m1 = m.Point;
-                CircuitPoint best1 = null, best2 = null;
+                var firstPoint = first.Point;
+                var lastPoint = last.Point;
+                CircuitPoint bestFirst = null, bestLast = null;
                 var minDist = double.MaxValue;
-                // Both end points need at least one neighbour; otherwise best1 and best2 stay
+                // Both end points need at least one neighbour; otherwise bestFirst and bestLast stay
                 // null.
-                for (var i = 0; i != n1.Neighbors.Count; i++)
+                for (var i = 0; i != firstPoint.Neighbors.Count; i++)
                 {
-                    var n2 = n1.Neighbors[i];
-                    for (var j = 0; j != m1.Neighbors.Count; j++)
+                    var firstNeighbor = firstPoint.Neighbors[i];
+                    for (var j = 0; j != lastPoint.Neighbors.Count; j++)
                     {
-                        var m2 = m1.Neighbors[j];
-                        var dist = n2.Distance(m2);
+                        var lastNeighbor = lastPoint.Neighbors[j];
+                        var dist = firstNeighbor.Distance(lastNeighbor);
                         // Strict comparison keeps the first pair found when distances tie.
                         if (!(dist < minDist)) continue;
                         minDist = dist;
-                        best1 = n2;
-                        best2 = m2;
+                        bestFirst = firstNeighbor;
+                        bestLast = lastNeighbor;
                     }
                 }
 
@@ -77,8 +77,8 @@ namespace Circuit
                     len += Path.Nodes[i - 1].Point.Distance(Path.Nodes[i].Point);
                 }
 
-                len += best1.Distance(n.Point);
-                len += best2.Distance(m.Point);
+                len += bestFirst.Distance(first.Point);
+                len += bestLast.Distance(last.Point);
                 return len;
             }
         }

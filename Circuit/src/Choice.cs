@@ -38,7 +38,7 @@ namespace Circuit
 			set {
 				// Exact, case-sensitive match. An unknown item selects index 0 instead of keeping
 				// the previous selection.
-				int index = this._items.FindIndex(temp => temp == value);
+				int index = this._items.FindIndex(item => item == value);
 				this._selectedIndex = (index == -1) ? 0 : index;
 			}
 

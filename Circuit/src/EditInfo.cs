@@ -156,12 +156,12 @@ namespace Circuit
 		public string ValidValuesText {
 			get
 			{
-				string temp = IsIntegral ? "a whole number" : "a number";
+				string text = IsIntegral ? "a whole number" : "a number";
 				if (IsFixedRange)
-					temp += " from " + FixedMin.ToString(CultureInfo.InvariantCulture) + " to " + FixedMax.ToString(CultureInfo.InvariantCulture);
+					text += " from " + FixedMin.ToString(CultureInfo.InvariantCulture) + " to " + FixedMax.ToString(CultureInfo.InvariantCulture);
 				else if (IsPositive)
-					temp = "a positive " + temp.Substring(2);
-				return temp;
+					text = "a positive " + text.Substring(2);
+				return text;
 			}
 		}
 

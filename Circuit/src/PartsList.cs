@@ -23,9 +23,9 @@ namespace Circuit
             foreach (var item in _items)
                 item.Count = 0;
 
-            foreach (var ee in elms)
+            foreach (var elm in elms)
             {
-                Add(ee);
+                Add(elm);
             }
         }
 

@@ -70,18 +70,18 @@ namespace Circuit
             }
 
             // avoidList boxes are added whether or not those elements are wires.
-            foreach (CircuitElm i in avoidList)
+            foreach (var elm in avoidList)
             {
-                boxList.Add(i.BoundingBox);
+                boxList.Add(elm.BoundingBox);
             }
 
             _avoidBoxes = boxList.ToArray();
             _wires = wireList.ToArray();
             // Element coordinates are in grid units; bounds are scaled to pixels, and +1 keeps the
             // last cell: left 2, right 5 gives a width of 4 * GridSize.
-            var GridSize = circuit.GridSize;
+            var gridSize = circuit.GridSize;
             _circuitBounds = new Rectangle(
-                left * GridSize, top * GridSize, (right - left + 1) * GridSize, (bottom - top + 1) * GridSize);
+                left * gridSize, top * gridSize, (right - left + 1) * gridSize, (bottom - top + 1) * gridSize);
         }
     }
 }

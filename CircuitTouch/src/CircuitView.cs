@@ -460,18 +460,18 @@ namespace Circuit.Touch {
             eev.AddButton.TouchUpInside += (sender, e) => {
                 // Null entries are removed first so the projections below never dereference null.
                 Circuit.selectedElements = Circuit.selectedElements.Where (m => m != null).ToList ();
-                var selectedColumns = Circuit.selectedElements.Select (m => m.Parent).Distinct ().ToList ();
+                var selectedParents = Circuit.selectedElements.Select (m => m.Parent).Distinct ().ToList ();
                 // With no mouse element there is no destination, and the check below groups nothing.
                 var destination = Circuit.mouseElm == null ? null : Circuit.mouseElm.Parent;
 
                 //
                 // Don't add the container to itself or a previous parent of the element
                 //
-                if (!Circuit.selectedElements.Exists (m => selectedColumns.Contains (m as EditingMode.ElementsContainer)) && (Circuit.mouseElm != null && !selectedColumns.Contains (Circuit.mouseElm.Parent))) {
+                if (!Circuit.selectedElements.Exists (m => selectedParents.Contains (m as EditingMode.ElementsContainer)) && (Circuit.mouseElm != null && !selectedParents.Contains (Circuit.mouseElm.Parent))) {
                     // Queued on the circuit so grouping happens in step with its own updates, not
                     // during this touch handler.
                     Circuit.Queue (() => {
-                        foreach (var s in selectedColumns) {
+                        foreach (var s in selectedParents) {
                             destination.Group (s);
                         }
                     });
@@ -1400,20 +1400,20 @@ namespace Circuit.Touch {
             _undoButton.Enabled = Circuit.canUndo();
 
             var editActions = Circuit.GetActionsForElements (Circuit.Selection);
-            Action<SelectableButtonItem, string> setActionTextIfCan = (b, a) => {
-                if (editActions.Contains (a)) {
-                    b.Enabled = true;
-                    b.Menu = editActions [a];
+            Action<SelectableButtonItem, string> enableActionIfCan = (button, action) => {
+                if (editActions.Contains (action)) {
+                    button.Enabled = true;
+                    button.Menu = editActions [action];
                 }
                 else {
-                    b.Enabled = false;
-                    b.Menu = null;
+                    button.Enabled = false;
+                    button.Menu = null;
                 }
             };
-            setActionTextIfCan (_addButton, Circuit.Available (ElementActions.Add));
-            setActionTextIfCan (_wireButton, Circuit.Available (ElementActions.Wire));
-            setActionTextIfCan (_scopeButton, Circuit.Available (ElementActions.Scope));
-            setActionTextIfCan (_meterButton, Circuit.Available (ElementActions.Meter));
+            enableActionIfCan (_addButton, Circuit.Available (ElementActions.Add));
+            enableActionIfCan (_wireButton, Circuit.Available (ElementActions.Wire));
+            enableActionIfCan (_scopeButton, Circuit.Available (ElementActions.Scope));
+            enableActionIfCan (_meterButton, Circuit.Available (ElementActions.Meter));
 
             SetToolbarColor ();
         }
@@ -2007,8 +2007,8 @@ namespace Circuit.Touch {
 
         public void EnableMicrophone()
         {
-            var at = MonoTouch.AVFoundation.AVAudioSession.SharedInstance ();
-            at.SetCategory (MonoTouch.AVFoundation.AVAudioSession.CategoryPlayAndRecord);
+            var session = MonoTouch.AVFoundation.AVAudioSession.SharedInstance ();
+            session.SetCategory (MonoTouch.AVFoundation.AVAudioSession.CategoryPlayAndRecord);
             _enabledMic = true;
         }
 
@@ -2016,9 +2016,9 @@ namespace Circuit.Touch {
 
 		public static void AddPartsListToMail (MFMailComposeViewController mail, Circuit.CirSim circuit)
 		{
-			var s = new ElementPartsListDump().BuildTmpFiles(circuit);
+			var files = new ElementPartsListDump().BuildTmpFiles(circuit);
 
-			foreach (var f in s)
+			foreach (var f in files)
 			{
 				mail.AddAttachmentData(NSData.FromFile(f.FullName), "image/jpeg", f.Name);
 			}

@@ -432,8 +432,8 @@ namespace Circuit.Touch {
 
 		protected override void OnTapped ()
 		{
-			var a = (DialogButtonValue)Value;
-			var vc = (UIViewController)a.ActionObject;
+			var button = (DialogButtonValue)Value;
+			var vc = (UIViewController)button.ActionObject;
 			Section.Dialog.NavigationController.PushViewController (vc, true);
 		}
 	}

@@ -52,10 +52,10 @@ namespace Circuit.Touch
 			if (ToggleScopeValue != null) {
 				var tt = evt.TouchesForView (this).OfType<UITouch> ().Select (x => new MultimeterTouch (x, this)).ToArray ();
 				atouches.Add (tt);
-				foreach (var a in tt) {
+				foreach (var touch in tt) {
 					// Each touch toggles the value under its start point once, when the touch
 					// begins.
-					var res = _mm.HandleTouchPoint (a.StartPoint);
+					var res = _mm.HandleTouchPoint (touch.StartPoint);
 					if (res.Element != null)
 						ToggleScopeValue (res.Element, res.Id);
 				}
@@ -87,7 +87,7 @@ namespace Circuit.Touch
 			_mm.Draw (new CGGraphics { Context = UIGraphics.GetCurrentContext () }, r, atouches.Points);
 		}
 
-		void HandleUpdateTimer(object a, EventArgs b)
+		void HandleUpdateTimer(object sender, EventArgs e)
 		{
 			// UIKit views must be updated on the main thread, so SetNeedsDisplay is marshalled
 			// there.
@@ -100,7 +100,7 @@ namespace Circuit.Touch
 				ToggleScopeValue (elm, id);
 		}
 
-		void HandlePropertyChanged(object a, System.ComponentModel.PropertyChangedEventArgs b)
+		void HandlePropertyChanged(object sender, System.ComponentModel.PropertyChangedEventArgs e)
 		{
 			InvokeOnMainThread (SetNeedsDisplay);
 		}

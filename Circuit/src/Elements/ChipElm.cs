@@ -208,11 +208,11 @@ namespace Circuit.Elements
 		public override void getInfo(string[] arr)
 		{
 			arr[0] = LabelText ?? ChipLabel ?? DescriptionText;
-			int a = 1;
-			for (int i = 0; i != pins.Length && a != arr.Length; i++) {
+			int line = 1;
+			for (int i = 0; i != pins.Length && line != arr.Length; i++) {
 				var p = pins[i];
 				if (p.Input || p.Output) {
-					arr[a++] = p.Text + (p.LineOver ? "'" : "") + " = " + (p.Value ? "H" : "L");
+					arr[line++] = p.Text + (p.LineOver ? "'" : "") + " = " + (p.Value ? "H" : "L");
 				}
 			}
 		}

@@ -808,10 +808,10 @@ namespace Circuit.Elements
 
                 for (int i = 0; i < 10; i++)
                 {
-                    bool isInput = (i == input);
+                    bool isSelected = (i == input);
                     // Maps output index i to a pin: 0–7 go to pins 1–8, 8 to pin 12 and 9 to pin 13.
                     // The selected output is driven low and all others high.
-                    pins[i < 8 ? (1 + i) : (i + 4)].Value = !isInput;
+                    pins[i < 8 ? (1 + i) : (i + 4)].Value = !isSelected;
                 }
             }
         }
@@ -1175,9 +1175,9 @@ namespace Circuit.Elements
                 }
 
                 // The encoded value is input i inverted, all ones when no input is low.
-                int val2 = i < 0 ? 7 : 7 - i;
+                int encoded = i < 0 ? 7 : 7 - i;
                 pins[14].Value = i < 0;
-                Write3BitBinary(val2, 13, 12, 11, pins);
+                Write3BitBinary(encoded, 13, 12, 11, pins);
                 pins[9].Value = i >= 0;
             }
         }
@@ -1253,17 +1253,17 @@ namespace Circuit.Elements
 
             public override void Execute(Pin[] pins)
             {
-                // isIn is true when both enables, pins 22 and 23, are low.
-                var isIn = !pins[23].Value && !pins[22].Value;
+                // The chip is enabled when both enables, pins 22 and 23, are low.
+                var enabled = !pins[23].Value && !pins[22].Value;
 
                 var val = (pins[8].Value ? 8 : 0) | (pins[11].Value ? 4 : 0) |
                           (pins[10].Value ? 2 : 0) | (pins[9].Value ? 1 : 0);
 
                 for (int i = 0; i < 16; i++)
                 {
-                    var isBit = (i == val);
+                    var isSelected = (i == val);
                     // Maps output i to a pin: 0–7 go to pins 0–7 and 8–15 to pins 13–20.
-                    pins[i < 8 ? i : 5 + i].Value = !isIn || !isBit;
+                    pins[i < 8 ? i : 5 + i].Value = !enabled || !isSelected;
                 }
             }
         }

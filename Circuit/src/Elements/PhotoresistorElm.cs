@@ -105,25 +105,25 @@ namespace Circuit.Elements
         public override void UpdatePoints()
         {
             base.UpdatePoints();
-            double d = -(Dy / Dn / 2) - 2;
-            double right0 = 5;
-            _center = InterpPoint(Point2, d, -right0);
-            Rectangle = InterpPointRect(Point2, d, -right0 - 10);
-            double d2 = -(Dy / Dn) - 9;
-            double s = 8 * Math.Sign(Dpx1);
-            _arrow0 = InterpPoints(_center, Point2, d2, s);
-            _arrow1 = InterpPoints(_center, Point2, d2, 2 * s);
+            double centerOffset = -(Dy / Dn / 2) - 2;
+            double right = 5;
+            _center = InterpPoint(Point2, centerOffset, -right);
+            Rectangle = InterpPointRect(Point2, centerOffset, -right - 10);
+            double baseOffset = -(Dy / Dn) - 9;
+            double halfWidth = 8 * Math.Sign(Dpx1);
+            _arrow0 = InterpPoints(_center, Point2, baseOffset, halfWidth);
+            _arrow1 = InterpPoints(_center, Point2, baseOffset, 2 * halfWidth);
             CalculateCurrentText();
         }
 
         protected override void draw(IGraphics g)
         {
-            var p = GetSensorInput();
+            var light = GetSensorInput();
             // The resistance and its text are recalculated only when the light level moves by at
             // least 0.1, so smaller changes leave the old resistance in place.
-            if (Math.Abs(_light - p) >= MinLightChange)
+            if (Math.Abs(_light - light) >= MinLightChange)
             {
-                _light = p;
+                _light = light;
                 SetResistance();
                 CalculateCurrentText();
             }
