@@ -83,10 +83,9 @@ namespace Circuit
             var right = int.MinValue;
 
             _avoidPosts = new Dictionary<CircuitPoint, bool>();
-            var elmList = circuit.Elms;
             var boxList = new List<Rectangle>();
             var wireList = new List<CircuitElm>();
-            foreach (var elm in elmList)
+            foreach (var elm in circuit.Elms)
             {
                 if (elm.IsWire)
                 {

@@ -303,8 +303,7 @@ namespace Circuit
 			// If the maximum is below the minimum, this adds no optional digits.
 			for (int j = 0; j < (_maximumFractionDigits - _minimumFractionDigits); j++)
 				this._format += "#";
-			string str2 = this._format;
-			this._format = str2 + ";(" + this._format + ")";
+			this._format = this._format + ";(" + this._format + ")";
 		}
 
 		/// <summary>

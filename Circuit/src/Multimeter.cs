@@ -228,8 +228,7 @@ namespace Circuit
     {
       UpdateScopeState();
       var newReverse = etitle == ReversePolarityTitle;
-      // !a != !b is the same test as a != b; assign only when support changes.
-      if (!supportsReversePolarity != !newReverse)
+      if (supportsReversePolarity != newReverse)
       {
         supportsReversePolarity = newReverse;
       }

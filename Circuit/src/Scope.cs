@@ -173,7 +173,7 @@ namespace Circuit
             get
             {
                 // With no tracks there is nothing to edit, so the sequence is empty.
-                if ((_tracks.Count) == 0) yield break;
+                if (_tracks.Count == 0) yield break;
                 // Duration is offered in milliseconds; SetEditValue scales the entered text back
                 // by 0.001.
                 var ei = new EditInfo("Display Duration", DisplayDuration * 1000, 0, 0)
@@ -264,7 +264,7 @@ namespace Circuit
 
             // On CGGraphics the measured width is replaced outright; on other graphics it is only
             // capped.
-            if (g is CGGraphics _)
+            if (g is CGGraphics)
                 numberWidth = 0.5f * frame.Height / numTracks;
             // Cap at half of each track's share of the height: a frame 200 high with 4 tracks caps
             // the width at 25.

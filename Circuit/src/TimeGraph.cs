@@ -64,10 +64,9 @@ namespace Circuit
             else
             {
                 // not enough OldTimes available to display displayDuration
-                double dur = dur0;
                 // Short history: record duration follows what exists, every record is displayed,
                 // and the offset goes negative in proportion to the missing time.
-                RecordDuration = dur / 10.0;
+                RecordDuration = dur0 / 10.0;
                 NumDisplaySamples = numRecords;
                 // Display 20 ms, dur0 15 ms, 100 records over 0.1 s: floor(-0.005 * 100 / 0.1)
                 // gives -5.

@@ -861,10 +861,8 @@ namespace Circuit.Touch {
 		void LayoutPads ()
 		{
 			var w = _canvas.Frame.Width;
-			var hasScope = (_scopeViews.Count > 0 && !_scopeViews.Last ().Hidden && !_scopeViews.Last ().Scope.IsTransient);
 			// Pads are 200 points wide.
 			float scopeW = 200;
-			float scopeH = hasScope ? (float)(_scopeViews.Last ().Scope.Height * ScopeView.MinHeight) : 0;
 			int topY = 0;
 
 			for (var i = _pads.Count - 1; i >= 0; i--) {
@@ -921,12 +919,10 @@ namespace Circuit.Touch {
 		{
             // The time-zoom control shows only on the active scope's pad, the element editor pad,
             // or the meter pad when the meter is hidden.
-            var tbv = ActiveScopeView != null ? ActiveScopeView.Pad : _scopePad;
-            var elmEditor = _elementEditorPad;
-            var mult = _multimeterPad;
+            var activePad = ActiveScopeView != null ? ActiveScopeView.Pad : _scopePad;
 
             foreach (var spv in _scopeViews) {
-                spv.SetTimeZoomVisibility (spv.Pad == tbv || spv.Pad == elmEditor || (mult.Hidden && spv.Pad == mult));
+                spv.SetTimeZoomVisibility (spv.Pad == activePad || spv.Pad == _elementEditorPad || (_multimeterPad.Hidden && spv.Pad == _multimeterPad));
             }
 
             _container.Frame = Bounds;
@@ -981,8 +977,7 @@ namespace Circuit.Touch {
 			// With an interaction mode running, the tools button only ends that mode and leaves
 			// the overlay as it is.
 			if (_inter == InteractionMode.None) {
-				var overlayState = _overlay;
-				if (overlayState == OverlayState.Tools) {
+				if (_overlay == OverlayState.Tools) {
 					_overlay = OverlayState.None;
 				}
 				else {
@@ -1099,7 +1094,7 @@ namespace Circuit.Touch {
 			var b = points.Max (p => p.Frame.Bottom);
 			menuProbablyVisible = true;
 			// Activation time in seconds: created at 1000 ms with a 500 ms minimum gives 1.5.
-			var activationTime = (double)(touch.CreationTimeStampMs + touch.MinTouchTimeMs) / 1000.0;
+			var activationTime = (touch.CreationTimeStampMs + touch.MinTouchTimeMs) / 1000.0;
 			BeginInvokeOnMainThread (() => {
 				if (touch.IsInactive)
 					return;
@@ -1593,7 +1588,7 @@ namespace Circuit.Touch {
                 // Scaling is done around the frame centre so the mirrored picture grows from the
                 // middle.
                 c.TranslateCTM (Frame.Width / 2, Frame.Height / 2);
-                c.ScaleCTM ((float)scale, (float)scale);
+                c.ScaleCTM (scale, scale);
                 c.TranslateCTM (-Frame.Width / 2, -Frame.Height / 2);
                 _cv._canvas.DrawLayer (null, c);
             }
@@ -1705,8 +1700,7 @@ namespace Circuit.Touch {
                 var c = UIGraphics.GetCurrentContext ();
                 var surf = new CGGraphics { Context = c };
 
-                var f = Theme.Current.ElementEditSelection;
-                surf.FillStyle = f;
+                surf.FillStyle = Theme.Current.ElementEditSelection;
                 surf.BeginPath ();
                 foreach (var p in _c) {
                     Console.WriteLine (p.p.P2);

@@ -35,8 +35,7 @@ namespace Circuit.Touch
 
 			// The data source and the delegate both keep a back-reference to this dialog to reach
 			// _sections.
-			UITableViewDataSource src = new DialogData (this);
-			this.TableView.DataSource = src;
+			this.TableView.DataSource = new DialogData (this);
 			this.TableView.Delegate = new DialogDel (this);
 		}
 

@@ -68,7 +68,7 @@ namespace Circuit.Touch
 				var tt = evt.TouchesForView (this).OfType<UITouch> ().ToArray ();
 				// Finished touches are dropped from atouches so they are not carried into later
 				// gestures.
-				var nt = atouches.RemoveMatching (tt).ToArray ();
+				atouches.RemoveMatching (tt);
 			}
 		}
 
@@ -76,15 +76,14 @@ namespace Circuit.Touch
 		{
             if (ToggleScopeValue != null) {
                 var tt = evt.TouchesForView(this).OfType<UITouch> ().ToArray ();
-				var nt = atouches.RemoveMatching (tt).ToArray ();
+				atouches.RemoveMatching (tt);
 			}
 		}
 
 		public override void Draw (RectangleF rect)
 		{
 			base.Draw (rect);
-			var r = Bounds;
-			_mm.Draw (new CGGraphics { Context = UIGraphics.GetCurrentContext () }, r, atouches.Points);
+			_mm.Draw (new CGGraphics { Context = UIGraphics.GetCurrentContext () }, Bounds, atouches.Points);
 		}
 
 		void HandleUpdateTimer(object sender, EventArgs e)

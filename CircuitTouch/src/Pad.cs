@@ -131,7 +131,7 @@ namespace Circuit.Touch
 		readonly UISlider _timeZoom;
 
 		public ScopeView (RectangleF canvasFrame, Scope scope)
-			: base (new RectangleF (0, 0, Math.Min (canvasFrame.Width, 300), (float)(MinHeight * scope.Height)))
+			: base (new RectangleF (0, 0, Math.Min (canvasFrame.Width, 300), MinHeight * scope.Height))
 		{
 			Scope = scope;
 			BackgroundColor = UIColor.Clear;

@@ -36,7 +36,7 @@ namespace Circuit.Tests
 
         static void Edit(CirSim sim, CircuitElm elm, int n, double v)
         {
-            elm.setEditValue(n, new EditInfo("", v) { Value = v });
+            elm.setEditValue(n, new EditInfo("", v));
             sim.needAnalyze();
             sim.RunCircuitIfNeeded();
         }

@@ -173,10 +173,9 @@ namespace Circuit.Elements
       // The stand is drawn even when not Visible; posts only when visible.
       if (!Visible) return;
 
-      var affs = _active;
       // Posts 0 and 1 are marked with the active state before the default post drawing.
-      drawPost(g, post[0], affs);
-      drawPost(g, post[1], affs);
+      drawPost(g, post[0], _active);
+      drawPost(g, post[1], _active);
       drawPosts(g);
     }
 

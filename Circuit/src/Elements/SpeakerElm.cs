@@ -52,8 +52,7 @@ namespace Circuit.Elements
 				double freq = Math.Max (getCurrent ().GetValueOrDefault (), 500);
 				// Currents below 500 are raised to 500, which gives 22. A current of 2000 gives
 				// 88.
-				double minBW = (freq / 1000) * 44;
-				return minBW;
+				return (freq / 1000) * 44;
 			}
 		}
 

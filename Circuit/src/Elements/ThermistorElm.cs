@@ -80,8 +80,7 @@ namespace Circuit.Elements
             double temperatureRatio = _t > (273.15 + 24) ? (_t / 90) : 0;
 
             double baseOffset = -(Dy / Dn) - 9;
-            CircuitPoint origin = Point1;
-            CircuitPoint basePoint = InterpPoint(origin, Point2, baseOffset);
+            CircuitPoint basePoint = InterpPoint(Point1, Point2, baseOffset);
             CircuitPoint lineStart = new CircuitPoint((float)((center.X - basePoint.X) * 1.6 * temperatureRatio - (center.X - basePoint.X) * .4 + basePoint.X), (float)((center.Y - basePoint.Y) * 1.6 * temperatureRatio - (center.Y - basePoint.Y) * .4 + basePoint.Y));
             CircuitPoint lineEnd = new CircuitPoint((float)((center.X - basePoint.X) * 1.3 * temperatureRatio - (center.X - basePoint.X) * .3 + basePoint.X), (float)((center.Y - basePoint.Y) * 1.3 * temperatureRatio - (center.Y - basePoint.Y) * .3 + basePoint.Y));
 
