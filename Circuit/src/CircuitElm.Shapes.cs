@@ -24,11 +24,6 @@ namespace Circuit {
         public bool Visible { get; set; } = true;
 
         /// <summary>
-        /// Pixels of the element's length.
-        /// </summary>
-        protected double dpixels => dn;
-
-        /// <summary>
         /// The point a fraction f of the way along the element.
         /// </summary>
         protected CircuitPoint Interpolate(double f) => InterpPoint(point1, point2, f);

@@ -21,7 +21,6 @@ namespace Circuit.Elements
 		protected const int PinSpacing = 16;
 
 		protected Pin[] pins = new Pin[0];
-		protected Pin[] _pins => pins;
 		protected string _name;
 		protected string LabelText;
 

@@ -178,7 +178,7 @@ namespace Circuit.Elements
       setVoltageColor(g, volts[1]);
       drawCoil(g, _bottom, _top, _center, _center, volts[0], volts[1], terminalMarks, terminalMarks);
 
-      setBbox(point1, point2, dpixels/2);
+      setBbox(point1, point2, dn/2);
       updateDotCount();
       drawDots(g, point1, _bottom, _curcount);
       drawDots(g, _bottom, _center, _curcount);

@@ -104,7 +104,7 @@ namespace Circuit.Elements
 
         protected override void CreatePins()
         {
-            _ic?.SetupPins(_pins);
+            _ic?.SetupPins(pins);
         }
 
         public override void doStep()
@@ -114,7 +114,7 @@ namespace Circuit.Elements
 
         protected override void execute()
         {
-            _ic?.Execute(_pins);
+            _ic?.Execute(pins);
         }
 
         protected override string ChipLabel
@@ -140,7 +140,7 @@ namespace Circuit.Elements
                 _ic = (IC)Activator.CreateInstance(type);
                 // The count comes from the pins present at the time the name changes, not from the
                 // new chip's pin setup, so it reflects the pins that existed before the change.
-                _numVoltSources = _pins.Count(pin => pin.Output);
+                _numVoltSources = pins.Count(pin => pin.Output);
                 // A chip with no output pins needs no voltage sources, so NeedsAnalysis stays
                 // false.
                 _ic.NeedsAnalysis = _numVoltSources > 0;

@@ -18,7 +18,6 @@ namespace Circuit.Elements
 		/// Logic level: read from the post's voltage for an input, driven onto the post for an output.
 		/// </summary>
 		public bool Value;
-		public bool value { get { return Value; } set { Value = value; } }
 
 		/// <summary>
 		/// Voltage at the post, as last read by the chip.

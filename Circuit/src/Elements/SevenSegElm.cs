@@ -68,7 +68,7 @@ namespace Circuit.Elements
 		{
 			// A pin whose value is true draws its segment bright green. Otherwise it is dark
 			// green.
-			g.SetColor (pins[p].value
+			g.SetColor (pins[p].Value
 				? Color.Green
 				: Color.DarkGreen);
 		}

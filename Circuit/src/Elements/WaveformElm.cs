@@ -139,8 +139,6 @@ namespace Circuit.Elements
             return _waveValue;
         }
 
-        public double GetVoltage() => getVoltage();
-
         static readonly string[] WaveformNames = { "DC", "AC", "Square Wave", "Triangle", "Sawtooth", "Pulse", "Dependent", "Noise", "AM" };
 
         public override void getInfo(string[] arr)
@@ -257,11 +255,11 @@ namespace Circuit.Elements
 
         public override void stamp()
         {
-            // DC stamps its fixed voltage; other waveforms stamp the current GetVoltage value.
+            // DC stamps its fixed voltage; other waveforms stamp the current getVoltage value.
             if (waveform == WF_DC)
                 Circuit.StampVoltageSource(Node1, Node2, VoltSource, maxValue + bias);
             else
-                Circuit.StampVoltageSource(Node1, Node2, VoltSource, GetVoltage());
+                Circuit.StampVoltageSource(Node1, Node2, VoltSource, getVoltage());
         }
 
         #endregion
