@@ -9,9 +9,6 @@ using Color = CrossGraphics.Color;
 
 namespace Circuit {
     /// <summary>
-    /// What the main screen asks of the circuit: the element under the finger, the selection and edits.
-    /// </summary>
-    /// <summary>
     /// The toolbar actions the circuit offers for a selection.
     /// </summary>
     public enum ElementActions {
@@ -37,6 +34,9 @@ namespace Circuit {
         public int TransE;
     }
 
+    /// <summary>
+    /// What the main screen asks of the circuit: the element under the finger, the selection and edits.
+    /// </summary>
     public partial class CirSim {
         public CircuitElm mouseElm;
 

@@ -1633,18 +1633,18 @@ namespace Circuit.Touch {
                 // Initial frame sits just above the toolbar; ShowMessageView moves it later.
                 Frame = new RectangleF (0, toolbarFrame.Top - height, 320, height);
                 BackgroundColor = UIColor.White;
-                var b = UIButton.FromType (UIButtonType.System);
-                b.BackgroundColor = UIColor.White;
-                b.Frame = new RectangleF (0, Bounds.Top, Frame.Width, Frame.Height);
-                b.TintColor = UIColor.Red;
-                b.SetTitle ("", UIControlState.Normal);
-                b.AccessibilityLabel = "Error Message Button";
-                b.AccessibilityTraits = UIAccessibilityTrait.Button;
-                b.TouchUpInside += (sender, e) => {
+                var button = UIButton.FromType (UIButtonType.System);
+                button.BackgroundColor = UIColor.White;
+                button.Frame = new RectangleF (0, Bounds.Top, Frame.Width, Frame.Height);
+                button.TintColor = UIColor.Red;
+                button.SetTitle ("", UIControlState.Normal);
+                button.AccessibilityLabel = "Error Message Button";
+                button.AccessibilityTraits = UIAccessibilityTrait.Button;
+                button.TouchUpInside += (sender, e) => {
                     var di = Done;
                     if (di != null)
                         di (); };
-                AddSubview (b);
+                AddSubview (button);
                 _text = new UILabel (new RectangleF (0, Bounds.Top, Frame.Width - height - 10, Frame.Height)) {
                     TextAlignment = UITextAlignment.Center,
                     LineBreakMode = UILineBreakMode.TailTruncation,
@@ -1653,14 +1653,14 @@ namespace Circuit.Touch {
                     Font = UIFont.FromName ("Helvetica", 16),
                 };
                 AddSubview (_text);
-                var x = UIButton.FromType (UIButtonType.Custom);
-                x.SetImage (UIImage.FromFile ("removebutton.png"), UIControlState.Normal);
-                b.AddSubview (x);
+                var removeButton = UIButton.FromType (UIButtonType.Custom);
+                removeButton.SetImage (UIImage.FromFile ("removebutton.png"), UIControlState.Normal);
+                button.AddSubview (removeButton);
 
                 AccessibilityLabel = "Error Message";
                 AccessibilityTraits = UIAccessibilityTrait.StaticText;
 
-                BringSubviewToFront (x);
+                BringSubviewToFront (removeButton);
             }
 
             public override void TouchesEnded (NSSet touches, UIEvent evt)
@@ -1672,13 +1672,13 @@ namespace Circuit.Touch {
         }
 
         class ElmsContainer : UIView {
-            EditingMode.ElementsContainer _c;
+            EditingMode.ElementsContainer _container;
             PointF _initialPos;
             float _scale;
 
             public ElmsContainer (EditingMode.ElementsContainer c, CircuitViewCanvas canvas)
             {
-                _c = c;
+                _container = c;
                 _initialPos = new PointF (canvas.ViewToCanvasX(c.Position.X) * canvas.ViewScale, canvas.ViewToCanvasY(c.Position.Y) * canvas.ViewScale);
                 _scale = canvas.ViewScale;
                 Frame = new RectangleF (_initialPos.X, _initialPos.Y, 0, 0);
@@ -1694,7 +1694,7 @@ namespace Circuit.Touch {
             {
                 // The container's offset from where it first appeared decides the frame on every
                 // redraw.
-                var d = new PointF (_c.Position.X - _initialPos.X, _c.Position.Y - _initialPos.Y);
+                var d = new PointF (_container.Position.X - _initialPos.X, _container.Position.Y - _initialPos.Y);
                 Frame = new RectangleF (d.X, d.Y, Bounds.Width, Bounds.Height);
 
                 var c = UIGraphics.GetCurrentContext ();
@@ -1702,7 +1702,7 @@ namespace Circuit.Touch {
 
                 surf.FillStyle = Theme.Current.ElementEditSelection;
                 surf.BeginPath ();
-                foreach (var p in _c) {
+                foreach (var p in _container) {
                     Console.WriteLine (p.p.P2);
                     surf.Rect (p.p.P1, p.p2 - p.p);
                 }

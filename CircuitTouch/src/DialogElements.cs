@@ -217,7 +217,7 @@ namespace Circuit.Touch {
                 TableView.AllowsSelectionDuringEditing = true;
 
                 if (C.CanAdd) {
-                    NavigationItem.SetRightBarButtonItem (new UIBarButtonItem (UIBarButtonSystemItem.Add, (a, b) => HandleAdd ()), false);
+                    NavigationItem.SetRightBarButtonItem (new UIBarButtonItem (UIBarButtonSystemItem.Add, (sender, e) => HandleAdd ()), false);
                     Title = "Edit " + C.Value.Text;
                 }
                 else {
@@ -230,10 +230,10 @@ namespace Circuit.Touch {
                 IsAdding = !IsAdding;
                 TableView.SetEditing (IsAdding, true);
                 if (IsAdding) {
-                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Done, (a, b) => HandleAdd ());
+                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Done, (sender, e) => HandleAdd ());
                 }
                 else {
-                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Add, (a, b) => HandleAdd ());
+                    NavigationItem.RightBarButtonItem = new UIBarButtonItem (UIBarButtonSystemItem.Add, (sender, e) => HandleAdd ());
                 }
                 var idx = NSIndexSet.FromIndex (TableView.NumberOfSections () - 1);
                 TableView.ReloadSections (idx, UITableViewRowAnimation.Automatic);
@@ -587,10 +587,10 @@ namespace Circuit.Touch {
 		protected virtual void UpdateSlider ()
 		{
 			var dblVal = (DialogDoubleValue)Value;
-			var ss = dblVal.SliderValues [dblVal.ValueMode];
-			_sliderPow = ss.Power;
-			_sliderMin = ss.Minimum;
-			_sliderMax = ss.Maximum;
+			var range = dblVal.SliderValues [dblVal.ValueMode];
+			_sliderPow = range.Power;
+			_sliderMin = range.Minimum;
+			_sliderMax = range.Maximum;
 			_sliderValuePositive = dblVal.ScalarValue > 0;
 			double f;
 			if (_sliderValuePositive) {

@@ -51,8 +51,8 @@ namespace Circuit.Touch
 			: base (source.Text, source.Value)
 		{
 			Source = source;
-			var a = Math.Abs (source.Value);
-			var mid = a > 0 ? Math.Floor (Math.Log10 (a)) : 0;
+			var magnitude = Math.Abs (source.Value);
+			var mid = magnitude > 0 ? Math.Floor (Math.Log10 (magnitude)) : 0;
 			SliderValues = new [] { new SliderRange { Minimum = mid - 3, Maximum = mid + 3 } };
 			Action = () => MultimeterEdit.Commit (this);
 		}
