@@ -227,11 +227,7 @@ namespace Circuit
     public void Update()
     {
       UpdateScopeState();
-      var newReverse = etitle == ReversePolarityTitle;
-      if (supportsReversePolarity != newReverse)
-      {
-        supportsReversePolarity = newReverse;
-      }
+      supportsReversePolarity = etitle == ReversePolarityTitle;
     }
 
     class HitRegion
